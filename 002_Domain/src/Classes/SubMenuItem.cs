@@ -1,0 +1,9 @@
+namespace Domain.Classes
+{
+    /// <summary>
+    /// An empty class; it has no members.
+    /// </summary>
+    public class SubMenuItem
+    {
+    }
+}

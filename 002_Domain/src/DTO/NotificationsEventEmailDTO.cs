@@ -1,0 +1,7 @@
+namespace Domain.DTO
+{
+    public class NotificationsEventEmailDTO
+    {
+        public string Emails { get; set; }
+    }
+}

@@ -1,0 +1,15 @@
+using Domain.DTO;
+
+namespace Domain.Interfaces
+{
+    /// <summary>
+    /// Slideshow logic that goes beyond storage.
+    /// </summary>
+    public interface ISlideshowServices
+    {
+        /// <summary>
+        /// Groups a slideshow's filters for display.
+        /// </summary>
+        List<SlideshowFiltersGroupDTO> GetFilters(int companyId, int id);
+    }
+}

@@ -1,0 +1,28 @@
+using System.Collections.Generic;
+using Domain.Classes;
+using Domain.DTO;
+
+namespace ProviderApiOnPremisse.Rest.DTO
+{
+    /// <summary>
+    /// Request body for running a query into a table; FilterValue may be null and is passed through
+    /// unchanged.
+    /// </summary>
+    public class ExecuteQueryDataSetViewModel
+    {
+        public ExecuteQueryDataSetViewModel(string connectionString, string sql, List<FilterValueDTO> filterValue, DataSource dataSource, int idLanguage)
+        {
+            ConnectionString = connectionString;
+            Sql = sql;
+            FilterValue = filterValue;
+            DataSource = dataSource;
+            IdLanguage = idLanguage;
+        }
+
+        public string ConnectionString { get; private set; }
+        public string Sql { get; private set; }
+        public List<FilterValueDTO>? FilterValue { get; private set; }
+        public DataSource DataSource { get; private set; }
+        public int IdLanguage { get; private set; }
+    }
+}

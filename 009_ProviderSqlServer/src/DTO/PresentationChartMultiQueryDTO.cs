@@ -1,0 +1,12 @@
+namespace ProviderSqlServer.DTO
+{
+    /// <summary>
+    /// One chart point: Name is the category, NameData the series, Value the plotted number.
+    /// </summary>
+    public class PresentationChartMultiQueryDTO
+    {
+        public string Name { get; set; }
+        public string NameData { get; set; }
+        public decimal Value { get; set; }
+    }
+}
