@@ -79,7 +79,7 @@ namespace Util.Email
                 for (int i = 0; i < toMails.Length; i++)
                 {
                     var email = toMails[i];
-                    if (!emaiMessageList.Exists(e => e.Contains(email)))
+                    if (!emaiMessageList.Exists(e => e == email))
                     {
                         emaiMessageList.Add(email);
                     }
