@@ -10,6 +10,6 @@ namespace Domain.Interfaces
         /// <summary>
         /// Groups a slideshow's filters for display.
         /// </summary>
-        List<SlideshowFiltersGroupDTO> GetFilters(int companyId, int id);
+        List<DashboardFiltersGroupDTO> GetFilters(int companyId, int id);
     }
 }

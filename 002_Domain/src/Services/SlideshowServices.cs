@@ -18,9 +18,9 @@ namespace Domain.Services
             _slideshowRepository = slideshowRepository;
         }
 
-        public List<SlideshowFiltersGroupDTO> GetFilters(int companyId, int id)
+        public List<DashboardFiltersGroupDTO> GetFilters(int companyId, int id)
         {
-            List<SlideshowFiltersGroupDTO> filters = new List<SlideshowFiltersGroupDTO>();
+            List<DashboardFiltersGroupDTO> filters = new List<DashboardFiltersGroupDTO>();
 
             var list = _slideshowRepository.SelectSlideshowFilters(companyId, id).ToList();
             foreach (var filter in list)
@@ -43,7 +43,7 @@ namespace Domain.Services
 
                     if (!filters.Exists(c => c.Label == filter.Label && c.DataSourceId == filter.DataSourceId))
                     {
-                        filters.Add(new SlideshowFiltersGroupDTO()
+                        filters.Add(new DashboardFiltersGroupDTO()
                         {
                             Label = filter.Label,
                             Alias = filter.Alias,
@@ -71,7 +71,7 @@ namespace Domain.Services
 
                     if (!filters.Exists(c => c.Label == filter.Label && c.DataType == filter.DataType))
                     {
-                        filters.Add(new SlideshowFiltersGroupDTO()
+                        filters.Add(new DashboardFiltersGroupDTO()
                         {
                             Label = filter.Label,
                             Alias = filter.Alias,
