@@ -49,7 +49,7 @@ namespace Domain.Classes
 
 
             //valida se o token é válido por dois minutos ( depois de gerar o token com sucesso, o usuário tem 2 minutos para efetuar o login
-            if (DateTime.TryParse(strDate, out DateTime date))
+            if (DateTime.TryParse(strDate, culture, DateTimeStyles.None, out DateTime date))
                 // iso valida se o token esta expirado
                 if(date >= DateTime.Now.Subtract(new TimeSpan(0,2,0)))
                 {

@@ -37,7 +37,8 @@ namespace Domain.Services
         /// </summary>
         public async Task<Company> Add(Company company, int language, bool isAdvancedBuilder = false)
         {
-            PerfomValidation(new CompanyValidation(), company);
+            if (!PerfomValidation(new CompanyValidation(), company))
+                return company;
             // The duplicate check runs before the insert, so a repeated CNPJ never creates a
             // second record.
             if (_companyRepository.Search(c => c.Cnpj == company.Cnpj).Result.Any())

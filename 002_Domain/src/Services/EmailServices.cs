@@ -1,11 +1,18 @@
 using Domain.Interfaces;
 using FluentEmail.Core;
-using System.Configuration;
+using Microsoft.Extensions.Configuration;
 
 namespace Domain.Services
 {
     public class EmailServices : IEmailServices
     {
+        private readonly IConfiguration _configuration;
+
+        public EmailServices(IConfiguration configuration)
+        {
+            _configuration = configuration;
+        }
+
         /// <summary>
         /// The send is started without awaiting, so this returns before delivery and any send
         /// failure is not reported to the caller.
@@ -17,7 +24,7 @@ namespace Domain.Services
         )
             {
                 Email
-                    .From(Convert.ToString(new AppSettingsSection().CurrentConfiguration.GetSection("AppSettings:emailFrom")), null)
+                    .From(_configuration["AppSettings:emailFrom"], null)
                     .To(emailTo)
                     .Subject(subject)
                     .Body(body)

@@ -51,23 +51,15 @@ namespace Domain.Services
         public async Task<User> GetUserLogin(string username, int language)
         {
             User user = _userRepository.SelectForUsernameOrEmail(username);
-            // The language argument is replaced by the user's stored preference, so the passed
-            // value is never used.
-            language = user.Preferences.Language.Id;
             if (user == null)
             {
                 Notify("Usuário ou senha inválido!");
-
-                if (_loginRepository.CheckLastThreeUnsucess(user.Id))
-                {
-                    user.ChangeStatus(false);
-                    await _userRepository.Update(user);
-                    Notify(TranslateMessages.Translate("Usuário bloqueado por tentativas de login invalidos, favor contatar o administrador!", language));
-                }
                 return null;
             }
             else
             {
+                // The language argument is replaced by the user's stored preference.
+                language = user.Preferences.Language.Id;
                 user.Profile.Menu = new Menu();
                 user.Profile.Menu.MenuItems = new List<MenuItem>();
 

@@ -6,9 +6,16 @@ namespace Domain.Services
 {
     public class ThemeServices : IThemeServices
     {
+        private readonly IThemeRepository _themeRepository;
+
+        public ThemeServices(IThemeRepository themeRepository)
+        {
+            _themeRepository = themeRepository;
+        }
+
         public async Task<Theme> GetByName(string name)
         {
-            var themeReturn = new Theme();
+            var themeReturn = (await _themeRepository.SelectAll()).FirstOrDefault(c => c.Name == name);
             return themeReturn;
         }
     }
