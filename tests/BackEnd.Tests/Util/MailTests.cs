@@ -45,6 +45,7 @@ namespace BackEnd.Tests.Util
         public void SendEmail_ThroughSes_WritesEmlWithEveryRecipientAndTheCsv()
         {
             string outbox = Directory.CreateTempSubdirectory("ses-outbox-").FullName;
+            string previous = Environment.GetEnvironmentVariable("SES_OUTBOX_DIR");
             Environment.SetEnvironmentVariable("SES_OUTBOX_DIR", outbox);
             try
             {
@@ -53,7 +54,7 @@ namespace BackEnd.Tests.Util
             }
             finally
             {
-                Environment.SetEnvironmentVariable("SES_OUTBOX_DIR", null);
+                Environment.SetEnvironmentVariable("SES_OUTBOX_DIR", previous);
                 Directory.Delete(outbox, true);
             }
         }
