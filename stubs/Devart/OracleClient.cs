@@ -19,8 +19,8 @@ namespace Devart.Data.Oracle
             return new OracleCommand { Connection = this, CommandTimeout = DefaultTimeout };
         }
 
-        // Keywords SQLite does not know (DevartLicenseKey, which ConnectionStringServices appends to
-        // every string, and the Oracle ones) are dropped; the rest is kept as written.
+        // Keywords SQLite does not know (the licence key that ConnectionStringServices appends from
+        // its DevartLicenseKey setting, and the Oracle ones) are dropped; the rest is kept as written.
         private static string KeepSqliteKeywords(string connectionString)
         {
             var given = new DbConnectionStringBuilder { ConnectionString = connectionString };
