@@ -7,7 +7,6 @@ using System.Net.Http;
 using System.Text;
 using Domain.Classes;
 using ProviderApi.DTO;
-using Util.Classes;
 using Dapper;
 
 namespace ProviderApi

@@ -57,7 +57,7 @@ namespace ProviderApi
             }
             catch (Exception ex)
             {
-                builderResult.Messages.Add(new ProviderMessage(Domain.Enum.ProviderMessageType.error, TranslateMessages.Translate("Erro ao executar a chamada API: ", languageId) + ex.Message));
+                builderResult.Messages.Add(new ProviderMessage(Domain.Enum.ProviderMessageType.Error, TranslateMessages.Translate("Erro ao executar a chamada API: ", languageId) + ex.Message));
                 Console.WriteLine("ProviderBuilder: Erro na chamada API:  " + ex.Message);
             }
 
@@ -85,7 +85,7 @@ namespace ProviderApi
             }
             catch (Exception ex)
             {
-                builderResult.Messages.Add(new ProviderMessage(Domain.Enum.ProviderMessageType.error, ex.Message));
+                builderResult.Messages.Add(new ProviderMessage(Domain.Enum.ProviderMessageType.Error, ex.Message));
                 return builderResult;
             }
 
@@ -136,13 +136,13 @@ namespace ProviderApi
 
             if (string.IsNullOrEmpty(connectionString))
             {
-                result.Add(new ProviderMessage(Domain.Enum.ProviderMessageType.error, TranslateMessages.Translate("String de conexão não pode ser nulo", languageId)));
+                result.Add(new ProviderMessage(Domain.Enum.ProviderMessageType.Error, TranslateMessages.Translate("String de conexão não pode ser nulo", languageId)));
 
             }
 
             if (string.IsNullOrEmpty(sql))
             {
-                result.Add(new ProviderMessage(Domain.Enum.ProviderMessageType.error, TranslateMessages.Translate("SQL não pode ser nulo", languageId)));
+                result.Add(new ProviderMessage(Domain.Enum.ProviderMessageType.Error, TranslateMessages.Translate("SQL não pode ser nulo", languageId)));
 
             }
 
@@ -153,7 +153,7 @@ namespace ProviderApi
             string message;
             if (!QueryCheck.ValidQuery(sql, out message))
             {
-                result.Add(new ProviderMessage(Domain.Enum.ProviderMessageType.error, message));
+                result.Add(new ProviderMessage(Domain.Enum.ProviderMessageType.Error, message));
                 return null;
 
             }
@@ -181,7 +181,7 @@ namespace ProviderApi
             }
             catch (Exception ex)
             {
-                result.Add(new ProviderMessage(Domain.Enum.ProviderMessageType.error, "Erro ao executar o SQL enviado: " + ex.Message));
+                result.Add(new ProviderMessage(Domain.Enum.ProviderMessageType.Error, "Erro ao executar o SQL enviado: " + ex.Message));
                 Console.WriteLine("ProviderBuilder: Erro ao executar SQL:  " + ex.Message);
             }
 
@@ -204,13 +204,13 @@ namespace ProviderApi
 
             if (string.IsNullOrEmpty(connectionString))
             {
-                result.Add(new ProviderMessage(Domain.Enum.ProviderMessageType.error, TranslateMessages.Translate("String de conexão não pode ser nulo", languageId)));
+                result.Add(new ProviderMessage(Domain.Enum.ProviderMessageType.Error, TranslateMessages.Translate("String de conexão não pode ser nulo", languageId)));
 
             }
 
             if (string.IsNullOrEmpty(sql))
             {
-                result.Add(new ProviderMessage(Domain.Enum.ProviderMessageType.error, TranslateMessages.Translate("SQL não pode ser nulo", languageId)));
+                result.Add(new ProviderMessage(Domain.Enum.ProviderMessageType.Error, TranslateMessages.Translate("SQL não pode ser nulo", languageId)));
 
             }
 
@@ -221,7 +221,7 @@ namespace ProviderApi
             string message;
             if (!QueryCheck.ValidQuery(sql, out message))
             {
-                result.Add(new ProviderMessage(Domain.Enum.ProviderMessageType.error, message));
+                result.Add(new ProviderMessage(Domain.Enum.ProviderMessageType.Error, message));
                 return null;
             }
 
@@ -264,7 +264,7 @@ namespace ProviderApi
             }
             catch (Exception ex)
             {
-                result.Add(new ProviderMessage(Domain.Enum.ProviderMessageType.error, TranslateMessages.Translate("Erro ao executar o SQL enviado: ", languageId) + ex.Message));
+                result.Add(new ProviderMessage(Domain.Enum.ProviderMessageType.Error, TranslateMessages.Translate("Erro ao executar o SQL enviado: ", languageId) + ex.Message));
                 Console.WriteLine("ProviderBuilder: Erro ao executar SQL:  " + ex.Message);
             }
 
@@ -572,7 +572,7 @@ namespace ProviderApi
             catch (Exception ex)
             {
                 Console.WriteLine("Erro ao verificar custo do SQL: " + ex.Message);
-                builderResult.Messages.Add(new ProviderMessage(Domain.Enum.ProviderMessageType.error, ex.Message));
+                builderResult.Messages.Add(new ProviderMessage(Domain.Enum.ProviderMessageType.Error, ex.Message));
                 return;
             }
             builderResult.ProcessingCostQuery = costOfQuery;
@@ -593,7 +593,7 @@ namespace ProviderApi
             }
             catch (Exception ex)
             {
-                builderResult.Messages.Add(new ProviderMessage(Domain.Enum.ProviderMessageType.error, ex.Message));
+                builderResult.Messages.Add(new ProviderMessage(Domain.Enum.ProviderMessageType.Error, ex.Message));
                 return;
             }
             builderResult.ProcessingCostQuery = costOfQuery;

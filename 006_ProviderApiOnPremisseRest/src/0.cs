@@ -62,7 +62,7 @@ namespace ProviderApiOnPremisse.Rest
             {
                 // The response body is preferred over the status text when the service sent one.
                 string returnMessage = string.IsNullOrEmpty(responseInfo.ApiData) ? responseInfo.ReturnMessage : responseInfo.ApiData;
-                builderResultDTOResponse.Messages.Add(new ProviderMessage(Domain.Enum.ProviderMessageType.Invalid, returnMessage));
+                builderResultDTOResponse.Messages.Add(new ProviderMessage(Domain.Enum.ProviderMessageType.Error, returnMessage));
                 return builderResultDTOResponse;
             }
         }

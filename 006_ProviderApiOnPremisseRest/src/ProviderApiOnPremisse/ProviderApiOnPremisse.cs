@@ -72,6 +72,40 @@ namespace ProviderApiOnPremisse
 
 
         /// <summary>
+        /// This form carries no data source, so there is no service address to call: after the
+        /// input checks it reports that the on-premises service needs one and returns null.
+        /// </summary>
+        public IEnumerable<dynamic> ExecuteQuery(string connectionString, string sql, List<FilterValueDTO> filterValue, int languageId, out List<ProviderMessage> result)
+        {
+            result = new List<ProviderMessage>();
+
+            sql = sql.Replace(";", String.Empty); // Possível trave de segurança, pois obriga travar a sql para ser somente uma select
+            sql = sql.Replace("@", ":"); // a origem usa @, oracle usa :
+
+            if (string.IsNullOrEmpty(connectionString))
+            {
+                result.Add(new ProviderMessage(ProviderMessageType.Error, TranslateMessages.Translate("String de conexão não pode ser nulo", languageId)));
+            }
+            if (string.IsNullOrEmpty(sql))
+            {
+                result.Add(new ProviderMessage(ProviderMessageType.Error, TranslateMessages.Translate("SQL não pode ser nulo", languageId)));
+            }
+            if (result.Count > 0)
+            {
+                return null;
+            }
+
+            if (!QueryCheck.ValidQuery(sql, out string Message))
+            {
+                result.Add(new ProviderMessage(ProviderMessageType.Error, Message));
+                return null;
+            }
+
+            result.Add(new ProviderMessage(ProviderMessageType.Error, TranslateMessages.Translate("Erro ao executar a chamada API: ", languageId) + "Erro Api OnPremisse ExecuteQuery: DataSource não informado"));
+            return null;
+        }
+
+        /// <summary>
         /// Returns null whenever result holds an error; callers must check result before using the
         /// table.
         /// </summary>

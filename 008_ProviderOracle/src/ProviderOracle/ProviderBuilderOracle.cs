@@ -60,7 +60,7 @@ namespace ProviderOracle
                 CheckSqlAndConnectionString(testQueryValue.Sql, testQueryValue.ConnectionString, languageId);
             }
             catch (Exception ex) {
-                r.Messages.Add(new ProviderMessage(Domain.Enum.ProviderMessageType.ERROR, ex.Message));
+                r.Messages.Add(new ProviderMessage(Domain.Enum.ProviderMessageType.Error, ex.Message));
                 return r;
             }
 
@@ -115,7 +115,7 @@ namespace ProviderOracle
 
                         //Verifica se Valida se todas as colunas da consulta estão com os nomnes protegidos. Ex.(username,password, email)
                         if(!QueryCheck.IsColumnNameValid(listResult[0], out string message)){
-                            r.Messages.Add(new ProviderMessage(Domain.Enum.ProviderMessageType.ERROR, message));
+                            r.Messages.Add(new ProviderMessage(Domain.Enum.ProviderMessageType.Error, message));
                             return r;
                         }
                     }
@@ -130,7 +130,7 @@ namespace ProviderOracle
             }
             catch (Exception ex)
             {
-                r.Messages.Add(new ProviderMessage(Domain.Enum.ProviderMessageType.ERROR, TranslateMessages.Translate("Erro ao executar o SQL enviado: ", languageId) + ex.Message));
+                r.Messages.Add(new ProviderMessage(Domain.Enum.ProviderMessageType.Error, TranslateMessages.Translate("Erro ao executar o SQL enviado: ", languageId) + ex.Message));
                 Console.WriteLine("ProviderBuilder: Erro ao executar SQL:  " + ex.Message);
             }
 
@@ -152,7 +152,7 @@ namespace ProviderOracle
                 CheckSqlAndConnectionString(builderCalculate.Sql, builderCalculate.ConnectionString, languageId);
             }
             catch (Exception ex) {
-                result.Messages.Add(new ProviderMessage(Domain.Enum.ProviderMessageType.ERROR, ex.Message));
+                result.Messages.Add(new ProviderMessage(Domain.Enum.ProviderMessageType.Error, ex.Message));
                 return result;
             }
 
@@ -192,11 +192,11 @@ namespace ProviderOracle
 
             if (string.IsNullOrEmpty(connectionString))
             {
-                result.Add(new ProviderMessage(Domain.Enum.ProviderMessageType.ERROR, TranslateMessages.Translate("String de conexão não pode ser nulo", languageId)));
+                result.Add(new ProviderMessage(Domain.Enum.ProviderMessageType.Error, TranslateMessages.Translate("String de conexão não pode ser nulo", languageId)));
             }
             if (string.IsNullOrEmpty(sql))
             {
-                result.Add(new ProviderMessage(Domain.Enum.ProviderMessageType.ERROR, TranslateMessages.Translate("SQL não pode ser nulo", languageId)));
+                result.Add(new ProviderMessage(Domain.Enum.ProviderMessageType.Error, TranslateMessages.Translate("SQL não pode ser nulo", languageId)));
             }
 
             //Se tiver erros, retorna lista de erro
@@ -207,7 +207,7 @@ namespace ProviderOracle
 
             //Verificando se sql foi preenchido. Se sim, valida.
             if (!QueryCheck.ValidQuery(sql, out string msgErro)){
-                result.Add(new ProviderMessage(Domain.Enum.ProviderMessageType.ERROR, msgErro));
+                result.Add(new ProviderMessage(Domain.Enum.ProviderMessageType.Error, msgErro));
                 return null;
             }
 
@@ -233,7 +233,7 @@ namespace ProviderOracle
             }
             catch (Exception ex)
             {
-                result.Add(new ProviderMessage(Domain.Enum.ProviderMessageType.ERROR, "Erro ao executar o SQL enviado: " + ex.Message));
+                result.Add(new ProviderMessage(Domain.Enum.ProviderMessageType.Error, "Erro ao executar o SQL enviado: " + ex.Message));
                 Console.WriteLine("ProviderBuilder: Erro ao executar SQL:  " + ex.Message);
             }
 
@@ -250,11 +250,11 @@ namespace ProviderOracle
 
             if (string.IsNullOrEmpty(connectionString))
             {
-                result.Add(new ProviderMessage(Domain.Enum.ProviderMessageType.ERROR, TranslateMessages.Translate("String de conexão não pode ser nulo", languageId)));
+                result.Add(new ProviderMessage(Domain.Enum.ProviderMessageType.Error, TranslateMessages.Translate("String de conexão não pode ser nulo", languageId)));
             }
             if (string.IsNullOrEmpty(sql))
             {
-                result.Add(new ProviderMessage(Domain.Enum.ProviderMessageType.ERROR, TranslateMessages.Translate("SQL não pode ser nulo", languageId)));
+                result.Add(new ProviderMessage(Domain.Enum.ProviderMessageType.Error, TranslateMessages.Translate("SQL não pode ser nulo", languageId)));
             }
 
             //Se tiver erros, retorna lista de erro
@@ -265,7 +265,7 @@ namespace ProviderOracle
 
             //Verificando se sql foi preenchido. Se sim, valida.
             if (!QueryCheck.ValidQuery(sql, out string msgErro)){
-                result.Add(new ProviderMessage(Domain.Enum.ProviderMessageType.ERROR, msgErro));
+                result.Add(new ProviderMessage(Domain.Enum.ProviderMessageType.Error, msgErro));
                 return null;
             }
 
@@ -303,7 +303,7 @@ namespace ProviderOracle
             }
             catch (Exception ex)
             {
-                result.Add(new ProviderMessage(Domain.Enum.ProviderMessageType.ERROR, TranslateMessages.Translate("Erro ao executar o SQL enviado: ",languageId) + ex.Message));
+                result.Add(new ProviderMessage(Domain.Enum.ProviderMessageType.Error, TranslateMessages.Translate("Erro ao executar o SQL enviado: ",languageId) + ex.Message));
                 Console.WriteLine("ProviderBuilder: Erro ao executar SQL:  " + ex.Message);
             }
 
@@ -671,7 +671,7 @@ namespace ProviderOracle
                 totalCost =ProcessingCostOfQuery(builderCalculateDTO.ConnectionString, builderCalculateDTO.Sql, builderCalculateDTO.FilterValue, languageId);
             } catch (Exception ex) {
                 Console.WriteLine("Erro ao verificar custo do SQL: " + ex.Message);
-                builderResult.Messages.Add(new ProviderMessage(Domain.Enum.ProviderMessageType.ERROR, ex.Message));
+                builderResult.Messages.Add(new ProviderMessage(Domain.Enum.ProviderMessageType.Error, ex.Message));
                 return;
             }
 
@@ -693,7 +693,7 @@ namespace ProviderOracle
             try {
                 totalCost =ProcessingCostOfQuery(value.ConnectionString, value.Sql, value.FilterValue, languageId);
             } catch (Exception ex) {
-                builderResult.Messages.Add(new ProviderMessage(Domain.Enum.ProviderMessageType.ERROR, ex.Message));
+                builderResult.Messages.Add(new ProviderMessage(Domain.Enum.ProviderMessageType.Error, ex.Message));
                 return;
             }
 

@@ -1,0 +1,12 @@
+namespace ProviderMySql.DTO
+{
+    /// <summary>
+    /// One chart point: Name is the series, NameData the point's name, Value the summed number.
+    /// </summary>
+    public class PresentationChartMultiQueryDTO
+    {
+        public string Name { get; set; }
+        public string NameData { get; set; }
+        public decimal Value { get; set; }
+    }
+}
