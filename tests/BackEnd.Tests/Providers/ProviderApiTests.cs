@@ -1,0 +1,64 @@
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using Domain.Classes;
+using Domain.DTO;
+using Domain.Interfaces;
+using Microsoft.Extensions.DependencyInjection;
+
+namespace BackEnd.Tests.Providers
+{
+    /// <summary>
+    /// ProviderBuilderApi, taken from the factory (id 5), against an API this test serves on
+    /// loopback.
+    /// </summary>
+    public class ProviderApiTests
+    {
+        [Theory]
+        [InlineData(1, "Authorization", "Bearer tok-123")]
+        [InlineData(2, "Authorization", "Basic dXNlcjpwYXNz")]
+        [InlineData(3, "token", "pass")]
+        public void TestQueryAndProcessingCost_ReadsTheApiWithEachAuth(int typeAuth, string header, string expected)
+        {
+            var freePort = new TcpListener(IPAddress.Loopback, 0);
+            freePort.Start();
+            string baseUrl = $"http://127.0.0.1:{((IPEndPoint)freePort.LocalEndpoint).Port}/";
+            freePort.Stop();
+
+            using var server = new HttpListener();
+            server.Prefixes.Add(baseUrl);
+            server.Start();
+            string arrived = null;
+            var serving = Task.Run(async () =>
+            {
+                for (int i = typeAuth == 1 ? 2 : 1; i > 0; i--)
+                {
+                    var context = await server.GetContextAsync();
+                    string body = "{\"token\":\"tok-123\"}";
+                    if (context.Request.Url.AbsolutePath == "/items")
+                    {
+                        arrived = context.Request.Headers[header];
+                        body = "[{\"id\":1,\"name\":\"a\"},{\"id\":2,\"name\":\"b\"}]";
+                    }
+                    byte[] bytes = Encoding.UTF8.GetBytes(body);
+                    context.Response.ContentType = "application/json";
+                    context.Response.OutputStream.Write(bytes);
+                    context.Response.Close();
+                }
+            });
+
+            var provider = ProviderFactoryTests.Services().GetRequiredService<IFactory>().GetProvider(5);
+            var dataSource = new DataSource { TypeAuth = typeAuth, ApiUrlToken = baseUrl + "token", ApiUsername = "user", ApiPassword = "pass" };
+            var call = Task.Run(() => provider.TestQueryAndProcessingCost(
+                new TestQueryAndProcessingCostDTO { ConnectionString = baseUrl, Sql = "items", FilterValue = new List<FilterValueDTO>() }, 1, dataSource));
+            Assert.True(call.Wait(TimeSpan.FromSeconds(30)));
+            Assert.True(serving.Wait(TimeSpan.FromSeconds(5)));
+
+            var result = call.Result;
+            Assert.Empty(result.Messages);
+            Assert.Equal(expected, arrived);
+            Assert.Equal(new[] { "id:INT64", "name:STRING" }, result.QueryFields.Select(f => f.ColumnName + ":" + f.DataType));
+            Assert.Equal(new object[] { "a", "b" }, result.QueryResult.Select(r => ((IDictionary<string, object>)r)["name"]));
+        }
+    }
+}
