@@ -19,7 +19,7 @@ namespace ProviderApiOnPremisse.Rest
     {
         #region CallAndReturnDataTestQueryAndProcessingCost
         /// <summary>
-        /// Service failures never throw here: they come back as one Invalid message in Messages, so
+        /// Service failures never throw here: they come back as one Error message in Messages, so
         /// callers must check Messages.
         /// </summary>
         public static async Task<BuilderResultDTO> CallAndReturnDataTestQueryAndProcessingCost(string url, TestQueryAndProcessingCostViewModel databaseIntegrationViewModel)
