@@ -19,7 +19,7 @@ namespace ProviderApiOnPremisse.Rest
     {
         #region CallAndReturnDataTestQueryAndProcessingCost
         /// <summary>
-        /// Service failures never throw here: they come back as one Invalid message in Messages, so
+        /// Service failures never throw here: they come back as one Error message in Messages, so
         /// callers must check Messages.
         /// </summary>
         public static async Task<BuilderResultDTO> CallAndReturnDataTestQueryAndProcessingCost(string url, TestQueryAndProcessingCostViewModel databaseIntegrationViewModel)
@@ -62,7 +62,7 @@ namespace ProviderApiOnPremisse.Rest
             {
                 // The response body is preferred over the status text when the service sent one.
                 string returnMessage = string.IsNullOrEmpty(responseInfo.ApiData) ? responseInfo.ReturnMessage : responseInfo.ApiData;
-                builderResultDTOResponse.Messages.Add(new ProviderMessage(Domain.Enum.ProviderMessageType.Invalid, returnMessage));
+                builderResultDTOResponse.Messages.Add(new ProviderMessage(Domain.Enum.ProviderMessageType.Error, returnMessage));
                 return builderResultDTOResponse;
             }
         }
