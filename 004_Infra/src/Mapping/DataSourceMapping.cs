@@ -14,7 +14,7 @@ namespace Infra.Mapping
             builder.HasKey(c => c.Id);
 
             builder.Property(c => c.Name).HasMaxLength(50).IsRequired();
-            builder.Property(c => c.ProviderWmsAlcis);
+            builder.Property(c => c.ProviderWmsFenleto);
             // Required and limited to 2000 characters, matching the Company connection string
             // length.
             builder.Property(c => c.ConnectionString).HasMaxLength(2000).IsRequired();

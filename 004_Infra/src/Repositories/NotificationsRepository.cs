@@ -71,6 +71,10 @@ namespace Infra.Repositories
                     _notifier.Handle(new Domain.Notify.Notification(TranslateMessages.Translate("String_conexao_Wms_nao_informado", language)));
                     return null;
                 }
+                // GenerateToken clears the change tracker, so the token is made before anything
+                // below is marked for saving.
+                if (string.IsNullOrEmpty(company.TokenWmsAuthentication))
+                    company = await _companyRepository.GenerateToken(companyId);
             }
             else
             {
@@ -270,23 +274,24 @@ namespace Infra.Repositories
             notifications.CreationDate = notificOriginal.CreationDate;
             notifications.LastTriggeredDate = notificOriginal.LastTriggeredDate;
 
-            // The stored children are attached as Modified before the incoming children are
-            // attached as Added, so both sets are tracked for the same save.
+            // The stored children are deleted and the incoming ones added as new rows (their ids
+            // cleared, so one sent back does not clash with its deleted twin): the incoming set
+            // replaces the stored one.
             notificOriginal.AddresseeEmails?.ForEach(item =>
             {
-                _context.Entry(item).State = EntityState.Modified;
+                _context.Entry(item).State = EntityState.Deleted;
             });
             notificOriginal.WeekDays?.ForEach(item =>
             {
-                _context.Entry(item).State = EntityState.Modified;
+                _context.Entry(item).State = EntityState.Deleted;
             });
             notificOriginal.QueryFiltersEventParametersMap?.ForEach(item =>
             {
-                _context.Entry(item).State = EntityState.Modified;
+                _context.Entry(item).State = EntityState.Deleted;
             });
             notificOriginal.EventEntities?.ForEach(item =>
             {
-                _context.Entry(item).State = EntityState.Modified;
+                _context.Entry(item).State = EntityState.Deleted;
             });
             _context.Entry(notifications).State = EntityState.Modified;
             // LastUpdateAuthorUser must be set by the caller, because Entry is called on it
@@ -297,18 +302,22 @@ namespace Infra.Repositories
             //criar relacoes novas
             notifications.AddresseeEmails?.ForEach(item =>
             {
+                item.Id = 0;
                 _context.Entry(item).State = EntityState.Added;
             });
             notifications.WeekDays?.ForEach(item =>
             {
+                item.Id = 0;
                 _context.Entry(item).State = EntityState.Added;
             });
             notifications.QueryFiltersEventParametersMap?.ForEach(item =>
             {
+                item.Id = 0;
                 _context.Entry(item).State = EntityState.Added;
             });
             notifications.EventEntities?.ForEach(item =>
             {
+                item.Id = 0;
                 _context.Entry(item).State = EntityState.Added;
             });
 
@@ -340,9 +349,6 @@ namespace Infra.Repositories
         {
             Notifications notification = await SelectForId(companyId, notificationId);
 
-            // Attached before the changes below, so all of them are saved as part of the Modified
-            // entity.
-            _context.Entry(notification).State = EntityState.Modified;
             notification.Status = status;
             notification.LastUpdateAuthorUser = userUpdate;
             notification.LastUpdateDate = DateTime.Now;
@@ -372,6 +378,9 @@ namespace Infra.Repositories
                 }
             }
 
+            // Attached only now: registering the hook may generate the company's token, which
+            // clears the change tracker.
+            _context.Entry(notification).State = EntityState.Modified;
             await _context.SaveChangesAsync();
 
             return notification;

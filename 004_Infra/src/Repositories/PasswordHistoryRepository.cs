@@ -24,7 +24,7 @@ namespace Infra.Repositories
             return _context.PasswordHistory
                 .AsNoTracking()
                 .Where(c => c.User.Id == user.Id)
-                .TakeLast(Convert.ToInt32(user.BlockPasswordRepeat))
+                .OrderByDescending(c => c.Id).Take(Convert.ToInt32(user.BlockPasswordRepeat))
                 .ToList()
                 .Where(d =>d.Password == password)
                 .ToList()

@@ -464,7 +464,7 @@ namespace Infra.Repositories
                         Id = presentation.DataSource.Id,
                         Name = presentation.DataSource.Name,
                         ProviderName = presentation.DataSource.Provider.Description,
-                        ProviderWmsAlcis = presentation.DataSource.ProviderWmsAlcis
+                        ProviderWmsAlcis = presentation.DataSource.ProviderWmsFenleto
                     }
                 };
 

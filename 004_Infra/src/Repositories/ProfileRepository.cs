@@ -4,7 +4,7 @@ namespace Infra.Repositories
     using Domain.Interfaces;
     using Domain.Classes;
     using Microsoft.EntityFrameworkCore;
-    using Util;
+    using global::Util;
 
     /// <summary>
     /// Repository for access profiles, always scoped to a company id, together with their menu

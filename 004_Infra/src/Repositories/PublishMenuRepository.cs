@@ -171,6 +171,11 @@ namespace Infra.Repositories
             return await _context.PublishMenu.Where(c => c.Company.Id == companyId).Include(c => c.Profiles).ThenInclude(c => c.Profile).Include(c => c.Presentation).AsNoTracking().ToListAsync();
         }
 
+        public async Task<PublishMenu> SelectForId(int companyId, int id)
+        {
+            return await _context.PublishMenu.Where(c => c.Company.Id == companyId && c.Id == id).Include(c => c.Profiles).ThenInclude(c => c.Profile).Include(c => c.Presentation).AsNoTracking().FirstOrDefaultAsync();
+        }
+
         public async Task<PublishMenu> SelectForKey(int companyId, string key)
         {
             return await _context.PublishMenu.Where(c => c.Company.Id == companyId && c.Key == key).Include(c => c.Profiles).ThenInclude(c => c.Profile).Include(c => c.Presentation).AsNoTracking().FirstOrDefaultAsync();

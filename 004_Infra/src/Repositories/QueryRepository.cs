@@ -11,7 +11,7 @@ namespace Infra.Repositories
     using System.Collections.Generic;
     using System.Linq;
     using System.Threading.Tasks;
-    using Util;
+    using global::Util;
 
     public class QueryRepository : IQueryRepository
     {
@@ -215,7 +215,7 @@ namespace Infra.Repositories
             }
             else if (percentuageToLimitCost >= company.AICompanyExtension?.QueryCostWarningPercentage)
             {
-                query.IsProcessingCostLimitExceeded = true;
+                query.HasProcessingCostLimitWarning = true;
             }
             
         }
@@ -325,7 +325,7 @@ namespace Infra.Repositories
                             .Where(c => c.Company.Id == companyId
                             && (filter.QueryIsActiveStatus == null || (filter.QueryIsActiveStatus != null && c.IsActive == filter.QueryIsActiveStatus))
                             && (filter.DataSource == 0 || (filter.DataSource > 0 && c.DataSource.Id == filter.DataSource))
-                            && (string.IsNullOrEmpty(filter.QueryName) || (!string.IsNullOrEmpty(filter.QueryName) && c.Name.ToUpper().Contains(String.Format("%{0}%", filter.QueryName.ToUpper()))))
+                            && (string.IsNullOrEmpty(filter.QueryName) || (!string.IsNullOrEmpty(filter.QueryName) && c.Name.ToUpper().Contains(filter.QueryName.ToUpper())))
                             && (filter.QueryCreationAuthorUsers.Count() == 0 || (filter.QueryCreationAuthorUsers.Count() > 0 && filter.QueryCreationAuthorUsers.Contains(c.CreationAuthorUser.Id)))
                             && (filter.QueryLastUpdateAuthorUsers.Count() == 0 || (filter.QueryLastUpdateAuthorUsers.Count() > 0 && filter.QueryLastUpdateAuthorUsers.Contains(c.LastUpdateAuthorUser.Id)))
                             && (string.IsNullOrEmpty(filter.QueryCreationPeriodStart) || (!string.IsNullOrEmpty(filter.QueryCreationPeriodStart) && (c.CreationDate >= queryCreationPeriodStart && c.CreationDate <= queryCreationPeriodEnd)))

@@ -213,7 +213,7 @@ namespace Infra.Repositories
 
             if (passwordHistory.Count > Convert.ToInt32(user.BlockPasswordRepeat))
             {
-                return _context.PasswordHistory.AsNoTracking().Where(c => c.User.Id == user.Id).TakeLast(Convert.ToInt32(user.BlockPasswordRepeat)).ToList().Where(d => d.Password == password).ToList().Count == 0 ? true : false;
+                return _context.PasswordHistory.AsNoTracking().Where(c => c.User.Id == user.Id).OrderByDescending(c => c.Id).Take(Convert.ToInt32(user.BlockPasswordRepeat)).ToList().Where(d => d.Password == password).ToList().Count == 0 ? true : false;
             }
             else
             {
