@@ -1,3 +1,5 @@
+using Domain.DatabaseAiStartup;
+using Infra.Context;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 
@@ -7,3 +9,6 @@ var configuration = new ConfigurationBuilder()
     .Build();
 
 using var provider = Start.Registration.Build(configuration).BuildServiceProvider();
+using var scope = provider.CreateScope();
+scope.ServiceProvider.GetRequiredService<ModelContext>().Database.EnsureCreated();
+await scope.ServiceProvider.GetRequiredService<StartDatabaseData>().Start();

@@ -1,3 +1,10 @@
+using Domain.DatabaseAiStartup;
+using Domain.Interfaces;
+using Domain.Notify;
+using Domain.Services;
+using Infra.Context;
+using Infra.Repositories;
+using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 
@@ -9,10 +16,66 @@ namespace Start
     /// </summary>
     public static class Registration
     {
+        /// <summary>
+        /// Alias in appsettings.json (ConnectionStrings) of the portal database, a SQLite file.
+        /// </summary>
+        public const string PortalDatabaseAlias = "PortalDatabase";
+
         public static ServiceCollection Build(IConfiguration configuration)
         {
             var services = new ServiceCollection();
             services.AddSingleton(configuration);
+
+            services.AddDbContext<ModelContext>(options => options.UseSqlite(new Infra.Util.ConnectionString().Get(PortalDatabaseAlias)));
+            services.AddScoped<INotifier, Notifier>();
+            services.AddScoped<ConnectionStringServices>();
+            services.AddScoped<StartDatabaseData>();
+
+            // Repositories (004).
+            services.AddScoped<IAICompanyExtensionRepository, AICompanyExtensionRepository>();
+            services.AddScoped<IAccessPermissionRepository, AccessPermissionRepository>();
+            services.AddScoped<IApiEventWmsRepository, ApiEventWmsRepository>();
+            services.AddScoped<ICompanyRepository, CompanyRepository>();
+            services.AddScoped<IDashboardPresentationRepository, DashboardPresentationRepository>();
+            services.AddScoped<IDashboardRepository, DashboardRepository>();
+            services.AddScoped<IDataSourceRepository, DataSourceRepository>();
+            services.AddScoped<IEmailLayoutRepository, EmailLayoutRepository>();
+            services.AddScoped<IEventTypeRepository, EventTypeRepository>();
+            services.AddScoped<ILanguageRepository, LanguageRepository>();
+            services.AddScoped<ILinkChangePasswordRepository, LinkChangePasswordRepository>();
+            services.AddScoped<ILogNotificationsRepository, LogNotificationsRepository>();
+            services.AddScoped<ILoginRepository, LoginRepository>();
+            services.AddScoped<IMenuItemRepository, MenuItemRepository>();
+            services.AddScoped<IMenuRepository, MenuRepository>();
+            services.AddScoped<INotificationsRepository, NotificationsRepository>();
+            services.AddScoped<IPasswordHistoryRepository, PasswordHistoryRepository>();
+            services.AddScoped<IPreferencesRepository, PreferencesRepository>();
+            services.AddScoped<IPresentationRepository, PresentationRepository>();
+            services.AddScoped<IProfileRepository, ProfileRepository>();
+            services.AddScoped<IProviderRepository, ProviderRepository>();
+            services.AddScoped<IPublishMenuRepository, PublishMenuRepository>();
+            services.AddScoped<IQueryFieldsRepository, QueryFieldsRepository>();
+            services.AddScoped<IQueryRepository, QueryRepository>();
+            services.AddScoped<IScreenRepository, ScreenRepository>();
+            services.AddScoped<ISlideshowDashboardRepository, SlideshowDashboardRepository>();
+            services.AddScoped<ISlideshowRepository, SlideshowRepository>();
+            services.AddScoped<ITagRepository, TagRepository>();
+            services.AddScoped<IThemeRepository, ThemeRepository>();
+            services.AddScoped<IUserRepository, UserRepository>();
+
+            // Services (002).
+            services.AddScoped<ICompanyServices, CompanyServices>();
+            services.AddScoped<ICopyTemplateServices, CopyTemplateServices>();
+            services.AddScoped<IDashboardServices, DashboardServices>();
+            services.AddScoped<IEmailServices, EmailServices>();
+            services.AddScoped<ILogNotificarionsService, LogNotificarionsService>();
+            services.AddScoped<ILoginService, LoginService>();
+            services.AddScoped<ISlideshowServices, SlideshowServices>();
+            services.AddScoped<IThemeServices, ThemeServices>();
+            services.AddScoped<IUserServices, UserServices>();
+            services.AddScoped<ITokenAnalysis, Domain.Classes.TokenAnalysis>();
+
+            // Query providers (005-009) and IFactory: the providers issue registers them here.
 
             return services;
         }
