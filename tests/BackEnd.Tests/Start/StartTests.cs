@@ -1,0 +1,56 @@
+using BackEnd.Tests.Database;
+using Infra.Context;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.DependencyInjection;
+
+namespace BackEnd.Tests.Start
+{
+    [Collection("Database")]
+    public class StartTests : DatabaseTest
+    {
+        [Fact]
+        public void StartSeedsAnEmptyDatabaseOnceAndASecondStartAddsNothing()
+        {
+            RunStart();
+            var seeded = RowsPerTable();
+
+            // Every table StartDatabaseData fills, with what its steps add through the repositories.
+            string[] filled = { "Language", "EventType", "EmailLayout", "Provider", "MenuItem", "Company", "AICompanyExtension",
+                "Theme", "Profile", "Access", "PermissionRule", "User", "Preferences" };
+            Assert.All(filled, table => Assert.True(seeded[table] > 0, table + " is empty"));
+            using (var scope = Services.CreateScope())
+            {
+                var context = scope.ServiceProvider.GetRequiredService<ModelContext>();
+                var admin = context.User.Include(c => c.Company).Include(c => c.Profile).Include(c => c.Preferences.Theme).Single();
+                Assert.Equal("admin", admin.UserName);
+                Assert.True(admin.Company.IsAiSystemAdministrator);
+                Assert.Equal(admin.Company.Id, context.Profile.Select(c => c.Company.Id).Single());
+                Assert.Equal("LIGHT", admin.Preferences.Theme.Name);
+            }
+
+            RunStart();
+            Assert.Equal(seeded, RowsPerTable());
+        }
+
+        private Dictionary<string, long> RowsPerTable()
+        {
+            using var scope = Services.CreateScope();
+            var connection = scope.ServiceProvider.GetRequiredService<ModelContext>().Database.GetDbConnection();
+            connection.Open();
+            var tables = new List<string>();
+            using (var command = connection.CreateCommand())
+            {
+                command.CommandText = "SELECT name FROM sqlite_master WHERE type = 'table' AND name NOT LIKE 'sqlite%'";
+                using var reader = command.ExecuteReader();
+                while (reader.Read())
+                    tables.Add(reader.GetString(0));
+            }
+            return tables.ToDictionary(table => table, table =>
+            {
+                using var command = connection.CreateCommand();
+                command.CommandText = $"SELECT COUNT(*) FROM \"{table}\"";
+                return (long)command.ExecuteScalar();
+            });
+        }
+    }
+}
