@@ -8,7 +8,7 @@ namespace BackEnd.Tests.Providers
     {
         internal static IServiceProvider Services()
         {
-            return Start.Registration.Build(new ConfigurationBuilder().Build()).BuildServiceProvider();
+            return global::Start.Registration.Build(new ConfigurationBuilder().Build()).BuildServiceProvider();
         }
 
         [Fact]
