@@ -30,7 +30,7 @@ namespace BackEnd.Tests.Services
         private static string Messages(INotifier notifier) => string.Join(" | ", notifier.GetNotification().Select(n => n.Message));
 
         [Fact]
-        public async Task CompanyAddSeedsThemesDataSourceAndAdminProfile_RefusesARepeatedCnpjAndItsOwnStatus()
+        public async Task CompanyAddSeedsThemesDataSourceAndAdminProfile_RefusesAnInvalidCompanyARepeatedCnpjAndItsOwnStatus()
         {
             // A theme with no company is a default theme, which every new company gets a copy of.
             await Get<IThemeRepository>().Add(new Theme { Name = "CORPORATE", Header = "#000000" }, 0);
@@ -47,6 +47,8 @@ namespace BackEnd.Tests.Services
 
             await Get<ICompanyServices>(out notifier).Add(new Company("Acme again", "11222333000181", null, true, "127.0.0.1", "x@acme.example", null, 587, true, false), 1);
             Assert.Equal(TranslateMessages.Translate("Empresa ja cadastrada", 1), Messages(notifier));
+            await Get<ICompanyServices>(out notifier).Add(new Company(null, "99888777000166", null, true, "127.0.0.1", "x@acme.example", null, 587, true, false), 1);
+            Assert.Equal("Companyname é obrigatório!", Messages(notifier));
             Assert.Equal(2, Get<ICompanyRepository>().SelectAll().Count());
 
             // The admin belongs to company 1: it may switch another company off, not its own.
@@ -57,7 +59,7 @@ namespace BackEnd.Tests.Services
             Assert.Equal((true, false), ((await Get<ICompanyRepository>().SelectForId(1)).Status, (await Get<ICompanyRepository>().SelectForId(company.Id)).Status));
         }
 
-        private async Task<User> AddUser(SesOutbox outbox, BlockPasswordRepeat block = BlockPasswordRepeat.never)
+        private async Task<User> AddUser(BlockPasswordRepeat block = BlockPasswordRepeat.never)
         {
             var profile = (await Get<IProfileRepository>().SelectAll(1)).Single();
             var dark = (await Get<IThemeRepository>().SelectAllForIdCompany(1)).Single(t => t.Name == "DARK");
@@ -72,7 +74,7 @@ namespace BackEnd.Tests.Services
         public async Task UserAddMailsTheProvisionalPassword_UpdateAvatarStatusAndThemeAreStored()
         {
             using var outbox = new SesOutbox();
-            var user = await AddUser(outbox);
+            var user = await AddUser();
 
             var mail = Assert.Single(outbox.Mails());
             Assert.Equal("maria@acme.example", Assert.Single(mail.To.Mailboxes).Address);
@@ -101,7 +103,7 @@ namespace BackEnd.Tests.Services
         public async Task PasswordResetLinkIsMailedAndChangesThePassword_ARepeatedPasswordIsRefused()
         {
             using var outbox = new SesOutbox();
-            var user = await AddUser(outbox, BlockPasswordRepeat.threeLastPassword);
+            var user = await AddUser(BlockPasswordRepeat.threeLastPassword);
 
             var token = await Get<IUserServices>(out var notifier).SendLinkByEmail("maria@acme.example", "http://127.0.0.1:4200", 2);
             Assert.NotNull(token);
