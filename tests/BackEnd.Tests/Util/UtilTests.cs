@@ -63,6 +63,13 @@ namespace BackEnd.Tests.Util
         }
 
         [Fact]
+        public void QueryFix_QuotesAParamOnlyWhereTheSqlQuotesIt()
+        {
+            Assert.Equal("\"Status\"", QueryFix.CheckeAndRepairSqlParamName("select * from t where \"Status\" = 1", "Status"));
+            Assert.Equal("Status", QueryFix.CheckeAndRepairSqlParamName("select * from t where status = 1", "Status"));
+        }
+
+        [Fact]
         public void IsColumnNameValid_RefusesUnnamedAggregateOfADapperRow()
         {
             // The providers pass the first row Dapper returns; SQLite names an unnamed column after its expression.
