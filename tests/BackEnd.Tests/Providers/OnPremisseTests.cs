@@ -5,7 +5,7 @@ using Domain.DTO;
 using Domain.Interfaces;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
-using MySqlConnector;
+using static BackEnd.Tests.MariaDb;
 
 namespace BackEnd.Tests.Providers
 {
@@ -16,17 +16,7 @@ namespace BackEnd.Tests.Providers
     /// </summary>
     public class OnPremisseTests
     {
-        private static readonly string ConnectionString = Environment.GetEnvironmentVariable("BACKEND_MYSQL")
-            ?? "Server=127.0.0.1;Port=3306;Database=backend_test;User ID=backend;Password=backend";
         private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(30);
-
-        private static void Run(string sql)
-        {
-            using var conn = new MySqlConnection(ConnectionString);
-            conn.Open();
-            using var cmd = new MySqlCommand(sql, conn);
-            cmd.ExecuteNonQuery();
-        }
 
         private static WebApplication StartService()
         {

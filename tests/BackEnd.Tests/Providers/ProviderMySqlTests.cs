@@ -2,7 +2,7 @@ using System.Data;
 using Domain.DTO;
 using Domain.Interfaces;
 using Microsoft.Extensions.DependencyInjection;
-using MySqlConnector;
+using static BackEnd.Tests.MariaDb;
 
 namespace BackEnd.Tests.Providers
 {
@@ -11,17 +11,6 @@ namespace BackEnd.Tests.Providers
     /// </summary>
     public class ProviderMySqlTests
     {
-        private static readonly string ConnectionString = Environment.GetEnvironmentVariable("BACKEND_MYSQL")
-            ?? "Server=127.0.0.1;Port=3306;Database=backend_test;User ID=backend;Password=backend";
-
-        private static void Run(string sql)
-        {
-            using var conn = new MySqlConnection(ConnectionString);
-            conn.Open();
-            using var cmd = new MySqlCommand(sql, conn);
-            cmd.ExecuteNonQuery();
-        }
-
         private static List<FilterValueDTO> MinId(string value)
         {
             return new List<FilterValueDTO> { new FilterValueDTO { Label = "@minId", Alias = "minId", DataType = "integer", DefaultValue = "1", Value = value } };

@@ -4,7 +4,6 @@ using Domain.Classes;
 using Domain.Interfaces;
 using Microsoft.Extensions.DependencyInjection;
 using MimeKit;
-using MySqlConnector;
 using NPOI.XSSF.UserModel;
 
 namespace BackEnd.Tests.Services
@@ -14,9 +13,6 @@ namespace BackEnd.Tests.Services
     [Collection("Database")]
     public class NotificationResendTests : DatabaseTest
     {
-        private static readonly string MySql = Environment.GetEnvironmentVariable("BACKEND_MYSQL")
-            ?? "Server=127.0.0.1;Port=3306;Database=backend_test;User ID=backend;Password=backend";
-
         private readonly string table = "resend_" + Guid.NewGuid().ToString("N");
 
         public NotificationResendTests()
@@ -25,14 +21,6 @@ namespace BackEnd.Tests.Services
         }
 
         private T Get<T>() => Services.CreateScope().ServiceProvider.GetRequiredService<T>();
-
-        private void MariaDb(string sql)
-        {
-            using var connection = new MySqlConnection(MySql);
-            connection.Open();
-            using var command = new MySqlCommand(sql, connection);
-            command.ExecuteNonQuery();
-        }
 
         private async Task<Notifications> AddNotification(int queryId, string name, string extension)
         {
@@ -53,11 +41,11 @@ namespace BackEnd.Tests.Services
         [Fact]
         public async Task ResendEmailMailsTheReportAsCsvAndAsXlsxAndLogsTheSuccess()
         {
-            MariaDb($"CREATE TABLE {table} (id INT, region VARCHAR(20), amount INT)");
+            MariaDb.Run($"CREATE TABLE {table} (id INT, region VARCHAR(20), amount INT)");
             try
             {
-                MariaDb($"INSERT INTO {table} VALUES (1, 'north', 10), (2, 'south', 7), (3, 'north', 5)");
-                var dataSource = await Get<IDataSourceRepository>().Add(1, new DataSource { Name = "Sales", Provider = new Provider { Id = 2 }, ConnectionString = CryptoAndDecrypto.Encrypt(MySql) });
+                MariaDb.Run($"INSERT INTO {table} VALUES (1, 'north', 10), (2, 'south', 7), (3, 'north', 5)");
+                var dataSource = await Get<IDataSourceRepository>().Add(1, new DataSource { Name = "Sales", Provider = new Provider { Id = 2 }, ConnectionString = CryptoAndDecrypto.Encrypt(MariaDb.ConnectionString) });
                 var query = await Get<IQueryRepository>().Add(1, new Query
                 {
                     Name = "North orders",
@@ -107,7 +95,7 @@ namespace BackEnd.Tests.Services
             }
             finally
             {
-                MariaDb($"DROP TABLE {table}");
+                MariaDb.Run($"DROP TABLE {table}");
             }
         }
     }
