@@ -26,7 +26,9 @@ namespace Start
             var services = new ServiceCollection();
             services.AddSingleton(configuration);
 
-            services.AddDbContext<ModelContext>(options => options.UseSqlite(new Infra.Util.ConnectionString().Get(PortalDatabaseAlias)));
+            // Read once here: the lambda below runs for every context, i.e. every scope.
+            string portalDatabase = new Infra.Util.ConnectionString().Get(PortalDatabaseAlias);
+            services.AddDbContext<ModelContext>(options => options.UseSqlite(portalDatabase));
             services.AddScoped<INotifier, Notifier>();
             services.AddScoped<ConnectionStringServices>();
             services.AddScoped<StartDatabaseData>();
