@@ -32,14 +32,16 @@ namespace BackEnd.Tests.Services
         [Fact]
         public async Task CompanyAddSeedsThemesDataSourceAndAdminProfile_RefusesAnInvalidCompanyARepeatedCnpjAndItsOwnStatus()
         {
-            // A theme with no company is a default theme, which every new company gets a copy of.
-            await Get<IThemeRepository>().Add(new Theme { Name = "CORPORATE", Header = "#000000" }, 0);
-
             var company = new Company("Acme", "11222333000181", "Data Source=wms.db", true, "127.0.0.1", "reports@acme.example", "secret", 587, true, false);
             await Get<ICompanyServices>(out var notifier).Add(company, 1);
             Assert.False(notifier.HasNotification(), Messages(notifier));
             Assert.True(company.Id > 1);
-            Assert.Equal(new[] { "CORPORATE" }, (await Get<IThemeRepository>().SelectAllForIdCompany(company.Id)).Select(t => t.Name));
+            // The start seeds LIGHT and DARK as default themes too: the new company gets rows of its own.
+            var themes = await Get<IThemeRepository>().SelectAllForIdCompany(company.Id);
+            Assert.Equal(new[] { "DARK", "LIGHT" }, themes.Select(t => t.Name).OrderBy(n => n));
+            var defaults = await Get<IThemeRepository>().SelectDefault();
+            Assert.Equal(2, defaults.Count());
+            Assert.Empty(themes.Select(t => t.Id).Intersect(defaults.Select(t => t.Id)));
             var dataSource = Assert.Single(await Get<IDataSourceRepository>().SelectAll(company.Id));
             Assert.Equal((1, true, "Data Source=wms.db"), (dataSource.Provider.Id, dataSource.ProviderWmsFenleto, dataSource.GetConnectionStringDecrypt()));
             var profile = Assert.Single(await Get<IProfileRepository>().SelectAll(company.Id));
