@@ -3,6 +3,7 @@
 // ProviderMySql, so every answer is computed against MariaDB. Bound to 127.0.0.1; the port comes
 // from --urls (or ASPNETCORE_URLS), default http://127.0.0.1:5086.
 using System.Text;
+using System.Text.RegularExpressions;
 using Domain.Classes;
 using Domain.DTO;
 using Newtonsoft.Json;
@@ -20,12 +21,15 @@ namespace OnPremisse
             var mySql = new ProviderMySql.ProviderMySql();
 
             app.MapPost("/test-query-and-processing-cost", (TestQueryRequest r) =>
-                Answer(() => mySql.TestQueryAndProcessingCost(r.TestQueryValue, r.IdLanguage, r.DataSource)));
+            {
+                r.TestQueryValue.Sql = Markers(r.TestQueryValue.Sql, r.TestQueryValue.FilterValue);
+                return Answer(() => mySql.TestQueryAndProcessingCost(r.TestQueryValue, r.IdLanguage, r.DataSource));
+            });
 
             // 006 reads this reply as a JSON string holding Base64 of the UTF-8 JSON of the table.
             app.MapPost("/execute-query-dataset", (QueryRequest r) =>
             {
-                var table = mySql.ExecuteQueryDataSet(r.ConnectionString, r.Sql, r.FilterValue, r.IdLanguage, out var messages, r.DataSource);
+                var table = mySql.ExecuteQueryDataSet(r.ConnectionString, Markers(r.Sql, r.FilterValue), r.FilterValue, r.IdLanguage, out var messages, r.DataSource);
                 if (table == null)
                     return Results.Text(string.Join(" | ", messages.Select(m => m.Message)), statusCode: 400);
                 return Results.Json(Convert.ToBase64String(Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(table))));
@@ -33,7 +37,7 @@ namespace OnPremisse
 
             // 006 takes the rows only from the key "queryResult".
             app.MapPost("/preview-data", (QueryRequest r) =>
-                Answer(() => new { queryResult = mySql.PreviewData(r.ConnectionString, r.Sql, r.FilterValue, r.IdLanguage, r.DataSource) }));
+                Answer(() => new { queryResult = mySql.PreviewData(r.ConnectionString, Markers(r.Sql, r.FilterValue), r.FilterValue, r.IdLanguage, r.DataSource) }));
 
             app.MapPost("/preview-chart-single-data", (SingleChartRequest r) =>
                 Answer(() => mySql.PresentationSimpleData(r.ConnectionString, r.Sql, r.GrouperField, r.ValueField, r.FilterValue, r.IdLanguage, r.DataSource)));
@@ -46,6 +50,12 @@ namespace OnPremisse
 
             return app;
         }
+
+        // 006 sends Oracle's ":name" markers; ProviderMySql binds each filter as "@name" (its Label
+        // without "@"), so the markers of the request's own filters are turned back first.
+        private static string Markers(string sql, List<FilterValueDTO> filters) =>
+            (filters ?? new List<FilterValueDTO>()).Select(f => f.Label.Replace("@", string.Empty))
+                .Aggregate(sql, (text, name) => Regex.Replace(text, ":" + Regex.Escape(name) + @"\b", "@" + name));
 
         // Replies camelCase JSON; what ProviderMySql throws goes back as a 400 with its message.
         private static IResult Answer(Func<object> run)
