@@ -17,9 +17,12 @@ namespace Infra.Repositories
             _context = context;
         }
 
+        /// <summary>
+        /// Adds the event type with its translations, entities and parameters (and theirs).
+        /// </summary>
         public async Task<EventType> Add(EventType eventType)
         {
-            _context.Entry(eventType).State = EntityState.Added;
+            _context.EventType.Add(eventType);
             await _context.SaveChangesAsync();
             return eventType;
         }

@@ -139,8 +139,8 @@ namespace Infra.Repositories
                 {
                     AccessPermission access2 = new AccessPermission();
                     access2.MenuItem = new MenuItem();
-                    // This translates the name on the loaded menu item, and since the query is not
-                    // tracked, the change is never saved.
+                    // This translates the name on the loaded menu item for display; Update attaches
+                    // menu items unchanged, so the translated name is never saved.
                     access.MenuItem.Name = TranslateMessages.Translate(access.MenuItem.Name, idLanguage);
                     access2.MenuItem = access.MenuItem;
                     access2.PermissionRules = new List<PermissionRule>();
@@ -180,21 +180,22 @@ namespace Infra.Repositories
                     .FirstOrDefault();
             }
 
-            // Marking everything Modified makes Entity Framework write every column of the
-            // profile, its permissions, menu items, submenus and rules, so callers must send
-            // complete objects.
+            // Marking the profile, its permissions and rules Modified makes Entity Framework write
+            // every column of them, so callers must send complete objects. Menu items and submenus
+            // are shared by every profile and carry translated names here: they are attached
+            // unchanged and never written.
             _context.Entry(profile).State = Microsoft.EntityFrameworkCore.EntityState.Modified;
 
             foreach (var access in profile.AccessPermissions)
             {
                 _context.Entry(access).State = Microsoft.EntityFrameworkCore.EntityState.Modified;
-                _context.Entry(access.MenuItem).State = Microsoft.EntityFrameworkCore.EntityState.Modified;
+                _context.Entry(access.MenuItem).State = Microsoft.EntityFrameworkCore.EntityState.Unchanged;
 
                 if(access.MenuItem.Submenu != null)
                 {
                     foreach(var submenu in access.MenuItem.Submenu)
                     {
-                        _context.Entry(submenu).State = Microsoft.EntityFrameworkCore.EntityState.Modified;
+                        _context.Entry(submenu).State = Microsoft.EntityFrameworkCore.EntityState.Unchanged;
                     }
                 }
                 foreach (var rules in access.PermissionRules)

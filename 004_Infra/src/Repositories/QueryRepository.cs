@@ -186,12 +186,22 @@ namespace Infra.Repositories
                     queryChild.CreationAuthorUser = query.CreationAuthorUser;
                     queryChild.CreationDate = query.CreationDate;
                     queryChild.IsActive = query.IsActive;
-                    queryChild.Filters = query.Filters;
                     queryChild.LastUpdateDate = query.LastUpdateDate;
                     queryChild.SqlQuery = query.SqlQuery;
-                    queryChild.Fields = query.Fields;
-                    queryChild.Tags = query.Tags;
                     _context.Entry(queryChild).State = EntityState.Modified;
+
+                    // The copy's own fields, filters and tags give way to new rows copied from the
+                    // template query's, read untracked with their ids cleared.
+                    queryChild.Fields.ForEach(c => _context.Entry(c).State = EntityState.Deleted);
+                    queryChild.Filters.ForEach(c => _context.Entry(c).State = EntityState.Deleted);
+                    queryChild.Tags.ForEach(c => _context.Entry(c).State = EntityState.Deleted);
+                    var template = await SelectForId(companyId, query.Id);
+                    queryChild.Fields = template.Fields;
+                    queryChild.Filters = template.Filters;
+                    queryChild.Tags = template.Tags;
+                    template.Fields.ForEach(c => { c.Id = 0; _context.Entry(c).State = EntityState.Added; });
+                    template.Filters.ForEach(c => { c.Id = 0; _context.Entry(c).State = EntityState.Added; });
+                    template.Tags.ForEach(c => { c.Id = 0; _context.Entry(c).State = EntityState.Added; });
                 }
             }
             await _context.SaveChangesAsync();
@@ -426,6 +436,7 @@ namespace Infra.Repositories
                                  .ThenInclude(c => c.Provider)
                                  .Include(c => c.Tags)
                                  .Include(c => c.Filters)
+                                 .Include(c => c.Fields)
                                  .ToListAsync();
 
         }

@@ -140,6 +140,10 @@ namespace BackEnd.Tests.Data
             Assert.Contains(menu, a => a.MenuItem.Name == "Consultas");
             var english = await In<IAccessPermissionRepository, List<AccessPermission>>(r => r.SelectAll(admin, 2, 1));
             Assert.Contains(english, a => a.MenuItem.Name == "Queries");
+
+            // A profile read in English and saved back leaves the shared menu items under their keys.
+            await In<IProfileRepository, Profile>(r => r.Update(loaded, company.Id));
+            Assert.Contains(await In<IAccessPermissionRepository, List<AccessPermission>>(r => r.SelectAll(admin, 1, 1)), a => a.MenuItem.Name == "Consultas");
         }
 
         // Job 20: reference data.
@@ -152,6 +156,9 @@ namespace BackEnd.Tests.Data
             var eventTypes = await In<IEventTypeRepository, IEnumerable<EventType>>(r => r.SelectAll(1));
             var shipped = eventTypes.Single(e => e.Type == "ORDER_SHIPPED");
             Assert.Equal("order_shipped", (await In<IEventTypeRepository, EventType>(r => r.SelectForId(shipped.Id))).ApiName);
+            await In<IEventTypeRepository, EventType>(r => r.Add(new EventType { Type = "WAVE_RELEASED", ApiName = "wave_released", Name = "Onda liberada",
+                TranslatedName = new List<EventTypeTranslation> { new() { Initials = "en", Name = "Wave released" } } }));
+            Assert.Contains(await In<IEventTypeRepository, IEnumerable<EventType>>(r => r.SelectAll(2)), e => e.Name == "Wave released");
 
             var items = In<IMenuItemRepository, List<MenuItem>>(r => r.SelectAll());
             Assert.Equal(items.Count, items.Select(i => i.Name).Distinct().Count());
@@ -223,6 +230,33 @@ namespace BackEnd.Tests.Data
 
             Assert.True(await In<IQueryRepository, bool>(r => r.Delete(1, exceeded.Id, 1)));
             Assert.Equal(2, (await In<IQueryRepository, IEnumerable<Query>>(r => r.SelectAll(1))).Count());
+        }
+
+        // Job 22: a template company's query, updated with a new filter, field and tag, hands them to
+        // its copy in another company and keeps its own.
+        [Fact]
+        public async Task TemplateQueryUpdateReplacesTheFieldsFiltersAndTagsOfItsCopies()
+        {
+            var template = await In<ICompanyRepository, Company>(r => r.Add(new Company("Modelo", "100", null, true, "localhost", "m@x.example", "secret", 25, false, false) { IsTemplateRepositoryCompany = true }));
+            var original = await AddQuery(template.Id, "Pedidos", 0, filter: "status", tags: "kpi");
+            var customer = await AddCompany("Cliente", null);
+            var copy = await AddQuery(customer.Id, "Pedidos", 0, filter: "status", tags: "kpi", templateId: original.TemplateId);
+
+            var stored = await In<IQueryRepository, Query>(r => r.SelectForId(template.Id, original.Id));
+            stored.SqlQuery += " and zona = :zona";
+            stored.Filters.Add(new Filter { Label = "zona", Alias = "zona", DataType = "STRING" });
+            stored.Fields.Add(new QueryFields { ColumnName = "Zona", DataType = "STRING" });
+            stored.Tags.Add(new Tag { Description = "zonas" });
+            await In<IQueryRepository, Query>(r => r.Update(template.Id, stored));
+
+            foreach (var (companyId, id) in new[] { (template.Id, original.Id), (customer.Id, copy.Id) })
+            {
+                var query = await In<IQueryRepository, Query>(r => r.SelectForId(companyId, id));
+                Assert.EndsWith("and ZONA = :ZONA", query.SqlQuery);
+                Assert.Equal(new[] { "STATUS", "ZONA" }, query.Filters.Select(f => f.Label).Order());
+                Assert.Equal(new[] { "Id", "Zona" }, query.Fields.Select(f => f.ColumnName).Order());
+                Assert.Equal(new[] { "kpi", "zonas" }, query.Tags.Select(t => t.Description).Order());
+            }
         }
 
         // Job 23: presentations.
@@ -458,12 +492,12 @@ namespace BackEnd.Tests.Data
         private Task<DataSource> AddDataSource(int companyId, string name, bool wms) =>
             In<IDataSourceRepository, DataSource>(r => r.Add(companyId, new DataSource { Name = name, Provider = new Provider { Id = 3 }, ProviderWmsFenleto = wms, ConnectionString = "Server=127.0.0.1" }));
 
-        private async Task<Query> AddQuery(int companyId, string name, int cost, string filter = null, string tags = null)
+        private async Task<Query> AddQuery(int companyId, string name, int cost, string filter = null, string tags = null, string templateId = null)
         {
             var dataSource = await AddDataSource(companyId, "DS " + name, false);
             return await In<IQueryRepository, Query>(r => r.Add(companyId, new Query
             {
-                Name = name, SqlQuery = "select Id from orders" + (filter == null ? "" : " where " + filter + " = :" + filter), ProcessingCost = cost,
+                Name = name, TemplateId = templateId, SqlQuery = "select Id from orders" + (filter == null ? "" : " where " + filter + " = :" + filter), ProcessingCost = cost,
                 DataSource = new DataSource { Id = dataSource.Id },
                 Filters = filter == null ? new List<Filter>() : new List<Filter> { new Filter { Label = filter, Alias = filter, DataType = "STRING" } },
                 Fields = new List<QueryFields> { new QueryFields { ColumnName = "Id", DataType = "NUMBER" } },
