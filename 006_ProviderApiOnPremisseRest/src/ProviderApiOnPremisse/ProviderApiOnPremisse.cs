@@ -78,26 +78,8 @@ namespace ProviderApiOnPremisse
         public IEnumerable<dynamic> ExecuteQuery(string connectionString, string sql, List<FilterValueDTO> filterValue, int languageId, out List<ProviderMessage> result)
         {
             result = new List<ProviderMessage>();
-
-            sql = sql.Replace(";", String.Empty); // Possível trave de segurança, pois obriga travar a sql para ser somente uma select
-            sql = sql.Replace("@", ":"); // a origem usa @, oracle usa :
-
-            if (string.IsNullOrEmpty(connectionString))
+            if (!CheckInput(connectionString, ref sql, languageId, result))
             {
-                result.Add(new ProviderMessage(ProviderMessageType.Error, TranslateMessages.Translate("String de conexão não pode ser nulo", languageId)));
-            }
-            if (string.IsNullOrEmpty(sql))
-            {
-                result.Add(new ProviderMessage(ProviderMessageType.Error, TranslateMessages.Translate("SQL não pode ser nulo", languageId)));
-            }
-            if (result.Count > 0)
-            {
-                return null;
-            }
-
-            if (!QueryCheck.ValidQuery(sql, out string Message))
-            {
-                result.Add(new ProviderMessage(ProviderMessageType.Error, Message));
                 return null;
             }
 
@@ -106,15 +88,10 @@ namespace ProviderApiOnPremisse
         }
 
         /// <summary>
-        /// Returns null whenever result holds an error; callers must check result before using the
-        /// table.
+        /// The input checks of both execute forms; false when result holds an error.
         /// </summary>
-        public System.Data.DataTable ExecuteQueryDataSet(string connectionString, string sql, List<FilterValueDTO> filterValue, int languageId, out List<ProviderMessage> result, DataSource dataSource, List<NotificationQueryFilterDTO>? listNotificationQueryFilter = null)
+        private static bool CheckInput(string connectionString, ref string sql, int languageId, List<ProviderMessage> result)
         {
-            result = new List<ProviderMessage>();
-
-            string url = dataSource.ApiUrlToken + "/execute-query-dataset";
-
             // The cleanup runs before the empty check, so SQL made only of ";" is reported as
             // empty.
             sql = sql.Replace(";", String.Empty); // Possível trave de segurança, pois obriga travar a sql para ser somente uma select
@@ -132,12 +109,29 @@ namespace ProviderApiOnPremisse
             // together.
             if (result.Count > 0)
             {
-                return null;
+                return false;
             }
 
             if (!QueryCheck.ValidQuery(sql, out string Message))
             {
                 result.Add(new ProviderMessage(ProviderMessageType.Error, Message));
+                return false;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Returns null whenever result holds an error; callers must check result before using the
+        /// table.
+        /// </summary>
+        public System.Data.DataTable ExecuteQueryDataSet(string connectionString, string sql, List<FilterValueDTO> filterValue, int languageId, out List<ProviderMessage> result, DataSource dataSource, List<NotificationQueryFilterDTO>? listNotificationQueryFilter = null)
+        {
+            result = new List<ProviderMessage>();
+
+            string url = dataSource.ApiUrlToken + "/execute-query-dataset";
+
+            if (!CheckInput(connectionString, ref sql, languageId, result))
+            {
                 return null;
             }
 
