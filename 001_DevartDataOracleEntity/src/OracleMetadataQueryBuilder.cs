@@ -147,11 +147,12 @@ namespace Devart.Data.Oracle.Entity {
         sb.Append(this.CurrentUser);
       }
       else {
-        // Unlike the tables query, this OR group has no parentheses; nothing is appended after it
-        // here, but a callback adding "AND ..." would bind only to the granted-views part.
+        // The parentheses keep the OR group together, so a callback adding "AND ..." applies to
+        // both the current-user and granted-views alternatives.
+        sb.Append("(");
         sb.Append(owner);
         sb.Append(SqlSyntax.Instance.Equals);
-        sb.AppendFormat("{0} OR\r\n{1}", this.CurrentUser, filter.FormatViewsFilter(owner, viewName));
+        sb.AppendFormat("{0} OR\r\n{1})", this.CurrentUser, filter.FormatViewsFilter(owner, viewName));
       }
 
       #endregion Filtration
@@ -302,6 +303,10 @@ namespace Devart.Data.Oracle.Entity {
         }
 
         #endregion Filtration
+
+        if (action != null) {
+          action(sb, "TAB.OWNER", "TAB.VIEW_NAME");
+        }
 
         string dataType = this.PrepareTypeConversion(this.NumberMappings, "DATA_TYPE", "DATA_PRECISION", "DATA_SCALE", false);
         string additionalIdentityColumns = DbTypeConversion("DATA_TYPE");

@@ -44,11 +44,14 @@ namespace BackEnd.Tests.Devart
                 var builder = new OracleMetadataQueryBuilder(connection, storage);
 
                 string tables = builder.BuildTablesQuery(granted, null);
-                string views = builder.BuildViewsQuery(granted, null);
+                // A callback's "AND ..." restricts both the user's own and the granted views.
+                string views = builder.BuildViewsQuery(granted, (sb, owner, name) => sb.Append("\r\nAND " + name + " <> 'X'"));
+                string viewColumns = builder.BuildDataTypeCase(granted, "ORDERS_V", (sb, owner, name) => sb.Append("\r\nAND " + name + " = 'ORDERS_V'"));
 
                 Assert.Contains("(OWNER = USER OR\r\n(OWNER = 'SALES' AND TABLE_NAME IN ('ORDERS')))", tables);
                 Assert.DoesNotContain("ORDERS_V", tables);
-                Assert.Contains("OWNER = USER OR\r\n(OWNER = 'SALES' AND VIEW_NAME IN ('ORDERS_V'))", views);
+                Assert.Contains("(OWNER = USER OR\r\n(OWNER = 'SALES' AND VIEW_NAME IN ('ORDERS_V')))\r\nAND VIEW_NAME <> 'X'", views);
+                Assert.Contains("\r\nAND TAB.VIEW_NAME = 'ORDERS_V'", viewColumns);
             }
             finally
             {
