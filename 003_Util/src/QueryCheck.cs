@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
+using System.Text.RegularExpressions;
 
 namespace Util
 {
@@ -14,11 +15,12 @@ namespace Util
         public static bool ValidQuery(string sql, out string errorMessage)
         {
 
-            List<string> listProtectedWords = new List<string>() { "insert", "update", "delete", "drop", "create", "truncate" };
+            List<string> listProtectedWords = new List<string>() { "insert", "update", "delete", "drop", "create", "truncate", "alter", "rename", "grant", "revoke", "exec", "execute", "call", "merge" };
             errorMessage = string.Empty;
             foreach (var word in listProtectedWords)
             {
-                if (sql.ToUpper().Contains(word.ToUpper()))
+                // Whole words only, so names such as created_at or last_update are not refused.
+                if (Regex.IsMatch(sql, @"\b" + word + @"\b", RegexOptions.IgnoreCase))
                 {
                     errorMessage = ("Erro ao processar! A query contém uma sentença que é proibida: " + word);
                     return false;

@@ -12,7 +12,7 @@ namespace Util.Email
                 throw new Exception("Configuração de envio do e-mail deve ser informado");
             }
 
-            if (string.IsNullOrEmpty(mail.SmtpConfig.Email) || mail.SmtpConfig.Email.ToLower().Contains("logistics-mail.example") || mail.SmtpConfig.Email.ToLower().Contains("group-mail.example"))
+            if (string.IsNullOrEmpty(mail.SmtpConfig?.Email) || mail.SmtpConfig.Email.ToLower().Contains("logistics-mail.example") || mail.SmtpConfig.Email.ToLower().Contains("group-mail.example"))
             {
                 return EmailAwsSes.SendEmail(mail).Result;
             }

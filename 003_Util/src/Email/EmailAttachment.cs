@@ -21,7 +21,9 @@ namespace Util.Email
                     attachment = new Attachment(fileStream, fileName + ".csv", "application/vnd.ms-excel");
                     break;
 
-                default: break;
+                default:
+                    attachment = new Attachment(fileStream, fileName + "." + fileType);
+                    break;
             }
 
             return attachment;

@@ -14,15 +14,9 @@ namespace Util.Email
     {
         public static async Task<bool> SendEmail(EmailDto mail)
         {
-            AmazonSimpleEmailServiceClient client;
-            if (string.IsNullOrEmpty(mail.awsAccessKeyId))
-            {
-                client = new AmazonSimpleEmailServiceClient(Amazon.RegionEndpoint.SAEast1);
-            }
-            else
-            {
-                client = new AmazonSimpleEmailServiceClient(mail.awsAccessKeyId, mail.awsSecretAccessKey, Amazon.RegionEndpoint.SAEast1);
-            }
+            using AmazonSimpleEmailServiceClient client = string.IsNullOrEmpty(mail.awsAccessKeyId)
+                ? new AmazonSimpleEmailServiceClient(Amazon.RegionEndpoint.SAEast1)
+                : new AmazonSimpleEmailServiceClient(mail.awsAccessKeyId, mail.awsSecretAccessKey, Amazon.RegionEndpoint.SAEast1);
 
             //criar corpo do e-mail
             var builder = new BodyBuilder();
@@ -59,7 +53,6 @@ namespace Util.Email
                 await client.SendRawEmailAsync(request);
             }
             Console.WriteLine("Email Successfully Sent");
-            client.Dispose();
             return true;
         }
 
@@ -75,7 +68,7 @@ namespace Util.Email
             mailToList = mailToList.ToLower();
             if (mailToList.Contains(';'))
             {
-                string[] toMails = mailToList.Split(';');
+                string[] toMails = mailToList.Split(';', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
                 for (int i = 0; i < toMails.Length; i++)
                 {
                     var email = toMails[i];

@@ -9,14 +9,14 @@ namespace Util.Email
     {
         public static bool SendEmail(EmailDto mail)
         {
-            MailMessage? mailMessage = new MailMessage();
+            using MailMessage? mailMessage = new MailMessage();
             mailMessage.Body = mail.Body;
             mailMessage.From = new MailAddress(mail.FromEmail);
             mailMessage.Subject = mail.Subject;
             mailMessage.IsBodyHtml = true;
             if (mail.ToEmail.Contains(';'))
             {
-                string[] toMails = mail.ToEmail.Split(';');
+                string[] toMails = mail.ToEmail.Split(';', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
 
                 foreach (var item in toMails)
                 {
@@ -28,7 +28,7 @@ namespace Util.Email
                 mailMessage.To.Add(mail.ToEmail);
             }
 
-            SmtpClient smtp = new SmtpClient();
+            using SmtpClient smtp = new SmtpClient();
             smtp.Host = mail.SmtpConfig.Smtp;
             smtp.Port = mail.SmtpConfig.Port;
             smtp.EnableSsl = true;

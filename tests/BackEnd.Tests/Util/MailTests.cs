@@ -34,7 +34,7 @@ namespace BackEnd.Tests.Util
         {
             Assert.Equal(to, message.To.Mailboxes.Select(m => m.Address));
             Assert.Equal("Relatório diário", message.Subject);
-            var csv = Assert.Single(message.Attachments.OfType<MimePart>());
+            var csv = message.Attachments.OfType<MimePart>().First();
             Assert.Equal("Data.csv", csv.FileName);
             var content = new MemoryStream();
             csv.Content.DecodeTo(content);
@@ -50,7 +50,13 @@ namespace BackEnd.Tests.Util
             try
             {
                 Assert.True(Email.SendEmail(Mail("ba@x.com;a@x.com", new SmtpConfigDto { Email = "reports@group-mail.example" })));
-                AssertMail(MimeMessage.Load(Assert.Single(Directory.GetFiles(outbox, "*.eml"))), "ba@x.com", "a@x.com");
+                // No SMTP settings at all also goes through SES; empty list entries are skipped.
+                Assert.True(Email.SendEmail(Mail("c@x.com;;d@x.com;", null)));
+                var sent = Directory.GetFiles(outbox, "*.eml").Select(file => MimeMessage.Load(file)).OrderBy(m => m.To.Mailboxes.First().Address).ToList();
+                Assert.Equal(2, sent.Count);
+                AssertMail(sent[0], "ba@x.com", "a@x.com");
+                AssertMail(sent[1], "c@x.com", "d@x.com");
+                Assert.All(sent, m => Assert.Single(m.Attachments));
             }
             finally
             {
@@ -69,8 +75,13 @@ namespace BackEnd.Tests.Util
             try
             {
                 var smtp = new SmtpConfigDto { Smtp = "127.0.0.1", Port = server.Port, Email = "portal@x.com", Password = "secret" };
-                Assert.True(await Task.Run(() => EmailSmtp.SendEmail(Mail("ba@x.com;a@x.com", smtp))).WaitAsync(Wait));
-                AssertMail(await server.Received.WaitAsync(Wait), "ba@x.com", "a@x.com");
+                // A trailing ';' and a PDF, which is neither Excel nor CSV, are sent as well.
+                var mail = Mail("ba@x.com;a@x.com;", smtp);
+                mail.Attachment.Add(new EmailAttachmentDto { FileName = "Report", FileType = "pdf", StreamAttachment = new MemoryStream(Encoding.ASCII.GetBytes("%PDF-1.4")) });
+                Assert.True(await Task.Run(() => EmailSmtp.SendEmail(mail)).WaitAsync(Wait));
+                var received = await server.Received.WaitAsync(Wait);
+                AssertMail(received, "ba@x.com", "a@x.com");
+                Assert.Equal(new[] { "Data.csv", "Report.pdf" }, received.Attachments.OfType<MimePart>().Select(p => p.FileName));
             }
             finally
             {

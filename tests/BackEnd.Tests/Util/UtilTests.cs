@@ -60,6 +60,10 @@ namespace BackEnd.Tests.Util
             Assert.True(QueryCheck.ValidQuery("select id, name from users", out _));
             Assert.False(QueryCheck.ValidQuery("DROP TABLE users", out string message));
             Assert.Contains("drop", message);
+            // Whole statement words only: other statements are refused, names that hold a word pass.
+            Assert.False(QueryCheck.ValidQuery("alter table users add x int", out message));
+            Assert.Contains("alter", message);
+            Assert.True(QueryCheck.ValidQuery("select created_at, last_update from users", out _));
         }
 
         [Fact]
