@@ -75,19 +75,19 @@ namespace Domain.Services
                     {
                         if (access.PermissionRules?.Count > 0)
                         {
-                            // FirstOrDefault yields null when no READ rule exists; the next line
-                            // then reads Status from it.
+                            // FirstOrDefault yields null when no READ rule exists; the item is
+                            // then left out as if its READ rule were off.
                             var accessRead = access.PermissionRules.Where(c => c.Rule.ToUpper() == "READ").FirstOrDefault();
-                            if (accessRead.Status && !menuItemValidDuplicated.Exists(c => c.Id == access.MenuItem.Id))
+                            if (accessRead?.Status == true && !menuItemValidDuplicated.Exists(c => c.Id == access.MenuItem.Id))
                             {
                                 List<MenuItem> subMenuItens = new List<MenuItem>();
                                 foreach (MenuItem subMenuItem in access.MenuItem?.Submenu?.OrderBy(c => c.Order))
                                 {
                                     // Each submenu entry is looked up among the profile's own
                                     // permissions; a submenu item with no matching permission
-                                    // gives null here.
+                                    // gives null here and is left out.
                                     var subMemuItemAccess = user.Profile.AccessPermissions.Where(c => c.MenuItem.Id == subMenuItem.Id).FirstOrDefault();
-                                    if (subMemuItemAccess.PermissionRules.Exists(c => c.Status))
+                                    if (subMemuItemAccess?.PermissionRules.Exists(c => c.Status) == true)
                                     {
                                         subMenuItens.Add(new MenuItem
                                         {
@@ -134,7 +134,7 @@ namespace Domain.Services
                             {
                                 var subMemuItemAccess = user.Profile.AccessPermissions.Where(c => c.MenuItem.Id == subMenuItem.Id).FirstOrDefault();
 
-                                if (subMemuItemAccess.PermissionRules.Exists(c => c.Status))
+                                if (subMemuItemAccess?.PermissionRules.Exists(c => c.Status) == true)
                                 {
                                     subMenuItens.Add(new MenuItem
                                     {

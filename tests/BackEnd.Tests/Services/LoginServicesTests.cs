@@ -3,6 +3,8 @@ using BackEnd.Tests.Database;
 using Cryptography;
 using Domain.Classes;
 using Domain.Interfaces;
+using Infra.Context;
+using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using Util;
 
@@ -63,6 +65,28 @@ namespace BackEnd.Tests.Services
 
             await Get<ILoginService>(out _).Add(new Login(await Get<IUserRepository>(out _).SelectForId(admin.Id), true, DateTime.Now, "127.0.0.1", "test"));
             Assert.True(Assert.Single(await Get<ILoginRepository>(out _).SelectForUserId(admin.Id)).Success);
+        }
+
+        [Fact]
+        public async Task GetUserLoginLeavesOutAnItemWithoutAReadRuleAndASubmenuItemWithoutAPermission()
+        {
+            int users, slideshows;
+            using (var scope = Services.CreateScope())
+            {
+                var context = scope.ServiceProvider.GetRequiredService<ModelContext>();
+                var access = context.Access.Include(c => c.MenuItem).Include(c => c.PermissionRules).ToList();
+                var usersAccess = access.Single(c => c.MenuItem.Name == "Usuários");
+                var slideshowsAccess = access.Single(c => c.MenuItem.Name == "Slideshows");
+                (users, slideshows) = (usersAccess.MenuItem.Id, slideshowsAccess.MenuItem.Id);
+                context.PermissionRule.Remove(usersAccess.PermissionRules.Single(c => c.Rule == "Read"));
+                context.Access.Remove(slideshowsAccess);
+                context.SaveChanges();
+            }
+
+            var menu = (await Get<ILoginService>(out var notifier).GetUserLogin("admin", 2)).Profile.Menu.MenuItems;
+            Assert.False(notifier.HasNotification());
+            Assert.DoesNotContain(menu, m => m.Id == users);
+            Assert.Equal(3, menu.SelectMany(m => m.Submenu).Count(m => m.Id != slideshows));
         }
 
         [Fact]
