@@ -1,4 +1,5 @@
 using Domain.Interfaces;
+using Microsoft.Extensions.Configuration;
 
 #pragma warning disable CS1591
 
@@ -20,12 +21,13 @@ namespace Domain.DatabaseAiStartup
         private readonly IProviderRepository _providerRepository;
         private readonly IEventTypeRepository _eventTypeRepository;
         private readonly IEmailLayoutRepository _emailLayoutRepository;
+        private readonly IConfiguration _configuration;
 
         public StartDatabaseData(ICompanyRepository companyRepository, IProfileRepository profileRepository,
             IAccessPermissionRepository accessPermissionRepository, IThemeRepository themeRepository,
             IUserRepository userRepository, IMenuItemRepository menuItemRepository, 
             ILanguageRepository languageRepository, IProviderRepository providerRepository,
-            IEventTypeRepository eventTypeRepository, IEmailLayoutRepository emailLayoutRepository)
+            IEventTypeRepository eventTypeRepository, IEmailLayoutRepository emailLayoutRepository, IConfiguration configuration)
         {
             _companyRepository = companyRepository;
             _profileRepository = profileRepository;
@@ -37,6 +39,7 @@ namespace Domain.DatabaseAiStartup
             _providerRepository = providerRepository;
             _eventTypeRepository = eventTypeRepository;
             _emailLayoutRepository = emailLayoutRepository;
+            _configuration = configuration;
         }
 
         /// <summary>
@@ -127,11 +130,11 @@ namespace Domain.DatabaseAiStartup
         public async Task<Domain.Classes.Profile> ProfileStartData(int companyId)
         {
             var data = await _profileRepository.SelectAll(companyId);
-            // More than one profile for the company throws and stops the run, so the user step is
-            // never reached.
+            // More than one profile for the company means the database was already started: the
+            // first one is returned, and the user step then finds the company's users and adds none.
             if (data != null && data.Count() > 1)
             {
-                throw new Exception("Database já foi iniciada");
+                return data.ToList()[0];
             }
 
             // A single existing profile is reused, so its Id is the one the first user receives.
@@ -157,7 +160,7 @@ namespace Domain.DatabaseAiStartup
             // skips creating the first user.
             var data = await _userRepository.SelectAll(new Domain.Classes.Company{Id = companyId});
             if (data != null && data.Count() > 0) return;
-            UserStart userStart = new UserStart(_userRepository, _themeRepository);
+            UserStart userStart = new UserStart(_userRepository, _themeRepository, _configuration);
             await userStart.Create(companyId, profileId);
         }
     }

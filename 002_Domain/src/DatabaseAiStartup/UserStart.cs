@@ -4,6 +4,7 @@ using Domain.Interfaces;
 using Cryptography;
 using System;
 using System.Linq;
+using Microsoft.Extensions.Configuration;
 
 namespace Domain.DatabaseAiStartup
 {
@@ -15,19 +16,21 @@ namespace Domain.DatabaseAiStartup
     {
         private readonly IUserRepository userRepository;
         private readonly IThemeRepository themeRepository;
+        private readonly IConfiguration configuration;
 
-        public UserStart(IUserRepository userRepository, IThemeRepository themeRepository)
+        public UserStart(IUserRepository userRepository, IThemeRepository themeRepository, IConfiguration configuration)
         {
             this.userRepository = userRepository;
             this.themeRepository = themeRepository;
+            this.configuration = configuration;
         }
 
         public async Task Create(int companyId, int profileId)
         {
-            // The seed password is encrypted and Base64-encoded here, the same way
-            // User.ChangePassword stores passwords, so the value reaches the constructor already
-            // encoded.
-            var encryptedBytes = Crypto.Encrypt("DEFAULT_ADMIN_PASSWORD");
+            // The seed password comes from the setting AppSettings:adminPassword and is encrypted
+            // and Base64-encoded here, the same way User.ChangePassword stores passwords, so the
+            // value reaches the constructor already encoded.
+            var encryptedBytes = Crypto.Encrypt(configuration["AppSettings:adminPassword"]);
             var password = Convert.ToBase64String(encryptedBytes);
 
             var theme = new Theme();

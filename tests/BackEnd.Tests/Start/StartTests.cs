@@ -1,4 +1,7 @@
 using BackEnd.Tests.Database;
+using Cryptography;
+using Domain.Classes;
+using Domain.Interfaces;
 using Infra.Context;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
@@ -30,6 +33,39 @@ namespace BackEnd.Tests.Start
 
             RunStart();
             Assert.Equal(seeded, RowsPerTable());
+        }
+
+        [Fact]
+        public async Task StartOnASeededDatabaseWhoseCompanyHasASecondProfileAddsNothing()
+        {
+            RunStart();
+            using (var scope = Services.CreateScope())
+                await scope.ServiceProvider.GetRequiredService<IProfileRepository>().Add(new Profile { Name = "Sales", Description = "Sales", AccessPermissions = new() }, 1);
+            var seeded = RowsPerTable();
+
+            RunStart();
+            Assert.Equal(seeded, RowsPerTable());
+        }
+
+        [Fact]
+        public void StartGivesTheAdminThePasswordOfTheSetting()
+        {
+            // The program reads appsettings.json from its working folder: here a copy with another password.
+            File.WriteAllText(Path.Combine(Folder, "appsettings.json"),
+                File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "appsettings.json")).Replace("DEFAULT_ADMIN_PASSWORD", "Install-7f3a"));
+            string previous = Directory.GetCurrentDirectory();
+            Directory.SetCurrentDirectory(Folder);
+            try
+            {
+                RunStart();
+            }
+            finally
+            {
+                Directory.SetCurrentDirectory(previous);
+            }
+
+            using var scope = Services.CreateScope();
+            Assert.Equal(Convert.ToBase64String(Crypto.Encrypt("Install-7f3a")), scope.ServiceProvider.GetRequiredService<ModelContext>().User.Single().Password);
         }
 
         private Dictionary<string, long> RowsPerTable()
