@@ -200,7 +200,7 @@ namespace Domain.Services
                 // The secret string is parsed as a JSON object, and top-level keys become the
                 // aliases.
                 var awsSecretsStore = new ConfigurationBuilder()
-                .AddJsonStream(new MemoryStream(Encoding.ASCII.GetBytes(awsSecretsString)))
+                .AddJsonStream(new MemoryStream(Encoding.UTF8.GetBytes(awsSecretsString)))
                 .Build();
 
 
@@ -211,9 +211,11 @@ namespace Domain.Services
                 }
                 else
                 {
-                    // The license key is appended directly to the connection string. If either key
-                    // is missing, its null is concatenated as an empty string.
-                    connectionString = awsSecretsStore.GetSection(connectionStringName).Value + awsSecretsStore.GetSection("DevartLicenseKey").Value;
+                    // The license key is appended directly to the connection string, only when the
+                    // alias is found; a missing license key is concatenated as an empty string.
+                    connectionString = awsSecretsStore.GetSection(connectionStringName).Value;
+                    if (!string.IsNullOrEmpty(connectionString))
+                        connectionString += awsSecretsStore.GetSection("DevartLicenseKey").Value;
                 }
             }
             catch (Exception ex)

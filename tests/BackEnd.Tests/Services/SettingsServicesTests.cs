@@ -1,6 +1,11 @@
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Text.Json;
 using BackEnd.Tests.Database;
 using Domain.Interfaces;
 using Domain.Services;
+using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 
 namespace BackEnd.Tests.Services
@@ -37,6 +42,49 @@ namespace BackEnd.Tests.Services
             finally
             {
                 Directory.SetCurrentDirectory(previous);
+            }
+        }
+
+        [Fact]
+        public void ConnectionStringsFallBackToConnectionsJsonForAnAliasTheSecretLacks()
+        {
+            // Secrets Manager served on loopback, reached through the SDK's endpoint variable.
+            var freePort = new TcpListener(IPAddress.Loopback, 0);
+            freePort.Start();
+            string baseUrl = $"http://127.0.0.1:{((IPEndPoint)freePort.LocalEndpoint).Port}/";
+            freePort.Stop();
+            using var server = new HttpListener();
+            server.Prefixes.Add(baseUrl);
+            server.Start();
+            _ = Task.Run(async () =>
+            {
+                var context = await server.GetContextAsync();
+                string secret = "{ \"Sales\": \"Data Source=sales.db\", \"DevartLicenseKey\": \";License Key=secret\" }";
+                context.Response.ContentType = "application/x-amz-json-1.1";
+                context.Response.OutputStream.Write(Encoding.UTF8.GetBytes(JsonSerializer.Serialize(new { Name = "Portal", SecretString = secret })));
+                context.Response.Close();
+            });
+            var services = global::Start.Registration.Build(new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string>
+            {
+                ["AwsSecrets:IsSecretsActive"] = "true", ["AwsSecrets:SecretName"] = "Portal",
+                ["AwsSecrets:AwsAccessKeyId"] = "key", ["AwsSecrets:awsSecretAccessKey"] = "secret"
+            }).Build()).BuildServiceProvider();
+
+            string previous = Directory.GetCurrentDirectory();
+            Environment.SetEnvironmentVariable("AWS_ENDPOINT_URL_SECRETS_MANAGER", baseUrl);
+            Directory.SetCurrentDirectory(Folder);
+            try
+            {
+                File.WriteAllText("connections.json", "{ \"Wms\": \"Data Source=wms.db\", \"DevartLicenseKey\": \";License Key=trial\" }");
+                var connections = services.GetRequiredService<ConnectionStringServices>();
+                Assert.Equal("Data Source=sales.db;License Key=secret", connections.GetConnectionString("Sales"));
+                Assert.Equal("Data Source=wms.db;License Key=trial", connections.GetConnectionString("Wms"));
+            }
+            finally
+            {
+                Directory.SetCurrentDirectory(previous);
+                Environment.SetEnvironmentVariable("AWS_ENDPOINT_URL_SECRETS_MANAGER", null);
+                services.Dispose();
             }
         }
 
