@@ -24,8 +24,8 @@ namespace ProviderApiOnPremisse
             builderResultDTO.Messages = new List<ProviderMessage>();
             string url = dataSource.ApiUrlToken + "/test-query-and-processing-cost";
 
-            // Order matters: this pass removes each answered subselect's "OR label IS NULL" before
-            // the next pass rewrites the remaining "IS NULL" text.
+            // This pass removes each answered subselect's "OR label IS NULL"; the next pass
+            // rewrites the clause of each empty one.
             foreach (FilterValueDTO filter in testQueryValue.FilterValue)
             {
                 // Subselect filters with a value require the column to match, so the escape clause
@@ -36,14 +36,13 @@ namespace ProviderApiOnPremisse
                 }
             }
 
-            // Each empty subselect filter turns every "IS NULL" in the whole SQL into "IS NOT
-            // NULL", not only its own clause; the replace is plain text and is not limited to that
-            // filter's column.
+            // Each empty subselect filter turns only its own "OR label IS NULL" into "OR label IS
+            // NOT NULL"; other null checks in the SQL stay as written.
             foreach (FilterValueDTO filter in testQueryValue.FilterValue)
             {
                 if (filter.DataType.Equals("Subselect") && String.IsNullOrEmpty(filter.Value))
                 {
-                    testQueryValue.Sql = testQueryValue.Sql.Replace("IS NULL", "IS NOT NULL"); // se o usuário não enviar o valor, remove a comparação
+                    testQueryValue.Sql = testQueryValue.Sql.Replace("OR " + filter.Label + " IS NULL", "OR " + filter.Label + " IS NOT NULL"); // se o usuário não enviar o valor, remove a comparação
                 }
             }
             // Dropping ";" keeps the text to a single statement; any semicolon inside a string
@@ -210,7 +209,7 @@ namespace ProviderApiOnPremisse
             {
                 if (filter.DataType.Equals("Subselect") && String.IsNullOrEmpty(filter.Value))
                 {
-                    sql = sql.Replace("IS NULL", "IS NOT NULL"); // se o usuário não enviar o valor, remove a comparação
+                    sql = sql.Replace("OR " + filter.Label + " IS NULL", "OR " + filter.Label + " IS NOT NULL"); // se o usuário não enviar o valor, remove a comparação
                 }
             }
 
@@ -256,7 +255,7 @@ namespace ProviderApiOnPremisse
             {
                 if (filter.DataType.Equals("Subselect") && String.IsNullOrEmpty(filter.Value))
                 {
-                    sql = sql.Replace("IS NULL", "IS NOT NULL"); // se o usuário não enviar o valor, remove a comparação
+                    sql = sql.Replace("OR " + filter.Label + " IS NULL", "OR " + filter.Label + " IS NOT NULL"); // se o usuário não enviar o valor, remove a comparação
                 }
             }
 

@@ -85,6 +85,33 @@ namespace BackEnd.Tests.Providers
         }
 
         [Fact]
+        public void EmptySubselectFilterKeepsOtherNullChecks()
+        {
+            string table = "onprem_" + Guid.NewGuid().ToString("N");
+            Run($"CREATE TABLE {table} (id INT, region VARCHAR(20), amount DECIMAL(10,2), note VARCHAR(10))");
+            var app = StartService();
+            try
+            {
+                Run($"INSERT INTO {table} VALUES (1,'north',10,NULL),(2,'north',5,'x'),(3,'south',7,NULL)");
+                var onPremisse = ProviderFactoryTests.Services().GetRequiredService<IFactory>().GetProvider(6);
+                var dataSource = new DataSource { ApiUrlToken = app.Urls.First() };
+                // The region filter is left empty (its default is bound); "note IS NULL" must stay as written.
+                string sql = $"select id, region, amount from {table} where (region = @region OR @region IS NULL) and note IS NULL order by id";
+                var region = new List<FilterValueDTO> { new FilterValueDTO { Label = "@region", Alias = "region", DataType = "Subselect", DefaultValue = "north", Value = "" } };
+
+                var test = onPremisse.TestQueryAndProcessingCost(new TestQueryAndProcessingCostDTO { ConnectionString = ConnectionString, Sql = sql, FilterValue = region }, 1, dataSource);
+                Assert.Equal(new object[] { 1L, 3L }, ((IEnumerable<object>)test.QueryResult).Select(r => ((IDictionary<string, object>)r)["id"]));
+                var single = onPremisse.PresentationSimpleData(ConnectionString, sql, "region", "amount", region, 1, dataSource);
+                Assert.Equal(new[] { "north=10.00", "south=7.00" }, single.Select(p => p.Name + "=" + p.Value.ToString(CultureInfo.InvariantCulture)));
+            }
+            finally
+            {
+                app.StopAsync().WaitAsync(Timeout).GetAwaiter().GetResult();
+                Run($"DROP TABLE {table}");
+            }
+        }
+
+        [Fact]
         public void RefusedStatementAndStoppedServiceGiveTheirMessages()
         {
             var onPremisse = ProviderFactoryTests.Services().GetRequiredService<IFactory>().GetProvider(6);
