@@ -53,9 +53,11 @@ namespace ProviderApiOnPremisse.Rest
                 }
                 catch (Exception ex)
                 {
-                    // A second parse of the same payload; if the payload itself is not valid JSON
-                    // this throws out of the method.
-                    return JsonConvert.DeserializeObject<BuilderResultDTO>(responseInfo.ApiData);
+                    // A reply that cannot be read (a "null" body among them) comes back as one
+                    // Error message too, on a result with its lists initialised.
+                    builderResultDTOResponse = new BuilderResultDTO { QueryFields = new List<QueryFieldsDTO>(), Messages = new List<ProviderMessage>() };
+                    builderResultDTOResponse.Messages.Add(new ProviderMessage(Domain.Enum.ProviderMessageType.Error, "CallAndReturnDataTestQueryAndProcessingCost: Erro ao deserializar data API OnPremisse. " + ex.Message));
+                    return builderResultDTOResponse;
                 }
             }
             else

@@ -52,7 +52,7 @@ namespace ProviderApiOnPremisse.Rest
             {
                 MaxTimeout = 180000
             };
-            var client = new RestClient(options);
+            using var client = new RestClient(options);
 
             // Starts as GET; the method actually sent is chosen by the Execute*Async call below.
             var request = new RestRequest(url, Method.Get);
