@@ -45,8 +45,8 @@ namespace ProviderOracle
                 //Aplicando tratamento abaixo somente em campos do tipo Subselect
                 if (filter.DataType.Equals("Subselect") && string.IsNullOrEmpty(filter.Value))
                 {
-                    //Trocando NULL por NOT NULL
-                    testQueryValue.Sql = testQueryValue.Sql.Replace("IS NULL", "IS NOT NULL");
+                    //Trocando NULL por NOT NULL somente na comparação do próprio filtro
+                    testQueryValue.Sql = testQueryValue.Sql.Replace("OR " + filter.Label + " IS NULL", "OR " + filter.Label + " IS NOT NULL");
 
                 }
             }
@@ -289,6 +289,7 @@ namespace ProviderOracle
                     OracleCommand adapter = conn.CreateCommand();
                     adapter.CommandText = sql;
                     adapter.CommandType = CommandType.Text;
+                    adapter.BindByName = true;
 
                     DataTable dtTable = new DataTable();
                     OracleDataAdapter da = new OracleDataAdapter(adapter);
@@ -382,8 +383,8 @@ namespace ProviderOracle
                 //Aplicando tratamento abaixo somente em campos do tipo Subselect
                 if (filter.DataType.Equals("Subselect") && string.IsNullOrEmpty(filter.Value))
                 {
-                    //Trocando NULL por NOT NULL
-                    sql = sql.Replace("IS NULL", "IS NOT NULL");
+                    //Trocando NULL por NOT NULL somente na comparação do próprio filtro
+                    sql = sql.Replace("OR " + filter.Label + " IS NULL", "OR " + filter.Label + " IS NOT NULL");
 
                 }
             }
@@ -458,8 +459,8 @@ namespace ProviderOracle
                 //Aplicando tratamento abaixo somente em campos do tipo Subselect
                 if (filter.DataType.Equals("Subselect") && string.IsNullOrEmpty(filter.Value))
                 {
-                    //Trocando NULL por NOT NULL
-                    sql = sql.Replace("IS NULL", "IS NOT NULL");
+                    //Trocando NULL por NOT NULL somente na comparação do próprio filtro
+                    sql = sql.Replace("OR " + filter.Label + " IS NULL", "OR " + filter.Label + " IS NOT NULL");
 
                 }
             }
@@ -720,6 +721,7 @@ namespace ProviderOracle
                     var command = olConn.CreateCommand();
                     command.CommandType = CommandType.Text;
                     command.Connection = olConn;
+                    command.BindByName = true;
                     olConn.Open();
               
                     command.CommandText = "EXPLAIN PLAN " + " SET statement_id = 'ex_plan1' FOR " + sql;
@@ -766,6 +768,7 @@ namespace ProviderOracle
                             }
                             catch(Exception ex) {
                                 Console.WriteLine("Erro buscar resultado EXPLAIN PLAN: " + ex.Message);
+                                throw;
                             }
                         }
 
@@ -789,16 +792,23 @@ namespace ProviderOracle
 
         private int ConvertExecPlanCostToInt (string selectStatementText) {
 
-            int totalCost = 0;
+            long totalCost = 0;
 
             if (selectStatementText.Contains("K")) {
-                totalCost = Convert.ToInt32(selectStatementText.Replace("K", "")) * 1000;
+                totalCost = Convert.ToInt64(selectStatementText.Replace("K", "")) * 1000;
+            }
+            else if (selectStatementText.Contains("M")) {
+                totalCost = Convert.ToInt64(selectStatementText.Replace("M", "")) * 1000000;
+            }
+            else if (selectStatementText.Contains("G")) {
+                totalCost = Convert.ToInt64(selectStatementText.Replace("G", "")) * 1000000000;
             }
             else {
-                totalCost = Convert.ToInt32(selectStatementText);
+                totalCost = Convert.ToInt64(selectStatementText);
             }
 
-            return totalCost;
+            //Custos acima do maior int ficam no maior int
+            return (int) Math.Min(totalCost, int.MaxValue);
         }
         
         private void CalculateProcessingCostQueryAndUpdateBuilderResultDTO(TestQueryAndProcessingCostDTO value, BuilderResultDTO builderResult, DataSource dataSource = null) 
