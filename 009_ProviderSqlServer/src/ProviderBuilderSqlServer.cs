@@ -749,64 +749,54 @@ namespace ProviderSqlServer
 
                     scopoConn.Open();
 
-                    //explain query plan
-                    command.CommandText = "EXPLAIN PLAN  SET statement_id = 'ex_plan1' FOR " + sql;
+                    //explain query plan: SET SHOWPLAN_ALL must be the only statement of its batch;
+                    //while it is on, the query is not run and returns its estimated plan rows instead
+                    command.CommandText = "SET SHOWPLAN_ALL ON";
+                    command.ExecuteNonQuery();
+                    command.CommandText = sql;
 
                     //fix parameters
                     addParamsSqlQuery(filterValueList, command);
 
-                    command.ExecuteReader();
-
-
                     //fetch result
-                    command = new SqlCommand();
-                    command.CommandType = CommandType.Text;
-                    command.Connection = scopoConn;
-                    // A fresh command is used here so the filter parameters added for the plan
-                    // statement are not sent with the plan read.
-                    command.Parameters.Clear();
-                    command.CommandText = "SELECT *  FROM TABLE(DBMS_XPLAN.DISPLAY)";
                     System.Data.DataTable table = new System.Data.DataTable();
                     SqlDataAdapter adapter = new SqlDataAdapter(command);
                     adapter.Fill(table);
 
-                    //get cost index and search this string     
+                    //get cost index (the plan column TotalSubtreeCost)
                     int index = 0;
+                    foreach (DataColumn col in table.Columns)
+                    {
+                        if (col.ColumnName.Contains("Cost"))
+                        {
+                            //Encontrou o cost, finaliza o loop
+                            break;
+                        }
+                        index++;
+                    }
+
                     foreach (DataRow row in table.Rows)
                     {
                         Console.WriteLine(row[0]);
 
-                        if (Convert.ToString(row[0]).Contains("Id"))
-                        {
-                            string[] colunas = Convert.ToString(row[0]).Split('|');
-                            foreach (var col in colunas)
-                            {
-                                if (col.Contains("Cost"))
-                                {
-                                    //Encontrou o cost, finaliza o loop
-                                    break;
-                                }
-                                //Add na posição da coluna do SELECT STATEMENT
-                                index++;
-                            }
-                        }
-
-                        if (Convert.ToString(row[0]).Contains("SELECT STATEMENT"))
+                        //A linha do próprio SELECT traz o custo total
+                        if (Convert.ToString(row["Type"]).Equals("SELECT"))
                         {
                             try
                             {
                                 //extract cost
-                                processingCost = ConvertExecPlanCostToInt(Convert.ToString(row[0]).Split('|')[index].Split('(')[0].Trim());
+                                processingCost = Convert.ToInt32(row[index]);
                             }
                             catch (Exception ex)
                             {
-                                Console.WriteLine("Erro buscar resultado EXPLAIN PLAN: " + ex.Message);
+                                Console.WriteLine("Erro buscar resultado SHOWPLAN: " + ex.Message);
+                                throw;
                             }
                         }
 
                         // A cartesian join in the plan rejects the query outright. This exception
                         // is caught below and rethrown with the cost-calculation prefix.
-                        if (Convert.ToString(row[0]).Contains("JOIN CARTESIAN"))
+                        if (Convert.ToString(row["Warnings"]).Contains("NO JOIN PREDICATE"))
                         {
                             throw new InvalidOperationException(Util.TranslateMessages.Translate("A Query gerou um produto cartesiano, favor revisar e realizar ajuste", languageId));
                         }
@@ -833,8 +823,7 @@ namespace ProviderSqlServer
         {
 
             // A "K" suffix means thousands, so "12K" gives 12000 and "7" gives 7. Any other text
-            // makes Convert.ToInt32 throw FormatException; the caller logs it and leaves the cost
-            // at 0.
+            // makes Convert.ToInt32 throw FormatException.
             int band = 0;
             if (selectStatementText.Contains("K"))
             {
