@@ -40,13 +40,12 @@ namespace ProviderApi
                     callApiResponse.ReturnMessage = String.IsNullOrEmpty(clientResponse.StatusDescription) ? clientResponse.ErrorMessage : clientResponse.StatusDescription;
                 }
 
-                // IsSuccessful is true only for a 2xx status with no transport error, so ApiData
-                // is set only then and stays null otherwise.
+                // IsSuccessful is true only for a 2xx status with no transport error; on failure
+                // ApiData holds the error body, if any.
                 callApiResponse.IsSuccess = clientResponse.IsSuccessful;
                 callApiResponse.StatusCode = statusCode;
 
-                if (clientResponse.IsSuccessful)
-                    callApiResponse.ApiData = clientResponse.Content;
+                callApiResponse.ApiData = clientResponse.Content;
             }
             catch (Exception ex)
             {
@@ -64,7 +63,7 @@ namespace ProviderApi
             CultureInfo culturePortuguese = CultureInfo.CreateSpecificCulture("pt-BR");
             System.Threading.Thread.CurrentThread.CurrentCulture = culturePortuguese;
             System.Threading.Thread.CurrentThread.CurrentUICulture = culturePortuguese;
-            var client = new RestClient { Authenticator = new HttpBasicAuthenticator(username, password) };
+            using var client = new RestClient { Authenticator = new HttpBasicAuthenticator(username, password) };
 
             var request = new RestRequest(url);
             request.AddHeader("Content-Type", "application/json; charset=utf-8");

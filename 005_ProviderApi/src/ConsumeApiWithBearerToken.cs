@@ -36,21 +36,18 @@ namespace ProviderApi
 
                 if (!response.IsSuccessful)
                 {
-                    var mensagem = string.IsNullOrEmpty(response.Content) ? response.ErrorMessage : response.Content;
+                    messageHttp = string.IsNullOrEmpty(response.Content) ? response.ErrorMessage : response.Content;
                 }
 
                 callResult.IsSuccess = response.IsSuccessful;
-                // StatusDescription is empty when no HTTP response arrived, so the transport error
-                // message is reported instead.
+                // On failure the server's error body is reported; StatusDescription is empty when
+                // no HTTP response arrived, so the transport error message is reported instead.
                 callResult.ReturnMessage =
-                    string.IsNullOrEmpty(response.StatusDescription) ? response.ErrorMessage : response.StatusDescription;
+                    string.IsNullOrEmpty(messageHttp) ? response.ErrorMessage : messageHttp;
                 callResult.StatusCode = statusCode;
 
-                if (response.IsSuccessful)
-                {
-                    // Content is only copied on success; on failure ApiData keeps its default.
-                    callResult.ApiData = response.Content;
-                }
+                // Content is copied on failure too, as the error detail.
+                callResult.ApiData = response.Content;
             }
             catch (Exception e)
             {
@@ -66,7 +63,7 @@ namespace ProviderApi
         private static RestResponse CallApiAndReturnResponse(string method, string token, string url, 
             List<ApiGetParam> paramsGetList, object json)
         {
-            var client = new RestClient();
+            using var client = new RestClient();
             var request = new RestRequest(url);
             request.AddHeader("Authorization", "Bearer " + token);
             request.AddHeader("Content-Type", "application/json; charset=utf-8");
@@ -135,7 +132,7 @@ namespace ProviderApi
         {
             string result = string.Empty;
 
-            HttpClient client = new HttpClient();
+            using HttpClient client = new HttpClient();
             var auth = new { username, password };
 
             if (!clientApiUrlAut.ToUpper().Contains("HTTP"))

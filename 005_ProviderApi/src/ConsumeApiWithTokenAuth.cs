@@ -31,10 +31,8 @@ namespace ProviderApi
                 // connection failure where StatusCode is 0.
                 result.ReturnMessage = string.IsNullOrEmpty(response.StatusDescription) ? response.ErrorMessage : response.StatusDescription;
                 result.StatusCode = statusCode;
-                if (response.IsSuccessful)
-                {
-                    result.ApiData = response.Content;
-                }
+                // The body is kept on failure too, as the error detail.
+                result.ApiData = response.Content;
             }
             catch (Exception exe)
             {
@@ -50,7 +48,7 @@ namespace ProviderApi
         private static RestResponse CallApiAndReturnResponse(string method, string token, string url, dynamic json,
             List<ApiGetParam> paramsGetList)
         {
-            var client = new RestClient();
+            using var client = new RestClient();
 
             var request = new RestRequest(url);
 

@@ -44,21 +44,21 @@ namespace ProviderApi
                 {
                     var convert = new ExpandoObjectConverter();
                     // A JSON array becomes a list of ExpandoObjects; a single object fails here
-                    // and is retried below as a JObject.
+                    // and is retried below as a list of that one row.
                     var responseData = JsonConvert.DeserializeObject<IEnumerable<ExpandoObject>>(result.ApiData, convert);
                     return responseData;
                 }
                 catch(Exception)
                 {
-                    var responseObject = JObject.Parse(result.ApiData);
-                    return responseObject;
+                    var responseObject = JsonConvert.DeserializeObject<ExpandoObject>(result.ApiData, new ExpandoObjectConverter());
+                    return new List<ExpandoObject> { responseObject };
                 }
             }
             else
             {
-                // On failure the error body is parsed, or the status message when there is none;
-                // either must be a JSON object or JObject.Parse throws.
-                return JObject.Parse(string.IsNullOrEmpty(result.ApiData) ? result.ReturnMessage : result.ApiData);
+                // On failure the error body, or the status message when there is none, is thrown
+                // as the error, so the caller reports it and never takes it for data.
+                throw new InvalidOperationException(string.IsNullOrEmpty(result.ApiData) ? result.ReturnMessage : result.ApiData);
             }
         }
     }

@@ -40,7 +40,7 @@ namespace ProviderApi
                     foreach (var row in resultList[0])
                     {
                         var colName = row.Key;
-                        var colType = (row.Value).GetType().ToString().ToUpper().Replace("SYSTEM.", string.Empty);
+                        var colType = (row.Value?.GetType() ?? typeof(object)).ToString().ToUpper().Replace("SYSTEM.", string.Empty);
 
 
                         if (builderResult.QueryFields.Where(c => c.ColumnName == colName).FirstOrDefault() == null)
@@ -75,8 +75,8 @@ namespace ProviderApi
             var builderResult = new BuilderCalculateResultDTO();
             builderResult.Messages = new List<ProviderMessage>();
 
-            builderCalculate.Sql = builderCalculate.Sql.Replace(";", string.Empty);
-            builderCalculate.Sql = builderCalculate.Sql.Replace("@", ":");
+            builderCalculate.Sql = builderCalculate.Sql?.Replace(";", string.Empty);
+            builderCalculate.Sql = builderCalculate.Sql?.Replace("@", ":");
 
             try
             {
@@ -131,8 +131,8 @@ namespace ProviderApi
         {
             result = new List<ProviderMessage>();
 
-            sql = sql.Replace(";", string.Empty);
-            sql = sql.Replace("@", ":");
+            sql = sql?.Replace(";", string.Empty);
+            sql = sql?.Replace("@", ":");
 
             if (string.IsNullOrEmpty(connectionString))
             {
@@ -199,8 +199,8 @@ namespace ProviderApi
         {
             result = new List<ProviderMessage>();
 
-            sql = sql.Replace(";", string.Empty);
-            sql = sql.Replace("@", ":");
+            sql = sql?.Replace(";", string.Empty);
+            sql = sql?.Replace("@", ":");
 
             if (string.IsNullOrEmpty(connectionString))
             {
@@ -225,7 +225,7 @@ namespace ProviderApi
                 return null;
             }
 
-            if (listNotificationQueryFilter != null)
+            if (listNotificationQueryFilter != null && filterValue != null)
             {
                 foreach (FilterValueDTO filterValueDTO in filterValue)
                 {
@@ -253,7 +253,10 @@ namespace ProviderApi
 
                     SqlDataAdapter adapter = new SqlDataAdapter(cmd);
 
-                    addParamsSqlQuery(filterValue, cmd);
+                    if (filterValue != null)
+                    {
+                        addParamsSqlQuery(filterValue, cmd);
+                    }
 
                     adapter.Fill(dt);
 
@@ -613,7 +616,7 @@ namespace ProviderApi
                     conn.Open();
                     cmd.CommandText = "EXPLAIN PLAN  SET statement_id = 'ex_plan1' FOR " + sql;
                     addParamsSqlQuery(filterValueList, cmd);
-                    cmd.ExecuteReader();
+                    cmd.ExecuteNonQuery();
                     cmd = new SqlCommand();
                     cmd.CommandType = CommandType.Text;
                     cmd.Connection = conn;
@@ -648,6 +651,7 @@ namespace ProviderApi
                             catch (Exception ex)
                             {
                                 Console.WriteLine($"Erro buscar resultado EXPLAIN PLAN: " + ex.Message);
+                                throw;
                             }
                         }
 
