@@ -25,6 +25,7 @@ namespace ProviderMySql
 
         /// <summary>
         /// Runs the query after validating it and returns its rows together with the name and type of each column.
+        /// With a cost limit set, it also gives the processing cost and the limit flags.
         /// </summary>
         public BuilderResultDTO TestQueryAndProcessingCost(TestQueryAndProcessingCostDTO testQueryValue, int languageId, DataSource dataSource)
         {
@@ -35,7 +36,7 @@ namespace ProviderMySql
             result.Messages = new List<ProviderMessage>();
             // Removes every semicolon, including any inside string literals, so the text is sent
             // as one statement. It is also wrapped as a subquery elsewhere in this class.
-            testQueryValue.Sql = testQueryValue.Sql.Replace(";", string.Empty);
+            testQueryValue.Sql = testQueryValue.Sql?.Replace(";", string.Empty);
 
             try
             {
@@ -49,6 +50,11 @@ namespace ProviderMySql
 
             if(result.Messages?.Count > 0)
                 return result;
+
+            // With a cost limit set, the cost and its limit flags are computed first; a cost that
+            // cannot be computed is reported in Messages and the query still runs.
+            if (testQueryValue.QueryProcessingCostLimit > 0)
+                ProcessingCostOfQueryAndUpdateTestQueryAndProcessingCostDTO(testQueryValue, result, languageId);
 
             try
             {
@@ -114,7 +120,7 @@ namespace ProviderMySql
         {
             BuilderCalculateResultDTO result = new BuilderCalculateResultDTO();
             result.Messages = new List<ProviderMessage>();
-            builderCalculate.Sql = builderCalculate.Sql.Replace(";", string.Empty);
+            builderCalculate.Sql = builderCalculate.Sql?.Replace(";", string.Empty);
 
             try
             {
@@ -158,7 +164,7 @@ namespace ProviderMySql
             // Both null checks run before returning, so the caller receives every missing-input
             // message at once.
             result = new List<ProviderMessage>();
-            sql = sql.Replace(";", string.Empty);
+            sql = sql?.Replace(";", string.Empty);
 
             if (string.IsNullOrEmpty(connectionString))
                 result.Add(new ProviderMessage(ProviderMessageType.Error, TranslateMessages.Translate("String de conexão não pode ser nulo", languageId)));
@@ -208,7 +214,7 @@ namespace ProviderMySql
         public DataTable ExecuteQueryDataSet(string connectionString, string sql, List<FilterValueDTO> filterValue, int languageId, out List<ProviderMessage> result, DataSource dataSource = null, List<NotificationQueryFilterDTO> listNotificationQueryFilter = null)
         {
             result = new List<ProviderMessage>();
-            sql = sql.Replace(";", string.Empty);
+            sql = sql?.Replace(";", string.Empty);
 
             if (string.IsNullOrEmpty(connectionString))
                 result.Add(new ProviderMessage(ProviderMessageType.Error, TranslateMessages.Translate("String de conexão não pode ser nulo", languageId)));
@@ -227,9 +233,9 @@ namespace ProviderMySql
             }
 
             // Notification filters overwrite the Value of any filter whose Alias equals their Key.
-            // This changes the caller's list in place. When notification filters are given,
-            // filterValue must not be null.
-            if(listNotificationQueryFilter != null)
+            // This changes the caller's list in place. A null filter list runs the query without
+            // parameters.
+            if(listNotificationQueryFilter != null && filterValue != null)
             {
                 foreach(var qf in filterValue)
                 {
@@ -256,7 +262,8 @@ namespace ProviderMySql
                     var adapter = new MySqlDataAdapter(cmd);
                     // Parameters go onto the same command object the adapter wraps, so they only
                     // need to be in place before Fill runs.
-                    addParamsSqlQuery(filterValue, cmd);
+                    if (filterValue != null)
+                        addParamsSqlQuery(filterValue, cmd);
                     adapter.Fill(tabela);
                     conn.Close();
                     return tabela;
@@ -598,7 +605,7 @@ namespace ProviderMySql
                     conn.Open();
                     cmd.CommandText = "EXPLAIN PLAN  SET statement_id = 'ex_plan1' FOR " + sql;
                     addParamsSqlQuery(filterValueList, cmd);
-                    cmd.ExecuteReader();
+                    cmd.ExecuteNonQuery();
 
 
                     cmd = new MySqlCommand();
@@ -644,6 +651,7 @@ namespace ProviderMySql
                             catch (Exception e)
                             {
                                 Console.WriteLine("Erro buscar resultado EXPLAIN PLAN: " + e.Message);
+                                throw;
                             }
                         }
                         //VERIFICA SE NÃO GEROU UM PRODUTO CARTESIANO
@@ -657,9 +665,8 @@ namespace ProviderMySql
             catch (Exception e)
             {
                 Console.WriteLine("Erro ao verificar custo do SQL: " + e.Message);
-                // Every failure, including a parse error, reaches the caller as
-                // InvalidOperationException. A failed parse of the cost cell is only logged, and
-                // the cost stays 0.
+                // Every failure, including a failed parse of the cost cell, reaches the caller as
+                // InvalidOperationException.
                 throw new InvalidOperationException(TranslateMessages.Translate("Erro ao calcular custo da query: ", languageId) + e.Message);
             }
             return cost;

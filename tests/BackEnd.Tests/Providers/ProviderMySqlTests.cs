@@ -55,5 +55,14 @@ namespace BackEnd.Tests.Providers
                 Run($"DROP TABLE {table}");
             }
         }
+
+        [Fact]
+        public void ExecuteQueryDataSet_TakesNoFilterList()
+        {
+            var provider = ProviderFactoryTests.Services().GetRequiredService<IFactory>().GetProvider(2);
+            DataTable dataTable = provider.ExecuteQueryDataSet(ConnectionString, "select 1 as one", null, 1, out var messages);
+            Assert.Empty(messages);
+            Assert.Equal(1L, Convert.ToInt64(Assert.Single(dataTable.Rows.Cast<DataRow>())["one"]));
+        }
     }
 }
