@@ -60,10 +60,11 @@ namespace Infra.Repositories
         public async Task<Dashboard> Update(int companyId, Dashboard dashboard)
         {
             dashboard.Company = new Company { Id = companyId };
-            // The stored copy is read untracked and must exist for this company. Its links are
-            // marked Deleted and the incoming ones Added, so the saved links become exactly the
-            // ones passed in.
+            // The stored copy is read untracked; without one for this company null is returned.
+            // Its links are marked Deleted and the incoming ones Added, so the saved links become
+            // exactly the ones passed in.
             var dashboardOld = await SelectForId(companyId, dashboard.Id);            
+            if (dashboardOld == null) { return null; }
             dashboardOld.Profiles?.ForEach(item => { _context.Entry(item).State = EntityState.Deleted; });
             dashboardOld.Presentations?.ForEach(item => { _context.Entry(item).State = EntityState.Deleted; });
 
@@ -86,11 +87,12 @@ namespace Infra.Repositories
         public async Task<bool> Delete(int companyId, int id)
         {
             var dashboard = await SelectForId(companyId, id);
+            if (dashboard == null) { return false; }
             // Slideshow links are read before the transaction starts. Inside it they are removed
             // first, so no slideshow keeps pointing at the deleted dashboard.
             var slideshows = await _slideshowDashboardRepository.SelectForDashboardId(dashboard.Id);
             
-            var transaction = _context.Database.BeginTransaction();
+            using var transaction = _context.Database.BeginTransaction();
             try
             {
                 if(slideshows.Count > 0)

@@ -132,7 +132,7 @@ namespace Infra.Repositories
 
             // Tags with a positive Id are updated and the others inserted; stored tags missing
             // from the incoming list are not deleted here.
-            foreach (PresentationTag tag in presentation.Tags)
+            foreach (PresentationTag tag in presentation.Tags ?? new List<PresentationTag>())
             {
                 if (tag.Id > 0)
                 {
@@ -165,7 +165,7 @@ namespace Infra.Repositories
 
             // The transaction is opened before the dashboard and menu links are read, so those
             // reads and every delete below share it.
-            IDbContextTransaction transaction = _context.Database.BeginTransaction();
+            using IDbContextTransaction transaction = _context.Database.BeginTransaction();
             IEnumerable<DashboardPresentation> dashboardPresentation = await _dashboardPresentationRepository.SelectAllByPresentation(id);
             IEnumerable<PublishMenu> publishMenus = await _publishMenuRepository.SelectByPresentationId(companyId, id);
 
@@ -397,9 +397,9 @@ namespace Infra.Repositories
                     item.Chart = chart;
                     item.DataSource = dataSource;
                     item.Tags = tags != null ? tags.Select(t => t.Tag?.Description).ToList() : null;
-                    item.QueryName = query.Name;
-                    item.QueryDescription = query.Description;
-                    item.QueryIsActive = query.IsActive;
+                    item.QueryName = query?.Name;
+                    item.QueryDescription = query?.Description;
+                    item.QueryIsActive = query?.IsActive ?? false;
                     // Same rule as in SelectPresentationForId: dashboards or publish menus make a
                     // dependency, goals do not.
                     item.HasExternalDependency = item.TotalDashboardPresentation > 0 || item.TotalPublishMenu > 0 ? true : false;
@@ -483,7 +483,7 @@ namespace Infra.Repositories
                     // Without a goal, the type follows the data type of the query field matching
                     // the first grouper field. DATE or DATETIME, in any case, gives "dateValue";
                     // any other type, or no matching field, gives "serieValue".
-                    QueryFields field = presentation.Query.Fields.Where(c => c.ColumnName == presentation.Chart.GrouperFields[0].GrouperField).FirstOrDefault();
+                    QueryFields field = presentation.Query?.Fields.Where(c => c.ColumnName == presentation.Chart.GrouperFields.FirstOrDefault()?.GrouperField).FirstOrDefault();
                     if (field?.DataType.ToUpper() == "DATETIME" || field?.DataType.ToUpper() == "DATE")
                     {
                         presentationForGoals.GoalType = "dateValue";

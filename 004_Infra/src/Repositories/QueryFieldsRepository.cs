@@ -22,15 +22,15 @@ namespace Infra.Repositories
         }
 
         /// <summary>
-        /// Loads the query with its fields and returns only the fields; an unknown query id makes
-        /// the lookup return null, and reading Fields on it throws.
+        /// Loads the query with its fields and returns only the fields; an unknown query id gives
+        /// an empty list.
         /// </summary>
         public async Task<IEnumerable<QueryFields>> SelectAllForQueryId(int queryId)
         {
             return (await _context.Query
                 .Where(c => c.Id == queryId)
                 .Include(c => c.Fields)
-                .FirstOrDefaultAsync()).Fields;
+                .FirstOrDefaultAsync())?.Fields ?? new List<QueryFields>();
         }
     }
 }

@@ -88,6 +88,9 @@ namespace Infra.Repositories
         public async Task<Query> Update(int companyId, Query query)
         {
             var queryOriginal = await SelectForId(companyId, query.Id);
+            if (queryOriginal == null)
+                return null;
+
             var isCompanyTemplateRepository = _companyRepository.CheckIfCompanyIsTemplateRepository(companyId);
             
             query.Company = queryOriginal.Company;
@@ -179,7 +182,7 @@ namespace Infra.Repositories
 
             if (isCompanyTemplateRepository)
             {
-                var queriesChildeAll = await SelectAllByTemplateId(queryOriginal.TemplateId, queryOriginal.Id);
+                var queriesChildeAll = await SelectAllByTemplateId(query.TemplateId, queryOriginal.Id);
 
                 foreach (var queryChild in queriesChildeAll)
                 {
@@ -283,7 +286,7 @@ namespace Infra.Repositories
             return (await _context.Query.AsNoTracking()
                                 .Where(c => c.Company.Id == companyId && c.Id == queryId)
                                 .Include(c => c.Filters)
-                                .FirstOrDefaultAsync()).Filters;
+                                .FirstOrDefaultAsync())?.Filters ?? new List<Filter>();
         }
 
         public async Task<IEnumerable<Query>> SelectByDataSource(int companyId, int dataSourceId) =>
@@ -310,9 +313,9 @@ namespace Infra.Repositories
         public async Task<IEnumerable<Query>> SelectWithFilter(int companyId, QueryGridFilterDomainDTO filter)
         {
             var queryCreationPeriodStart = DateTime.MinValue;
-            var queryCreationPeriodEnd = DateTime.MinValue;
+            var queryCreationPeriodEnd = DateTime.MaxValue;
             var queryLastUpdatePeriodStart = DateTime.MinValue;
-            var queryLastUpdatePeriodEnd = DateTime.MinValue;
+            var queryLastUpdatePeriodEnd = DateTime.MaxValue;
 
             if (!string.IsNullOrEmpty(filter.QueryCreationPeriodStart))
             {
@@ -452,7 +455,7 @@ namespace Infra.Repositories
                 return false;
             }
 
-            IDbContextTransaction transaction = _context.Database.BeginTransaction();
+            using IDbContextTransaction transaction = _context.Database.BeginTransaction();
 
             var query = await SelectForId(companyId, id);
 

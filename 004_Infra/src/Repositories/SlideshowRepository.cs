@@ -45,10 +45,15 @@ public class SlideshowRepository : ISlideshowRepository
 
     /// <summary>
     /// Company and TemplateId are taken from the stored row, so callers cannot change them here.
+    /// An id not found for this company returns null.
     /// </summary>
     public async Task<Slideshow> Update(int companyId, Slideshow slideshow)
     {
         var slideshowDb = await SelectForId(companyId, slideshow.Id);
+        if (slideshowDb == null)
+        {
+            return null;
+        }
         slideshow.Company = slideshowDb.Company;
         slideshow.TemplateId = slideshowDb.TemplateId;
         var isTemplateRepository = _companyRepository.CheckIfCompanyIsTemplateRepository(companyId);
@@ -76,7 +81,11 @@ public class SlideshowRepository : ISlideshowRepository
     public async Task<bool> Delete(int companyId, int id)
     {
         var slideshow = await SelectForId(companyId, id);
-        var transaction = _context.Database.BeginTransaction();
+        if (slideshow == null)
+        {
+            return false;
+        }
+        using var transaction = _context.Database.BeginTransaction();
         foreach (var item in slideshow.Dashboards){
             _context.RemoveRange(item);
             await _context.SaveChangesAsync();

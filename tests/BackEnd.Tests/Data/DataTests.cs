@@ -213,6 +213,8 @@ namespace BackEnd.Tests.Data
             Assert.Equal("STATUS", stored.Filters.Single().Label);
             Assert.Contains(":STATUS", stored.SqlQuery);
             Assert.Equal("Id", (await In<IQueryFieldsRepository, IEnumerable<QueryFields>>(r => r.SelectAllForQueryId(cheap.Id))).Single().ColumnName);
+            Assert.Empty(await In<IQueryFieldsRepository, IEnumerable<QueryFields>>(r => r.SelectAllForQueryId(cheap.Id + 1000)));
+            Assert.Empty(await In<IQueryRepository, IEnumerable<Filter>>(r => r.SelectFilters(2, cheap.Id)));
 
             var all = new QueryGridFilterDomainDTO { QuerySatisfatoryProcessingCost = true, QueryHighProcessingCost = true, queryExceedsProcessingCostLimit = true };
             Assert.Equal(3, (await In<IQueryRepository, IEnumerable<Query>>(r => r.SelectWithFilter(1, all))).Count());
@@ -220,6 +222,9 @@ namespace BackEnd.Tests.Data
             Assert.Equal(new[] { cheap.Id, warned.Id }, (await In<IQueryRepository, IEnumerable<Query>>(r => r.SelectWithFilter(1, all))).Select(q => q.Id).OrderBy(i => i));
             var high = new QueryGridFilterDomainDTO { QueryHighProcessingCost = true };
             Assert.Equal(warned.Id, (await In<IQueryRepository, IEnumerable<Query>>(r => r.SelectWithFilter(1, high))).Single().Id);
+            // A creation period with a start and no end takes every query created since the start.
+            var since = new QueryGridFilterDomainDTO { QuerySatisfatoryProcessingCost = true, QueryHighProcessingCost = true, queryExceedsProcessingCostLimit = true, QueryCreationPeriodStart = DateTime.Now.AddDays(-1).ToString("yyyy-MM-dd") };
+            Assert.Equal(3, (await In<IQueryRepository, IEnumerable<Query>>(r => r.SelectWithFilter(1, since))).Count());
 
             // An update replaces the fields and raises the cost past the limit.
             stored.Fields = new List<QueryFields> { new QueryFields { ColumnName = "Total", DataType = "NUMBER" } };
@@ -230,6 +235,7 @@ namespace BackEnd.Tests.Data
 
             Assert.True(await In<IQueryRepository, bool>(r => r.Delete(1, exceeded.Id, 1)));
             Assert.Equal(2, (await In<IQueryRepository, IEnumerable<Query>>(r => r.SelectAll(1))).Count());
+            Assert.Null(await In<IQueryRepository, Query>(r => r.Update(1, new Query { Id = exceeded.Id })));
         }
 
         // Job 22: a template company's query, updated with a new filter, field and tag, hands them to
@@ -257,6 +263,14 @@ namespace BackEnd.Tests.Data
                 Assert.Equal(new[] { "Id", "Zona" }, query.Fields.Select(f => f.ColumnName).Order());
                 Assert.Equal(new[] { "kpi", "zonas" }, query.Tags.Select(t => t.Description).Order());
             }
+
+            // A template company's query stored before it had a template id gets one on its update.
+            var older = await AddQuery(template.Id, "Antiga", 0);
+            using (var portal = new SqliteConnection("Data Source=" + Path.Combine(Folder, "backend.db")))
+                portal.Execute("update \"Query\" set \"TemplateId\" = null where \"Id\" = @Id", new { older.Id });
+            var olderStored = await In<IQueryRepository, Query>(r => r.SelectForId(template.Id, older.Id));
+            Assert.Null(olderStored.TemplateId);
+            Assert.NotNull((await In<IQueryRepository, Query>(r => r.Update(template.Id, olderStored))).TemplateId);
         }
 
         // Job 23: presentations.
@@ -278,6 +292,31 @@ namespace BackEnd.Tests.Data
             var row = Assert.Single(tables);
             Assert.Equal(table.Id, row.Id);
             Assert.Equal("Vendas", row.QueryName);
+
+            // A presentation without a query is listed with no query name; goals list it and a
+            // vertical-bars chart without grouper fields as series.
+            var loose = await In<IPresentationRepository, Presentation>(r => r.Add(1, new Presentation
+            {
+                Name = "Sem consulta", Type = "chart", DataSource = new DataSource { Id = query.DataSource.Id },
+                Chart = new PresentationChart { ChartCode = "verticalBars", ResultsType = "single", ValueField = "total", GrouperFields = new List<PresentationChartGrouperFields> { new() { GrouperField = "mes" } } }
+            }));
+            var goalQuery = await AddQuery(1, "Metas", 0);
+            var ungrouped = await In<IPresentationRepository, Presentation>(r => r.Add(1, new Presentation
+            {
+                Name = "Sem agrupador", Type = "chart", Query = new Query { Id = goalQuery.Id }, DataSource = new DataSource { Id = goalQuery.DataSource.Id },
+                Chart = new PresentationChart { ChartCode = "verticalBars", ResultsType = "single", ValueField = "total", GrouperFields = new List<PresentationChartGrouperFields>() }
+            }));
+            Assert.Null(Assert.Single(In<IPresentationRepository, IEnumerable<PresentationWithExternalDependencyDTO>>(r => r.SelectGrid(1, new PresentationGridFilterDTO { PresentationName = "consulta" }))).QueryName);
+            var goals = In<IPresentationRepository, IEnumerable<PresentationForGoalsChartDTO>>(r => r.SelectForGoals(1));
+            Assert.Equal(new[] { chart.Id, loose.Id, ungrouped.Id }, goals.Select(g => g.Id).Order());
+            Assert.All(goals, g => Assert.Equal("serieValue", g.GoalType));
+
+            // An update whose tag list is null keeps the presentation's other changes.
+            var tableStored = await In<IPresentationRepository, Presentation>(r => r.SelectForId(1, table.Id));
+            tableStored.Tags = null;
+            tableStored.Description = "Todas as vendas";
+            await In<IPresentationRepository, Presentation>(r => r.Update(1, tableStored));
+            Assert.Equal("Todas as vendas", (await In<IPresentationRepository, Presentation>(r => r.SelectForId(1, table.Id))).Description);
 
             await AddDashboard(1, "Painel", chart);
             var single = In<IPresentationRepository, PresentationWithExternalDependencyDTO>(r => r.SelectPresentationForId(1, chart.Id));
@@ -326,6 +365,9 @@ namespace BackEnd.Tests.Data
             Assert.Equal(2, (await In<IDashboardRepository, IEnumerable<Dashboard>>(r => r.SelectGrid(1, new DashboardGridFilterDTO(), adminProfile.Id))).Count());
             Assert.True(await In<IDashboardRepository, bool>(r => r.Delete(1, open.Id)));
             Assert.Single(await In<IDashboardRepository, IEnumerable<Dashboard>>(r => r.SelectAll(1)));
+            // A dashboard no longer there is neither deleted nor updated.
+            Assert.False(await In<IDashboardRepository, bool>(r => r.Delete(1, open.Id)));
+            Assert.Null(await In<IDashboardRepository, Dashboard>(r => r.Update(1, new Dashboard { Id = open.Id, Name = "Operacao" })));
         }
 
         // Job 25: slideshows.
@@ -360,6 +402,9 @@ namespace BackEnd.Tests.Data
             Assert.Single(await In<ISlideshowRepository, IEnumerable<Slideshow>>(r => r.SelectByProfile(1, builder.Id + 100)));
             Assert.True(await In<ISlideshowRepository, bool>(r => r.Delete(1, slideshow.Id)));
             Assert.Empty(await In<ISlideshowDashboardRepository, List<SlideshowDashboard>>(r => r.SelectForDashboardId(dashboard.Id)));
+            // A slideshow no longer there is neither deleted nor updated.
+            Assert.False(await In<ISlideshowRepository, bool>(r => r.Delete(1, slideshow.Id)));
+            Assert.Null(await In<ISlideshowRepository, Slideshow>(r => r.Update(1, stored)));
         }
 
         // Job 26: published menus.
