@@ -54,7 +54,7 @@ namespace Infra.Repositories
                     // non-admin profiles.
                     if ((!isAiSystemAdministrator && ListOfNotAllowedPermissions().Contains(item.MenuItem.Controller))
                         || (!isTemplateRepository && item.MenuItem.Name.Equals("Template"))
-                        || ((!isAdminProfile) && item.MenuItem.Controller.Equals("DataSource")))
+                        || ((!isAdminProfile) && item.MenuItem.Controller == "DataSource"))
                     {
                         continue;
                     }
@@ -65,8 +65,13 @@ namespace Infra.Repositories
                     {
                         foreach (var subItem in item.MenuItem.Submenu)
                         {
-                            // Submenu entries are not checked against the restricted list, so a
-                            // restricted child inside a permitted group still appears.
+                            // Submenu entries pass the same controller checks as the items
+                            // above, so a restricted child inside a permitted group stays hidden.
+                            if ((!isAiSystemAdministrator && ListOfNotAllowedPermissions().Contains(subItem.Controller))
+                                || ((!isAdminProfile) && subItem.Controller == "DataSource"))
+                            {
+                                continue;
+                            }
                             if (permissionsNew.Where(c => c.MenuItem.Name == subItem.Name).ToList().Count == 0)
                             {
                                 var newAccessSub = new AccessPermission

@@ -105,9 +105,10 @@ public class CompanyRepository : ICompanyRepository
         if (company.AICompanyExtension != null)
         {
             // Takes the stored extension's key so EF updates the existing row instead of one with
-            // the incoming id.
-            company.AICompanyExtension.Id = c.AICompanyExtension.Id;
-            _context.Entry(company.AICompanyExtension).State = EntityState.Modified;
+            // the incoming id; with none stored (no extension, or the unsaved default of key 0) the
+            // incoming one is added as a new row.
+            company.AICompanyExtension.Id = c.AICompanyExtension?.Id ?? 0;
+            _context.Entry(company.AICompanyExtension).State = company.AICompanyExtension.Id == 0 ? EntityState.Added : EntityState.Modified;
         }
 
         _context.Entry(company).State = EntityState.Modified;

@@ -171,9 +171,9 @@ namespace Infra.Repositories
                     notification.Company = await _companyRepository.GenerateToken(notification.Company.Id);
                 }
 
-                // For event rules of template companies this runs after the GUID set in Add, so
-                // the GUID that is saved is the one set here.
-                if (_companyRepository.CheckIfCompanyIsTemplateRepository(notification.Company.Id))
+                // A rule of a template company that has no template id yet gets one here; an
+                // existing one is kept, so copies still match it.
+                if (_companyRepository.CheckIfCompanyIsTemplateRepository(notification.Company.Id) && string.IsNullOrEmpty(notification.TemplateId))
                 {
                     notification.TemplateId = Guid.NewGuid().ToString();
                 }
@@ -201,9 +201,13 @@ namespace Infra.Repositories
             
 
             // Loaded without tracking, so the original and the incoming rule can both be attached
-            // below. A missing id leaves notificOriginal null, and it is dereferenced further
-            // down.
+            // below.
             Notifications notificOriginal = await SelectForId(companyId, notifications.Id);
+            if (notificOriginal == null)
+            {
+                _notifier.Handle(new Domain.Notify.Notification(TranslateMessages.Translate("Notificacao_nao_localizada", language)));
+                return null;
+            }
 
             // This comparison is case-sensitive, unlike Add: only a lowercase "periodic" gets the
             // periodicity reset and the recipient check.
@@ -333,6 +337,10 @@ namespace Infra.Repositories
             // The rule is read untracked and then attached as Modified, so the whole row is
             // written, not only the date.
             Notifications notification = await SelectForId(companyId, notificationId);
+            if (notification == null)
+            {
+                return null;
+            }
 
             notification.LastTriggeredDate = lastTriggeredDate;
 
@@ -348,6 +356,11 @@ namespace Infra.Repositories
         public async Task<Notifications> UpdateStatus(int companyId, int notificationId, bool status, User userUpdate, int language)
         {
             Notifications notification = await SelectForId(companyId, notificationId);
+            if (notification == null)
+            {
+                _notifier.Handle(new Domain.Notify.Notification(TranslateMessages.Translate("Notificacao_nao_localizada", language)));
+                return null;
+            }
 
             notification.Status = status;
             notification.LastUpdateAuthorUser = userUpdate;

@@ -45,12 +45,13 @@ namespace Infra.Repositories
                 // copied from a template or another profile are inserted as new rows.
                 access.Id = 0;
 
-                // A list whose first entry is null is treated as having no rules, because the loop
-                // below would throw when passing a null rule to Entry.
+                // A list whose first entry is null is treated as having no rules; a null entry
+                // further on is dropped, since Entry and the save cannot take a null rule.
                 if(access.PermissionRules != null && access.PermissionRules.Count > 0 && access.PermissionRules[0] == null)
                 {
                     access.PermissionRules = new List<PermissionRule>();
                 }
+                access.PermissionRules?.RemoveAll(c => c == null);
 
                 foreach (var rules in access.PermissionRules)
                 {
@@ -114,10 +115,12 @@ namespace Infra.Repositories
                 .ThenInclude(c => c.PermissionRules)
                 .Where(c => c.Id == id && c.Company.Id == idCompany)
                 .FirstOrDefaultAsync();
+            if (profile == null)
+            {
+                return null;
+            }
 
-
-            // A fresh profile is built rather than returning the loaded one; if no profile matches
-            // the id and company, the earlier result is null and this line throws.
+            // A fresh profile is built rather than returning the loaded one.
             Profile newProfile = new Profile()
             {
                 Description = profile.Description,

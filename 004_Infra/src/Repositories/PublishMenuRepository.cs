@@ -140,7 +140,7 @@ namespace Infra.Repositories
 
         public async Task<PublishMenu> Update(int companyId, PublishMenu publishMenu)
         {
-            if (!string.IsNullOrEmpty(publishMenu.Key) && SelectForKey(companyId, publishMenu.Key) == null)
+            if (!string.IsNullOrEmpty(publishMenu.Key) && await SelectForKey(companyId, publishMenu.Key) == null)
                 return null;
 
             // The stored menu supplies the Id and TemplateId, so callers match by key and cannot

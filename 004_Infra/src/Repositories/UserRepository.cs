@@ -187,9 +187,14 @@ namespace Infra.Repositories
             User user = await SelectForIdWithDependencies(idUser);
 
             user.Preferences.Theme = await new ThemeRepository(_context, _companyRepository).SelectForId(idTheme);
+            if (user.Preferences.Theme == null)
+            {
+                return null;
+            }
 
+            // The theme row is shared, so only the preference's link to it is written.
             _context.Entry(user.Preferences).State = EntityState.Modified;
-            _context.Entry(user.Preferences.Theme).State = EntityState.Modified;
+            _context.Entry(user.Preferences.Theme).State = EntityState.Unchanged;
             await _context.SaveChangesAsync();
 
             return user;
@@ -277,7 +282,7 @@ namespace Infra.Repositories
         {
             var user = await this.SelectForId(id);
 
-            if (user != null && user.Company?.Id != companyId)
+            if (user == null || user.Company?.Id != companyId)
             {
                 return false;
             }

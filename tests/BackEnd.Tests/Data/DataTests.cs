@@ -55,6 +55,14 @@ namespace BackEnd.Tests.Data
 
             Assert.Contains(In<ICompanyRepository, List<Company>>(r => r.SelectActive()), c => c.Id == company.Id);
             Assert.False(In<ICompanyRepository, bool>(r => r.CheckIfCompanyIsTemplateRepository(company.Id)));
+
+            // A company stored before extensions existed gets the one its update sends.
+            using (var db = new SqliteConnection("Data Source=" + Path.Combine(Folder, "backend.db")))
+                db.Execute("update \"Company\" set \"AICompanyExtensionId\" = null where \"Id\" = @id", new { id = company.Id });
+            var older = await In<ICompanyRepository, Company>(r => r.SelectForId(company.Id));
+            older.AICompanyExtension = new AICompanyExtension { QueryProcessingCostLimit = 700 };
+            await In<ICompanyRepository, Company>(r => r.Update(older));
+            Assert.Equal(700, (await In<ICompanyRepository, Company>(r => r.SelectForId(company.Id))).AICompanyExtension.QueryProcessingCostLimit);
         }
 
         // Job 18: users, logins, password history, reset links, preferences.
@@ -104,6 +112,7 @@ namespace BackEnd.Tests.Data
             // Preferences: theme and language.
             var light = (await In<IThemeRepository, IEnumerable<Theme>>(r => r.SelectAllForIdCompany(1))).First(t => t.Name == "LIGHT");
             await In<IUserRepository, User>(r => r.UpdateTheme(user.Id, light.Id));
+            Assert.Null(await In<IUserRepository, User>(r => r.UpdateTheme(user.Id, light.Id + 100)));
             await In<IUserRepository, User>(r => r.UpdateLanguage(user.Id, 3));
             var preferred = await In<IUserRepository, User>(r => r.SelectForId(user.Id));
             Assert.Equal("LIGHT", preferred.Preferences.Theme.Name);
@@ -113,7 +122,8 @@ namespace BackEnd.Tests.Data
             await In<IPreferencesRepository, Preferences>(r => r.Update(preferences));
             Assert.Equal("right", (await In<IPreferencesRepository, Preferences>(r => r.SelectForId(preferences.Id))).SideMenu);
 
-            // Deleting the user takes its logins, history and links with it.
+            // Deleting the user takes its logins, history and links with it; an unknown id deletes nothing.
+            Assert.False(await In<IUserRepository, bool>(r => r.Delete(company.Id, user.Id + 100)));
             Assert.True(await In<IUserRepository, bool>(r => r.Delete(company.Id, user.Id)));
             Assert.Null(await In<IUserRepository, User>(r => r.SelectForId(user.Id)));
             Assert.Empty(await In<ILoginRepository, IEnumerable<Login>>(r => r.SelectForUserId(user.Id)));
@@ -130,6 +140,7 @@ namespace BackEnd.Tests.Data
             Assert.NotEmpty(loaded.AccessPermissions);
             Assert.DoesNotContain(loaded.AccessPermissions, a => a.MenuItem.URL == "companies");
             Assert.Equal(4, loaded.AccessPermissions[0].PermissionRules.Count);
+            Assert.Null(await In<IProfileRepository, Profile>(r => r.SelectForId(profile.Id, company.Id + 100, 2)));
             Assert.Single(await In<IProfileRepository, IEnumerable<Profile>>(r => r.SelectAll(company.Id)));
             Assert.Equal(loaded.AccessPermissions.Count, In<IAccessPermissionRepository, IEnumerable<AccessPermission>>(r => r.SelectForIdProfile(profile.Id)).Count());
 
@@ -144,6 +155,25 @@ namespace BackEnd.Tests.Data
             // A profile read in English and saved back leaves the shared menu items under their keys.
             await In<IProfileRepository, Profile>(r => r.Update(loaded, company.Id));
             Assert.Contains(await In<IAccessPermissionRepository, List<AccessPermission>>(r => r.SelectAll(admin, 1, 1)), a => a.MenuItem.Name == "Consultas");
+
+            // A null rule after the first is dropped when the profile is added.
+            var reader = await In<IProfileRepository, Profile>(r => r.Add(new Profile { Name = "Leitor", Description = "Leitor", AccessPermissions = new List<AccessPermission> {
+                new() { MenuItem = new MenuItem { Id = loaded.AccessPermissions[0].MenuItem.Id }, PermissionRules = new List<PermissionRule> { new() { Rule = "Read", Status = true }, null } } } }, company.Id));
+            Assert.Single(Assert.Single(In<IAccessPermissionRepository, IEnumerable<AccessPermission>>(r => r.SelectForIdProfile(reader.Id))).PermissionRules);
+
+            // A group the company may see keeps its child reserved for system administrators hidden,
+            // and a group without a controller reaches a profile that is not an admin.
+            await In<IMenuItemRepository, MenuItem>(r => r.Add(new MenuItem { Name = "Gestão", Controller = "Management", Icon = "work", Order = 14,
+                Submenu = new List<MenuItem> { new() { Name = "Empresas do grupo", Controller = "Company", URL = "group-companies", Icon = "business", Order = 15 } } }));
+            await In<IMenuItemRepository, MenuItem>(r => r.Add(new MenuItem { Name = "Relatórios", Icon = "folder", Order = 16,
+                Submenu = new List<MenuItem> { new() { Name = "Painéis", Controller = "Dashboard", URL = "panels", Icon = "dashboard", Order = 17 } } }));
+            var groups = await In<IProfileRepository, Profile>(r => r.CreateAdminProfile(company.Id));
+            var member = In<IUserRepository, User>(r => r.SelectForUsernameOrEmail("admin"));
+            member.Company = company;
+            member.Profile = new Profile { Id = groups.Id, Name = "Admin" };
+            Assert.DoesNotContain(await In<IAccessPermissionRepository, List<AccessPermission>>(r => r.SelectAll(member, 1, company.Id)), a => a.MenuItem.URL == "group-companies");
+            member.Profile.Name = "Leitor";
+            Assert.Contains(await In<IAccessPermissionRepository, List<AccessPermission>>(r => r.SelectAll(member, 1, company.Id)), a => a.MenuItem.URL == "panels");
         }
 
         // Job 20: reference data.
@@ -417,6 +447,11 @@ namespace BackEnd.Tests.Data
             Assert.Equal(new[] { "b@x.example", "c@x.example" }, updated.AddresseeEmails.Select(e => e.Email).OrderBy(e => e));
             Assert.Single(await In<INotificationsRepository, IEnumerable<Notifications>>(r => r.SelectPeriodicActive()));
 
+            // An unknown rule is neither updated nor switched.
+            Assert.Null(await In<INotificationsRepository, Notifications>(r => r.Update(1, new Notifications { Id = periodic.Id + 100, TriggerType = "event", Language = new Language() }, 1)));
+            Assert.Null(await In<INotificationsRepository, Notifications>(r => r.UpdateStatus(1, periodic.Id + 100, false, admin, 1)));
+            Assert.Null(await In<INotificationsRepository, Notifications>(r => r.UpdateLastTriggeredDate(1, periodic.Id + 100, DateTime.Now)));
+
             var log = await In<ILogNotificationsRepository, LogNotifications>(r => r.Add(new LogNotifications
             {
                 Notifications = new Notifications { Id = periodic.Id }, Sucess = true, TriggeringDatetime = DateTime.Now,
@@ -460,6 +495,16 @@ namespace BackEnd.Tests.Data
             using (var wms = new SqliteConnection("Data Source=" + wmsFile))
                 Assert.Equal(1, wms.ExecuteScalar<int>("select count(*) from ai_api_events_config"));
             Assert.Single(await In<INotificationsRepository, IEnumerable<Notifications>>(r => r.SelectAllNotificationsEvent(company.Id, "order_shipped")));
+
+            // An event rule of a template company keeps its template id when switched on again.
+            var template = await In<ICompanyRepository, Company>(r => r.Add(new Company("Modelo", "1Modelo", "Data Source=" + wmsFile, true, "localhost", "mail@x.example", "secret", 25, false, false) { IsTemplateRepositoryCompany = true }));
+            var templateRule = await In<INotificationsRepository, Notifications>(r => r.Add(template.Id, new Notifications
+            {
+                Name = "Modelo", TriggerType = "event", Status = true, EventType = new EventType { Id = shipped.Id },
+                CreationAuthorUser = admin, Language = new Language { Initials = "pt-BR" }
+            }, 1));
+            await In<INotificationsRepository, Notifications>(r => r.UpdateStatus(template.Id, templateRule.Id, true, admin, 1));
+            Assert.Equal(templateRule.TemplateId, (await In<INotificationsRepository, Notifications>(r => r.SelectForId(template.Id, templateRule.Id))).TemplateId);
         }
 
         // Job 28: e-mail layouts.
