@@ -15,9 +15,7 @@ namespace Infra.Mapping
 
             builder.Property(c => c.IsChangePassword).IsRequired();
             builder.Property(c => c.UserName).HasMaxLength(254).IsRequired();
-            // ValueGeneratedOnAdd marks Email as set by the database on insert, so EF Core may
-            // leave it out of the insert unless a value is set.
-            builder.Property(c => c.Email).IsRequired().ValueGeneratedOnAdd().HasMaxLength(254);
+            builder.Property(c => c.Email).IsRequired().HasMaxLength(254);
             builder.Property(c => c.Name).HasMaxLength(100).IsRequired();
             builder.Property(c => c.KeySession).HasMaxLength(100);
             // ListIdCompany is a single text capped at 200 characters, so the list of company ids

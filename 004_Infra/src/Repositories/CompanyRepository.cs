@@ -128,6 +128,10 @@ public class CompanyRepository : ICompanyRepository
     public async Task<Company?> GenerateToken(int companyId)
     {
         var company = await SelectForId(companyId);
+        if (company == null)
+        {
+            throw new InvalidOperationException("Empresa não localizada");
+        }
 
         // The untracked instance from SelectForId is attached below; clearing the tracker first
         // avoids a conflict with any tracked entity that has the same key.

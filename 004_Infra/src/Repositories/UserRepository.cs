@@ -290,7 +290,7 @@ namespace Infra.Repositories
             var userLogins = await _loginRepository.SelectForUserIdWithoutUser(user.Id);
             var userPasswordHistorys = await _passwordHistoryRepository.SelectForUserId(user.Id);
             var linkChangePasswords = await _linkChangePasswordRepository.SelectEnumerableForUserId(user.Id);
-            var transaction = _context.Database.BeginTransaction();
+            using var transaction = _context.Database.BeginTransaction();
 
             try
             {
