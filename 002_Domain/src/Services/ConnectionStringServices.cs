@@ -209,13 +209,12 @@ namespace Domain.Services
                 {
                     connectionString = awsSecretsStore.GetSection(connectionStringName).Value;
                 }
-                else
+                else if (!string.IsNullOrEmpty(awsSecretsStore.GetSection(connectionStringName).Value))
                 {
-                    // The license key is appended directly to the connection string, only when the
-                    // alias is found; a missing license key is concatenated as an empty string.
-                    connectionString = awsSecretsStore.GetSection(connectionStringName).Value;
-                    if (!string.IsNullOrEmpty(connectionString))
-                        connectionString += awsSecretsStore.GetSection("DevartLicenseKey").Value;
+                    // Only an alias the secret holds is taken from it, so a missing one falls back
+                    // to the local files. The license key is appended directly to the connection
+                    // string; a missing license key is concatenated as an empty string.
+                    connectionString = awsSecretsStore.GetSection(connectionStringName).Value + awsSecretsStore.GetSection("DevartLicenseKey").Value;
                 }
             }
             catch (Exception ex)
