@@ -1,7 +1,6 @@
 using Domain.Classes;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
-using Newtonsoft.Json.Linq;
 using ProviderApi.DTO;
 using System;
 using System.Collections.Generic;
