@@ -1,5 +1,4 @@
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using Domain.Classes;
 using Domain.DTO;
@@ -20,10 +19,7 @@ namespace BackEnd.Tests.Providers
         [InlineData(3, "token", "pass")]
         public void TestQueryAndProcessingCost_ReadsTheApiWithEachAuth(int typeAuth, string header, string expected)
         {
-            var freePort = new TcpListener(IPAddress.Loopback, 0);
-            freePort.Start();
-            string baseUrl = $"http://127.0.0.1:{((IPEndPoint)freePort.LocalEndpoint).Port}/";
-            freePort.Stop();
+            string baseUrl = $"http://127.0.0.1:{Loopback.FreePort()}/";
 
             using var server = new HttpListener();
             server.Prefixes.Add(baseUrl);
@@ -65,10 +61,7 @@ namespace BackEnd.Tests.Providers
         // with token-header auth.
         private static BuilderResultDTO TestAgainst(int status, string body)
         {
-            var freePort = new TcpListener(IPAddress.Loopback, 0);
-            freePort.Start();
-            string baseUrl = $"http://127.0.0.1:{((IPEndPoint)freePort.LocalEndpoint).Port}/";
-            freePort.Stop();
+            string baseUrl = $"http://127.0.0.1:{Loopback.FreePort()}/";
 
             using var server = new HttpListener();
             server.Prefixes.Add(baseUrl);
@@ -119,10 +112,7 @@ namespace BackEnd.Tests.Providers
         [Fact]
         public void ExecuteQueryDataSet_TakesNoFilterList()
         {
-            var freePort = new TcpListener(IPAddress.Loopback, 0);
-            freePort.Start();
-            int port = ((IPEndPoint)freePort.LocalEndpoint).Port;
-            freePort.Stop();
+            int port = Loopback.FreePort();
             var provider = ProviderFactoryTests.Services().GetRequiredService<IFactory>().GetProvider(5);
 
             // No filter list, and the empty notification filter list a resend passes; the server

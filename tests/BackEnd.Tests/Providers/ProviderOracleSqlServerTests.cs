@@ -1,5 +1,3 @@
-using System.Net;
-using System.Net.Sockets;
 using Domain.DTO;
 using Domain.Interfaces;
 using Microsoft.Extensions.DependencyInjection;
@@ -14,10 +12,7 @@ namespace BackEnd.Tests.Providers
     {
         private static string ClosedPortConnectionString(int providerId)
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
+            int port = Loopback.FreePort();
             return providerId == 4
                 ? $"Data Source=127.0.0.1:{port}/XE;User Id=u;Password=p;Connection Timeout=3"
                 : $"Server=tcp:127.0.0.1,{port};User ID=u;Password=p;Connect Timeout=3;ConnectRetryCount=0;Encrypt=false";

@@ -1,5 +1,4 @@
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Text.Json;
 using BackEnd.Tests.Database;
@@ -49,10 +48,7 @@ namespace BackEnd.Tests.Services
         public void ConnectionStringsFallBackToConnectionsJsonForAnAliasTheSecretLacks()
         {
             // Secrets Manager served on loopback, reached through the SDK's endpoint variable.
-            var freePort = new TcpListener(IPAddress.Loopback, 0);
-            freePort.Start();
-            string baseUrl = $"http://127.0.0.1:{((IPEndPoint)freePort.LocalEndpoint).Port}/";
-            freePort.Stop();
+            string baseUrl = $"http://127.0.0.1:{Loopback.FreePort()}/";
             using var server = new HttpListener();
             server.Prefixes.Add(baseUrl);
             server.Start();
