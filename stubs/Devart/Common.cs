@@ -1,5 +1,5 @@
 // Stand-in for the shared helpers of Devart's drivers (Devart.Common, Devart.Common.Entity, not
-// served) that the Oracle metadata query builder in 001 uses.
+// served) that the Oracle metadata query builder in Devart.Data.Oracle.Entity uses.
 namespace Devart.Common
 {
     [Flags]

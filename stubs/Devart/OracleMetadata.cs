@@ -1,5 +1,6 @@
 // Stand-in for the Oracle storage settings, number mappings and error helper of Devart's Oracle
-// driver (Devart.Data.Oracle, not served), as the metadata query builder in 001 uses them.
+// driver (Devart.Data.Oracle, not served), as the metadata query builder in
+// Devart.Data.Oracle.Entity uses them.
 namespace Devart.Data.Oracle
 {
     public enum OracleServerType
