@@ -65,7 +65,7 @@ namespace Start
             services.AddScoped<IThemeRepository, ThemeRepository>();
             services.AddScoped<IUserRepository, UserRepository>();
 
-            // Services (002).
+            // Services (Domain).
             services.AddScoped<ICompanyServices, CompanyServices>();
             services.AddScoped<ICopyTemplateServices, CopyTemplateServices>();
             services.AddScoped<IDashboardServices, DashboardServices>();
