@@ -33,7 +33,7 @@ namespace Start
             services.AddScoped<ConnectionStringServices>();
             services.AddScoped<StartDatabaseData>();
 
-            // Repositories (004).
+            // Repositories (Infra).
             services.AddScoped<IAICompanyExtensionRepository, AICompanyExtensionRepository>();
             services.AddScoped<IAccessPermissionRepository, AccessPermissionRepository>();
             services.AddScoped<IApiEventWmsRepository, ApiEventWmsRepository>();

@@ -10,7 +10,7 @@ using Microsoft.Extensions.DependencyInjection;
 namespace BackEnd.Tests.Data
 {
     /// <summary>
-    /// Jobs 17-28: the repositories of 004 on the SQLite stand-in, each call in its own scope as a
+    /// Jobs 17-28: the repositories of Infra on the SQLite stand-in, each call in its own scope as a
     /// request of the portal would make it, on a database the program's start has seeded.
     /// </summary>
     [Collection("Database")]
