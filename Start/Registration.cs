@@ -77,7 +77,7 @@ namespace Start
             services.AddScoped<IUserServices, UserServices>();
             services.AddScoped<ITokenAnalysis, Domain.Classes.TokenAnalysis>();
 
-            // Query providers (005-009), picked by id through IFactory; IProviderBuilder alone is the
+            // Query providers, picked by id through IFactory; IProviderBuilder alone is the
             // Oracle builder, as the WMS data source every company starts with is provider 1.
             services.AddScoped<ProviderApi.ProviderBuilderApi>();
             services.AddScoped<ProviderApiOnPremisse.ProviderApiOnPremisse>();
