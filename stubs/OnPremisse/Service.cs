@@ -1,5 +1,5 @@
-// Stand-in for the customer's on-premises data service that ProviderApiOnPremisse (006) posts to:
-// the POST endpoints 006 calls, each handing the request's connection string, SQL and filters to
+// Stand-in for the customer's on-premises data service that ProviderApiOnPremisse posts to:
+// the POST endpoints ProviderApiOnPremisse calls, each handing the request's connection string, SQL and filters to
 // ProviderMySql, so every answer is computed against MariaDB. Bound to 127.0.0.1; the port comes
 // from --urls (or ASPNETCORE_URLS), default http://127.0.0.1:5086.
 using System.Text;
@@ -26,7 +26,7 @@ namespace OnPremisse
                 return Answer(() => mySql.TestQueryAndProcessingCost(r.TestQueryValue, r.IdLanguage, r.DataSource));
             });
 
-            // 006 reads this reply as a JSON string holding Base64 of the UTF-8 JSON of the table.
+            // ProviderApiOnPremisse reads this reply as a JSON string holding Base64 of the UTF-8 JSON of the table.
             app.MapPost("/execute-query-dataset", (QueryRequest r) =>
             {
                 var table = mySql.ExecuteQueryDataSet(r.ConnectionString, Markers(r.Sql, r.FilterValue), r.FilterValue, r.IdLanguage, out var messages, r.DataSource);
@@ -35,7 +35,7 @@ namespace OnPremisse
                 return Results.Json(Convert.ToBase64String(Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(table))));
             });
 
-            // 006 takes the rows only from the key "queryResult".
+            // ProviderApiOnPremisse takes the rows only from the key "queryResult".
             app.MapPost("/preview-data", (QueryRequest r) =>
                 Answer(() => new { queryResult = mySql.PreviewData(r.ConnectionString, Markers(r.Sql, r.FilterValue), r.FilterValue, r.IdLanguage, r.DataSource) }));
 
@@ -51,7 +51,7 @@ namespace OnPremisse
             return app;
         }
 
-        // 006 sends Oracle's ":name" markers; ProviderMySql binds each filter as "@name" (its Label
+        // ProviderApiOnPremisse sends Oracle's ":name" markers; ProviderMySql binds each filter as "@name" (its Label
         // without "@"), so the markers of the request's own filters are turned back first.
         private static string Markers(string sql, List<FilterValueDTO> filters) =>
             (filters ?? new List<FilterValueDTO>()).Select(f => f.Label.Replace("@", string.Empty))
@@ -71,7 +71,7 @@ namespace OnPremisse
         }
     }
 
-    // The request bodies 006's view models send.
+    // The request bodies ProviderApiOnPremisse's view models send.
     public class TestQueryRequest
     {
         public TestQueryAndProcessingCostDTO TestQueryValue { get; set; }

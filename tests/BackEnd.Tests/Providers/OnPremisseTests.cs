@@ -63,7 +63,7 @@ namespace BackEnd.Tests.Providers
 
                 string chartSql = $"select region, month, amount from {table} where id >= @minId";
                 var minId = new List<FilterValueDTO> { new FilterValueDTO { Label = "@minId", Alias = "minId", DataType = "integer", DefaultValue = "1", Value = "2" } };
-                // 006 posts the marker as ":minId"; the stand-in hands it to MySQL as "@minId" again.
+                // ProviderApiOnPremisse posts the marker as ":minId"; the stand-in hands it to MySQL as "@minId" again.
                 Assert.Equal("id=3,region=south;id=4,region=south", Rows(onPremisse.PreviewData(ConnectionString, $"select id, region from {table} where id > @minId order by id", minId, 1, dataSource)));
                 var single = onPremisse.PresentationSimpleData(ConnectionString, chartSql, "region", "amount", minId, 1, dataSource);
                 Assert.Equal(new[] { "north=5.00", "south=10.00" }, single.Select(p => p.Name + "=" + p.Value.ToString(CultureInfo.InvariantCulture)));
