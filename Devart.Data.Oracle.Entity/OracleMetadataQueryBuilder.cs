@@ -283,7 +283,7 @@ namespace Devart.Data.Oracle.Entity {
     /// <param name="tableName">Name of a table or view.</param>
     /// <param name="action">Allows to modify query inside.</param>
     /// <returns>SQL query.</returns>
-    public string BuildDataTypeCase(OracleSchemaPrivileges filter, string tableName, Action<StringBuilder, string, string> action) {
+    public string BuildViewColumnsQuery(OracleSchemaPrivileges filter, string tableName, Action<StringBuilder, string, string> action) {
       if (_storage.ServerType == OracleServerType.OracleServer) {
         var sb = new StringBuilder();
 

@@ -46,7 +46,7 @@ namespace BackEnd.Tests.Devart
                 string tables = builder.BuildTablesQuery(granted, null);
                 // A callback's "AND ..." restricts both the user's own and the granted views.
                 string views = builder.BuildViewsQuery(granted, (sb, owner, name) => sb.Append("\r\nAND " + name + " <> 'X'"));
-                string viewColumns = builder.BuildDataTypeCase(granted, "ORDERS_V", (sb, owner, name) => sb.Append("\r\nAND " + name + " = 'ORDERS_V'"));
+                string viewColumns = builder.BuildViewColumnsQuery(granted, "ORDERS_V", (sb, owner, name) => sb.Append("\r\nAND " + name + " = 'ORDERS_V'"));
 
                 Assert.Contains("(OWNER = USER OR\r\n(OWNER = 'SALES' AND TABLE_NAME IN ('ORDERS')))", tables);
                 Assert.DoesNotContain("ORDERS_V", tables);
