@@ -48,14 +48,14 @@ namespace Devart.Data.Oracle.Entity {
     public string BuildTablesQuery(OracleSchemaPrivileges filter, Action<StringBuilder, string, string> action) {
       var sb = new StringBuilder();
 
-      string limitation, owner, tableName;
+      string queryTemplate, owner, tableName;
       if (_storage.ServerType == OracleServerType.OracleServer) {
-        limitation = EdmWizard.SchemaQueries.OracleTablesListQuery;
+        queryTemplate = EdmWizard.SchemaQueries.OracleTablesListQuery;
         owner = "OWNER";
         tableName = "TABLE_NAME";
       }
       else if (_storage.ServerType == OracleServerType.Sql92) {
-        limitation = EdmWizard.SchemaQueries.Sql92TablesListQuery;
+        queryTemplate = EdmWizard.SchemaQueries.Sql92TablesListQuery;
         owner = "RTRIM(TBLOWNER)";
         tableName = "RTRIM(TBLNAME)";
       }
@@ -101,7 +101,7 @@ namespace Devart.Data.Oracle.Entity {
 
       // The template is used as a composite format string, so any literal braces it holds must
       // already be doubled; the filter text is substituted as argument {0}.
-      return String.Format(limitation, sb);
+      return String.Format(queryTemplate, sb);
     }
 
     /// <summary>
@@ -115,13 +115,13 @@ namespace Devart.Data.Oracle.Entity {
 
       string owner = "OWNER";
       string viewName;
-      string limitation;
+      string queryTemplate;
       if (_storage.ServerType == OracleServerType.OracleServer) {
-        limitation = EdmWizard.SchemaQueries.OracleViewsListQuery;
+        queryTemplate = EdmWizard.SchemaQueries.OracleViewsListQuery;
         viewName = "VIEW_NAME";
       }
       else if (_storage.ServerType == OracleServerType.Sql92) {
-        limitation = EdmWizard.SchemaQueries.Sql92ViewsListQuery;
+        queryTemplate = EdmWizard.SchemaQueries.Sql92ViewsListQuery;
         viewName = "NAME";
       }
       else
@@ -161,7 +161,7 @@ namespace Devart.Data.Oracle.Entity {
         action(sb, owner, viewName);
       }
 
-      return String.Format(limitation, sb);
+      return String.Format(queryTemplate, sb);
     }
 
     /// <summary>
@@ -216,18 +216,18 @@ namespace Devart.Data.Oracle.Entity {
 
       // The arguments below fill placeholders {1} to {4} of the columns template: the type CASE
       // branches, the extra joins, and the identity and computed flags.
-      string limitation,
+      string queryTemplate,
              dataType,
-             additionalIdentityColumns,
+             spatialDataType,
              join, idCol,
              identity, isComputed;
 
       if (_storage.ServerType == OracleServerType.OracleServer) {
-        limitation = EdmWizard.SchemaQueries.OracleColumnsListQuery;
+        queryTemplate = EdmWizard.SchemaQueries.OracleColumnsListQuery;
         // The number CASE branches come first and the SDO_GEOMETRY branch is concatenated after
         // them into the same CASE expression.
         dataType = this.PrepareTypeConversion(this.NumberMappings, "DATA_TYPE", "DATA_PRECISION", "DATA_SCALE", false);
-        additionalIdentityColumns = DbTypeConversionWithGeography("DATA_TYPE");
+        spatialDataType = DbTypeConversionWithGeography("DATA_TYPE");
 
         switch (_spatialMode) {
           case SpatialDataMode.Geometry:
@@ -257,9 +257,9 @@ namespace Devart.Data.Oracle.Entity {
         }
       }
       else if (_storage.ServerType == OracleServerType.Sql92) {
-        limitation = EdmWizard.SchemaQueries.Sql92ColumnsListQuery;
+        queryTemplate = EdmWizard.SchemaQueries.Sql92ColumnsListQuery;
         dataType = this.PrepareTypeConversion(this.NumberMappings, "COLS.COLTYPE", "COLS.SYS9", "COLS.SYS10", false);
-        additionalIdentityColumns = String.Empty;
+        spatialDataType = String.Empty;
         join = String.Empty;
         identity = "0";
         isComputed = "0";
@@ -268,9 +268,9 @@ namespace Devart.Data.Oracle.Entity {
       else
         throw OracleExceptionHelper.GetNotSupportedException(_storage.ServerType);
 
-      return String.Format(limitation,
+      return String.Format(queryTemplate,
                            sb,
-                           dataType + additionalIdentityColumns,
+                           dataType + spatialDataType,
                            join + idCol,
                            identity,
                            isComputed);
@@ -309,9 +309,9 @@ namespace Devart.Data.Oracle.Entity {
         }
 
         string dataType = this.PrepareTypeConversion(this.NumberMappings, "DATA_TYPE", "DATA_PRECISION", "DATA_SCALE", false);
-        string additionalIdentityColumns = DbTypeConversion("DATA_TYPE");
+        string spatialDataType = DbTypeConversion("DATA_TYPE");
 
-        return String.Format(EdmWizard.SchemaQueries.OracleViewColumnsListQuery, sb, dataType + additionalIdentityColumns);
+        return String.Format(EdmWizard.SchemaQueries.OracleViewColumnsListQuery, sb, dataType + spatialDataType);
       } else if (_storage.ServerType == OracleServerType.Sql92) {
         return EdmWizard.SchemaQueries.Sql92ViewColumnsListQuery;
       } else
