@@ -365,13 +365,13 @@ namespace Devart.Data.Oracle.Entity {
 
       var sb = new StringBuilder(1024);
 
-      var zeroOrOnlyPositive = numberMappings.Where(item => item.ValueType == typeof(Boolean) && item.FromPrecision == 1 && item.ToPrecision == 1).FirstOrDefault();
+      var booleanMapping = numberMappings.Where(item => item.ValueType == typeof(Boolean) && item.FromPrecision == 1 && item.ToPrecision == 1).FirstOrDefault();
       // A float mapping reaching precision 38 also decides the type of NUMBER columns with no
       // precision and no scale.
-      var maxDigits = numberMappings.Where(item => item.NumberType == OracleNumberType.Float && item.ToPrecision == 38).FirstOrDefault();
+      var fullPrecisionFloatMapping = numberMappings.Where(item => item.NumberType == OracleNumberType.Float && item.ToPrecision == 38).FirstOrDefault();
 
-      if (zeroOrOnlyPositive != null)
-        sb.AppendLine(this.GetSpecialCase(zeroOrOnlyPositive, typeColumnName, precisionColumnName, scaleColumnName, numberText));
+      if (booleanMapping != null)
+        sb.AppendLine(this.GetSpecialCase(booleanMapping, typeColumnName, precisionColumnName, scaleColumnName, numberText));
       foreach (var mapping in numberMappings) {
         if (mapping.ValueType != typeof(Boolean))
           sb.AppendLine(this.GetSpecialCase(mapping, typeColumnName, precisionColumnName, scaleColumnName, numberText));
@@ -380,7 +380,7 @@ namespace Devart.Data.Oracle.Entity {
         if (mapping.ValueType != typeof(Boolean))
           sb.AppendLine(this.GetGenericCase(mapping, typeColumnName, precisionColumnName, scaleColumnName, numberText));
       }
-      if (maxDigits != null) {
+      if (fullPrecisionFloatMapping != null) {
         sb.Append("  WHEN ");
         sb.Append(typeColumnName);
         sb.Append(SqlSyntax.Instance.Equals);
@@ -392,7 +392,7 @@ namespace Devart.Data.Oracle.Entity {
         sb.Append(scaleColumnName);
         sb.Append(nullScalePattern);
         sb.Append(" THEN '");
-        sb.Append(this.GetTypeName(maxDigits.ValueType));
+        sb.Append(this.GetTypeName(fullPrecisionFloatMapping.ValueType));
         sb.AppendLine("'");
       }
       sb.Append("  WHEN ");
@@ -420,8 +420,8 @@ namespace Devart.Data.Oracle.Entity {
     /// </summary>
     private OracleNumberMappingCollection PrepareNumberMappings(OracleNumberMappingCollection otherMappings, OracleNumberMappingCollection defaultNumberMappings) {
       var mappings = new OracleNumberMappingCollection();
-      bool isMmCustom = (otherMappings != null) && (otherMappings.Count > 0);
-      if (isMmCustom) {
+      bool useCustomMappings = (otherMappings != null) && (otherMappings.Count > 0);
+      if (useCustomMappings) {
         // Only integer or float mappings to the listed CLR types are kept; if none qualify the
         // defaults are returned unchanged.
         var storageCustoms = otherMappings.Where(item =>
@@ -437,12 +437,12 @@ namespace Devart.Data.Oracle.Entity {
           (item.ValueType == typeof(Double)) ||
           (item.ValueType == typeof(Decimal)))).ToList();
         if (storageCustoms.Count == 0) // Don't use custom mapping
-          isMmCustom = false;
+          useCustomMappings = false;
         else
           mappings.AddRange(storageCustoms);
       }
       mappings.AddRange(defaultNumberMappings);
-      if (isMmCustom == false)
+      if (useCustomMappings == false)
         return mappings;
 
       // Slots 0..38 hold one type per precision; ToPrecision is clamped to 38 so larger bounds
@@ -482,12 +482,12 @@ namespace Devart.Data.Oracle.Entity {
           mappings.Add(mapping);
         }
         else if ((precision == types.Count - 1) && (currentType != null)) {
-          var showAsDefault = lastUsed == null;
+          var startsNewRun = lastUsed == null;
           var mapping = new OracleNumberMapping();
           mapping.NumberType = numberType;
-          mapping.FromPrecision = showAsDefault ? precision : lastFrom;
+          mapping.FromPrecision = startsNewRun ? precision : lastFrom;
           mapping.ToPrecision = precision;
-          mapping.ValueType = showAsDefault ? currentType : lastUsed;
+          mapping.ValueType = startsNewRun ? currentType : lastUsed;
           mappings.Add(mapping);
         }
         // Also resetting on null keeps lastFrom at the first slot of each new run.
