@@ -9,7 +9,6 @@ namespace Devart.Data.Oracle.Entity {
   /// <summary>
   /// This class helps to build schema related queries.
   /// </summary>
-  [System.Reflection.DefaultMemberAttribute("Item")]
   internal class OracleSchemaPrivileges {
     private PrivilegeFlags _userPrivileges;
     private List<SelectTable> _selectableTables;
