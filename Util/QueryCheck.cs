@@ -29,14 +29,14 @@ namespace Util
             return true;
         }
 
-        public static bool IsColumnNameValid(dynamic queryColunmName, out string errorMessage)
+        public static bool IsColumnNameValid(dynamic queryRow, out string errorMessage)
         {
             errorMessage = string.Empty;
 
-            if (queryColunmName == null)
+            if (queryRow == null)
                 return true;
 
-            foreach (PropertyDescriptor descriptor in TypeDescriptor.GetProperties(queryColunmName))
+            foreach (PropertyDescriptor descriptor in TypeDescriptor.GetProperties(queryRow))
             {
                 if (IsProtectedColunmName(descriptor.DisplayName.ToUpper()))
                 {
