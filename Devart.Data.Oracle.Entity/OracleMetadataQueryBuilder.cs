@@ -48,14 +48,14 @@ namespace Devart.Data.Oracle.Entity {
     public string BuildTablesQuery(OracleSchemaPrivileges filter, Action<StringBuilder, string, string> action) {
       var sb = new StringBuilder();
 
-      string limitation, owner, tableName;
+      string queryTemplate, owner, tableName;
       if (_storage.ServerType == OracleServerType.OracleServer) {
-        limitation = EdmWizard.SchemaQueries.OracleTablesListQuery;
+        queryTemplate = EdmWizard.SchemaQueries.OracleTablesListQuery;
         owner = "OWNER";
         tableName = "TABLE_NAME";
       }
       else if (_storage.ServerType == OracleServerType.Sql92) {
-        limitation = EdmWizard.SchemaQueries.Sql92TablesListQuery;
+        queryTemplate = EdmWizard.SchemaQueries.Sql92TablesListQuery;
         owner = "RTRIM(TBLOWNER)";
         tableName = "RTRIM(TBLNAME)";
       }
@@ -101,7 +101,7 @@ namespace Devart.Data.Oracle.Entity {
 
       // The template is used as a composite format string, so any literal braces it holds must
       // already be doubled; the filter text is substituted as argument {0}.
-      return String.Format(limitation, sb);
+      return String.Format(queryTemplate, sb);
     }
 
     /// <summary>
@@ -115,13 +115,13 @@ namespace Devart.Data.Oracle.Entity {
 
       string owner = "OWNER";
       string viewName;
-      string limitation;
+      string queryTemplate;
       if (_storage.ServerType == OracleServerType.OracleServer) {
-        limitation = EdmWizard.SchemaQueries.OracleViewsListQuery;
+        queryTemplate = EdmWizard.SchemaQueries.OracleViewsListQuery;
         viewName = "VIEW_NAME";
       }
       else if (_storage.ServerType == OracleServerType.Sql92) {
-        limitation = EdmWizard.SchemaQueries.Sql92ViewsListQuery;
+        queryTemplate = EdmWizard.SchemaQueries.Sql92ViewsListQuery;
         viewName = "NAME";
       }
       else
@@ -161,7 +161,7 @@ namespace Devart.Data.Oracle.Entity {
         action(sb, owner, viewName);
       }
 
-      return String.Format(limitation, sb);
+      return String.Format(queryTemplate, sb);
     }
 
     /// <summary>
@@ -216,18 +216,18 @@ namespace Devart.Data.Oracle.Entity {
 
       // The arguments below fill placeholders {1} to {4} of the columns template: the type CASE
       // branches, the extra joins, and the identity and computed flags.
-      string limitation,
+      string queryTemplate,
              dataType,
-             additionalIdentityColumns,
+             spatialDataType,
              join, idCol,
              identity, isComputed;
 
       if (_storage.ServerType == OracleServerType.OracleServer) {
-        limitation = EdmWizard.SchemaQueries.OracleColumnsListQuery;
+        queryTemplate = EdmWizard.SchemaQueries.OracleColumnsListQuery;
         // The number CASE branches come first and the SDO_GEOMETRY branch is concatenated after
         // them into the same CASE expression.
         dataType = this.PrepareTypeConversion(this.NumberMappings, "DATA_TYPE", "DATA_PRECISION", "DATA_SCALE", false);
-        additionalIdentityColumns = DbTypeConversionWithGeography("DATA_TYPE");
+        spatialDataType = DbTypeConversionWithGeography("DATA_TYPE");
 
         switch (_spatialMode) {
           case SpatialDataMode.Geometry:
@@ -257,9 +257,9 @@ namespace Devart.Data.Oracle.Entity {
         }
       }
       else if (_storage.ServerType == OracleServerType.Sql92) {
-        limitation = EdmWizard.SchemaQueries.Sql92ColumnsListQuery;
+        queryTemplate = EdmWizard.SchemaQueries.Sql92ColumnsListQuery;
         dataType = this.PrepareTypeConversion(this.NumberMappings, "COLS.COLTYPE", "COLS.SYS9", "COLS.SYS10", false);
-        additionalIdentityColumns = String.Empty;
+        spatialDataType = String.Empty;
         join = String.Empty;
         identity = "0";
         isComputed = "0";
@@ -268,9 +268,9 @@ namespace Devart.Data.Oracle.Entity {
       else
         throw OracleExceptionHelper.GetNotSupportedException(_storage.ServerType);
 
-      return String.Format(limitation,
+      return String.Format(queryTemplate,
                            sb,
-                           dataType + additionalIdentityColumns,
+                           dataType + spatialDataType,
                            join + idCol,
                            identity,
                            isComputed);
@@ -283,7 +283,7 @@ namespace Devart.Data.Oracle.Entity {
     /// <param name="tableName">Name of a table or view.</param>
     /// <param name="action">Allows to modify query inside.</param>
     /// <returns>SQL query.</returns>
-    public string BuildDataTypeCase(OracleSchemaPrivileges filter, string tableName, Action<StringBuilder, string, string> action) {
+    public string BuildViewColumnsQuery(OracleSchemaPrivileges filter, string tableName, Action<StringBuilder, string, string> action) {
       if (_storage.ServerType == OracleServerType.OracleServer) {
         var sb = new StringBuilder();
 
@@ -309,9 +309,9 @@ namespace Devart.Data.Oracle.Entity {
         }
 
         string dataType = this.PrepareTypeConversion(this.NumberMappings, "DATA_TYPE", "DATA_PRECISION", "DATA_SCALE", false);
-        string additionalIdentityColumns = DbTypeConversion("DATA_TYPE");
+        string spatialDataType = DbTypeConversion("DATA_TYPE");
 
-        return String.Format(EdmWizard.SchemaQueries.OracleViewColumnsListQuery, sb, dataType + additionalIdentityColumns);
+        return String.Format(EdmWizard.SchemaQueries.OracleViewColumnsListQuery, sb, dataType + spatialDataType);
       } else if (_storage.ServerType == OracleServerType.Sql92) {
         return EdmWizard.SchemaQueries.Sql92ViewColumnsListQuery;
       } else
@@ -365,13 +365,13 @@ namespace Devart.Data.Oracle.Entity {
 
       var sb = new StringBuilder(1024);
 
-      var zeroOrOnlyPositive = numberMappings.Where(item => item.ValueType == typeof(Boolean) && item.FromPrecision == 1 && item.ToPrecision == 1).FirstOrDefault();
+      var booleanMapping = numberMappings.Where(item => item.ValueType == typeof(Boolean) && item.FromPrecision == 1 && item.ToPrecision == 1).FirstOrDefault();
       // A float mapping reaching precision 38 also decides the type of NUMBER columns with no
       // precision and no scale.
-      var maxDigits = numberMappings.Where(item => item.NumberType == OracleNumberType.Float && item.ToPrecision == 38).FirstOrDefault();
+      var fullPrecisionFloatMapping = numberMappings.Where(item => item.NumberType == OracleNumberType.Float && item.ToPrecision == 38).FirstOrDefault();
 
-      if (zeroOrOnlyPositive != null)
-        sb.AppendLine(this.GetSpecialCase(zeroOrOnlyPositive, typeColumnName, precisionColumnName, scaleColumnName, numberText));
+      if (booleanMapping != null)
+        sb.AppendLine(this.GetSpecialCase(booleanMapping, typeColumnName, precisionColumnName, scaleColumnName, numberText));
       foreach (var mapping in numberMappings) {
         if (mapping.ValueType != typeof(Boolean))
           sb.AppendLine(this.GetSpecialCase(mapping, typeColumnName, precisionColumnName, scaleColumnName, numberText));
@@ -380,7 +380,7 @@ namespace Devart.Data.Oracle.Entity {
         if (mapping.ValueType != typeof(Boolean))
           sb.AppendLine(this.GetGenericCase(mapping, typeColumnName, precisionColumnName, scaleColumnName, numberText));
       }
-      if (maxDigits != null) {
+      if (fullPrecisionFloatMapping != null) {
         sb.Append("  WHEN ");
         sb.Append(typeColumnName);
         sb.Append(SqlSyntax.Instance.Equals);
@@ -392,7 +392,7 @@ namespace Devart.Data.Oracle.Entity {
         sb.Append(scaleColumnName);
         sb.Append(nullScalePattern);
         sb.Append(" THEN '");
-        sb.Append(this.GetTypeName(maxDigits.ValueType));
+        sb.Append(this.GetTypeName(fullPrecisionFloatMapping.ValueType));
         sb.AppendLine("'");
       }
       sb.Append("  WHEN ");
@@ -420,8 +420,8 @@ namespace Devart.Data.Oracle.Entity {
     /// </summary>
     private OracleNumberMappingCollection PrepareNumberMappings(OracleNumberMappingCollection otherMappings, OracleNumberMappingCollection defaultNumberMappings) {
       var mappings = new OracleNumberMappingCollection();
-      bool isMmCustom = (otherMappings != null) && (otherMappings.Count > 0);
-      if (isMmCustom) {
+      bool useCustomMappings = (otherMappings != null) && (otherMappings.Count > 0);
+      if (useCustomMappings) {
         // Only integer or float mappings to the listed CLR types are kept; if none qualify the
         // defaults are returned unchanged.
         var storageCustoms = otherMappings.Where(item =>
@@ -437,12 +437,12 @@ namespace Devart.Data.Oracle.Entity {
           (item.ValueType == typeof(Double)) ||
           (item.ValueType == typeof(Decimal)))).ToList();
         if (storageCustoms.Count == 0) // Don't use custom mapping
-          isMmCustom = false;
+          useCustomMappings = false;
         else
           mappings.AddRange(storageCustoms);
       }
       mappings.AddRange(defaultNumberMappings);
-      if (isMmCustom == false)
+      if (useCustomMappings == false)
         return mappings;
 
       // Slots 0..38 hold one type per precision; ToPrecision is clamped to 38 so larger bounds
@@ -482,12 +482,12 @@ namespace Devart.Data.Oracle.Entity {
           mappings.Add(mapping);
         }
         else if ((precision == types.Count - 1) && (currentType != null)) {
-          var showAsDefault = lastUsed == null;
+          var startsNewRun = lastUsed == null;
           var mapping = new OracleNumberMapping();
           mapping.NumberType = numberType;
-          mapping.FromPrecision = showAsDefault ? precision : lastFrom;
+          mapping.FromPrecision = startsNewRun ? precision : lastFrom;
           mapping.ToPrecision = precision;
-          mapping.ValueType = showAsDefault ? currentType : lastUsed;
+          mapping.ValueType = startsNewRun ? currentType : lastUsed;
           mappings.Add(mapping);
         }
         // Also resetting on null keeps lastFrom at the first slot of each new run.
