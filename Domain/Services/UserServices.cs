@@ -109,8 +109,8 @@ namespace Domain.Services
                 Notify(TranslateMessages.Translate("Usuario_nao_localizado", language));
                 return;
             }
-            User userNew = _userRepository.Search(c => c.Id == user.Id).Result.First();
-            user.ChangeAvantar(userNew.Avatar);
+            User storedUser = _userRepository.Search(c => c.Id == user.Id).Result.First();
+            user.ChangeAvantar(storedUser.Avatar);
             await _userRepository.Update(user);
         }
 
@@ -243,15 +243,15 @@ namespace Domain.Services
                 var body = _emailLayoutRepository.SelectBy("change-password", language)?.HtmlBody;
                 body = body.Replace("{user}", user.Name);
 
-                byte[] charpass = SendMail(user, url, language, body, "Corpo_Email_Esqueci_senha");
-                LinkChangePassword l = new LinkChangePassword();
-                l.Link = url;
-                l.GenerationDate = DateTime.Now;
-                l.User = user;
-                l.Acessed = 0;
-                await _linkChangePasswordRepository.Add(l);
+                byte[] token = SendMail(user, url, language, body, "Corpo_Email_Esqueci_senha");
+                LinkChangePassword link = new LinkChangePassword();
+                link.Link = url;
+                link.GenerationDate = DateTime.Now;
+                link.User = user;
+                link.Acessed = 0;
+                await _linkChangePasswordRepository.Add(link);
 
-                return charpass;
+                return token;
             }
             catch (Exception e)
             {
@@ -295,18 +295,18 @@ namespace Domain.Services
                 }
 
                 // Envia link para alteração de senha do usuário
-                var body2 = _emailLayoutRepository.SelectBy("change-password", language)?.HtmlBody;
+                var linkBody = _emailLayoutRepository.SelectBy("change-password", language)?.HtmlBody;
 
-                body2 = body2.Replace("{user}", user.Name);
+                linkBody = linkBody.Replace("{user}", user.Name);
 
-                SendMail(user, url, language, body2, "Corpo_Email_Esqueci_senha");
+                SendMail(user, url, language, linkBody, "Corpo_Email_Esqueci_senha");
 
-                LinkChangePassword l = new LinkChangePassword();
-                l.Link = url;
-                l.GenerationDate = DateTime.Now;
-                l.User = user;
-                l.Acessed = 0;
-                await _linkChangePasswordRepository.Add(l);
+                LinkChangePassword link = new LinkChangePassword();
+                link.Link = url;
+                link.GenerationDate = DateTime.Now;
+                link.User = user;
+                link.Acessed = 0;
+                await _linkChangePasswordRepository.Add(link);
 
                 return true;
             }
@@ -323,17 +323,17 @@ namespace Domain.Services
 
         private byte[] SendMail(User user, string url, int language, string body, string subject)
         {
-            byte[] charpass = Cryptography.Crypto.Encrypt(user.Id + "-" + DateTime.Now.ToString());
-            string urlToken = "";
+            byte[] token = Cryptography.Crypto.Encrypt(user.Id + "-" + DateTime.Now.ToString());
+            string emailBody = "";
             if (string.IsNullOrEmpty(url))
             {
-                urlToken = body;
+                emailBody = body;
             }
             else
             {
-                urlToken = TranslateMessages.Translate(body, language) + " " + url + "/login/change-password/" + Convert.ToBase64String(charpass).Replace("/", "%2F").Replace("=", "%3D");
+                emailBody = TranslateMessages.Translate(body, language) + " " + url + "/login/change-password/" + Convert.ToBase64String(token).Replace("/", "%2F").Replace("=", "%3D");
                 // Alteração de senha provisória
-                urlToken = body.Replace("{url_reset}", url + "/login/change-password/" + Convert.ToBase64String(charpass).Replace("/", "%2F").Replace("=", "%3D"));
+                emailBody = body.Replace("{url_reset}", url + "/login/change-password/" + Convert.ToBase64String(token).Replace("/", "%2F").Replace("=", "%3D"));
             }
 
             Util.Email.Email.SendEmail(new EmailDto()
@@ -341,7 +341,7 @@ namespace Domain.Services
                 FromEmail = user.Company.SmtpEmail,
                 ToEmail = user.Email,
                 Subject = TranslateMessages.Translate(subject, language),
-                Body = urlToken,
+                Body = emailBody,
                 awsAccessKeyId = _configuration?["AwsSes:AwsAccessKeyId"],
                 awsSecretAccessKey = _configuration?["AwsSes:AwsSecretAccessKey"],
 
@@ -354,7 +354,7 @@ namespace Domain.Services
                 }
             });
 
-            return charpass;
+            return token;
         }
 
         public async Task UpdateStatus(bool status, int userId, int language)
