@@ -205,7 +205,7 @@ namespace Domain.Services
                 bool passwordIsValid = true;
 
                 //Verifica se já existe esta senha registrada para este usuário
-                if (user.BlockPasswordRepeat != 0)
+                if (user.BlockPasswordRepeat != BlockPasswordRepeat.never)
                     passwordIsValid = _userRepository.ValidPasswordHistory(user, password);
 
                 if (passwordIsValid)
