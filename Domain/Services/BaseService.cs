@@ -35,14 +35,14 @@ namespace Domain.Services
         /// Returns true when the entity passes; otherwise it sends every error to the notifier and
         /// returns false without throwing.
         /// </summary>
-        protected bool PerfomValidation<TV, TE>(TV validation, TE entity) where TV : AbstractValidator<TE> where TE : Entity
+        protected bool PerfomValidation<TV, TE>(TV validator, TE entity) where TV : AbstractValidator<TE> where TE : Entity
         {
-            var validator = validation.Validate(entity);
+            var validationResult = validator.Validate(entity);
 
-            if (validator.IsValid)
+            if (validationResult.IsValid)
                 return true;
 
-            Notify(validator);
+            Notify(validationResult);
 
             return false;
         }
