@@ -20,15 +20,15 @@ namespace Domain.Services
 
         public List<DashboardFiltersGroupDTO> GetFilters(int companyId, int id)
         {
-            List<DashboardFiltersGroupDTO> filters = new List<DashboardFiltersGroupDTO>();
+            List<DashboardFiltersGroupDTO> slideshowFiltersGroup = new List<DashboardFiltersGroupDTO>();
 
-            var list = _slideshowRepository.SelectSlideshowFilters(companyId, id).ToList();
-            foreach (var filter in list)
+            var filters = _slideshowRepository.SelectSlideshowFilters(companyId, id).ToList();
+            foreach (var filter in filters)
             {
                 List<FilterPresentationDTO> presentationList = new List<FilterPresentationDTO>();
                 if (filter.DataType.ToUpper() == "SUBSELECT")
                 {
-                    list.Where(c => c.Label == filter.Label && c.DataSourceId == filter.DataSourceId)
+                    filters.Where(c => c.Label == filter.Label && c.DataSourceId == filter.DataSourceId)
                         .ToList()
                         .ForEach(c =>
                         {
@@ -41,9 +41,9 @@ namespace Domain.Services
                             });
                         });
 
-                    if (!filters.Exists(c => c.Label == filter.Label && c.DataSourceId == filter.DataSourceId))
+                    if (!slideshowFiltersGroup.Exists(c => c.Label == filter.Label && c.DataSourceId == filter.DataSourceId))
                     {
-                        filters.Add(new DashboardFiltersGroupDTO()
+                        slideshowFiltersGroup.Add(new DashboardFiltersGroupDTO()
                         {
                             Label = filter.Label,
                             Alias = filter.Alias,
@@ -56,7 +56,7 @@ namespace Domain.Services
                 }
                 else
                 {
-                    list.Where(c => c.Label == filter.Label && c.DataType == filter.DataType)
+                    filters.Where(c => c.Label == filter.Label && c.DataType == filter.DataType)
                         .ToList()
                         .ForEach(c =>
                         {
@@ -69,9 +69,9 @@ namespace Domain.Services
                             });
                         });
 
-                    if (!filters.Exists(c => c.Label == filter.Label && c.DataType == filter.DataType))
+                    if (!slideshowFiltersGroup.Exists(c => c.Label == filter.Label && c.DataType == filter.DataType))
                     {
-                        filters.Add(new DashboardFiltersGroupDTO()
+                        slideshowFiltersGroup.Add(new DashboardFiltersGroupDTO()
                         {
                             Label = filter.Label,
                             Alias = filter.Alias,
@@ -83,7 +83,7 @@ namespace Domain.Services
                 }
             }
 
-            return filters;
+            return slideshowFiltersGroup;
         }
     }
 }
