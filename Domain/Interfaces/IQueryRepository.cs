@@ -10,7 +10,7 @@ namespace Domain.Interfaces
     {
         Task<Query> SelectForId(int companyId, int id);
         Task<Query> Update(int companyId, Query query);
-        Task<Query> Add(int companyId, Query dataSource);
+        Task<Query> Add(int companyId, Query query);
         /// <summary>
         /// Delete takes a language id as well.
         /// </summary>
