@@ -17,11 +17,11 @@ namespace Domain.Classes
         /// Decrypts the token into space-separated parts: the login first, then the date and time.
         /// Returns the login when the token is valid, or an empty string after notifying otherwise.
         /// </summary>
-        public string Analysis(byte[] values, int language)
+        public string Analysis(byte[] token, int language)
         {
             //validar data e hora com o token repassado
             var culture = new CultureInfo("en-US");
-            var strValues = Cryptography.Crypto.Decrypt(values);
+            var strValues = Cryptography.Crypto.Decrypt(token);
 
             var vetorValues = strValues.Split(' ');
 

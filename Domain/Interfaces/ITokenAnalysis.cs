@@ -1,10 +1,11 @@
 namespace Domain.Interfaces
 {
     /// <summary>
-    /// Analyses a byte payload and returns a message in the given language.
+    /// Checks an encrypted login token and returns its login, or an empty string when it is not
+    /// valid; messages are in the given language.
     /// </summary>
     public interface ITokenAnalysis
     {
-        string Analysis(byte[] values, int language);
+        string Analysis(byte[] token, int language);
     }
 }
