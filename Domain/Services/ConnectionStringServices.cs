@@ -186,9 +186,7 @@ namespace Domain.Services
                 _secretManagerCache = StartAwsSecretsCache();
 
             // Blocks on the async call, and the cache serves repeated calls within the TTL.
-            var secretsString = _secretManagerCache.GetSecretString(SecretName).Result;
-
-            return secretsString;
+            return _secretManagerCache.GetSecretString(SecretName).Result;
         }
 
         private string GetConnectionStringFromSecrets(string awsSecretsString, string connectionStringName, bool isChatGPT = false)
@@ -255,13 +253,11 @@ namespace Domain.Services
 
             // Both files are optional. The environment-specific file is added last, so its keys
             // override those in connections.json.
-            var configurationConnections = new ConfigurationBuilder()
+            return new ConfigurationBuilder()
                             .SetBasePath(Directory.GetCurrentDirectory())
                             .AddJsonFile("connections.json", optional: true, reloadOnChange: false)
                             .AddJsonFile($"connections.{environmentName}.json", optional: true, reloadOnChange: false)
                             .Build();
-
-           return configurationConnections;
         }
     }
 }

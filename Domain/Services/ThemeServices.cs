@@ -15,8 +15,7 @@ namespace Domain.Services
 
         public async Task<Theme> GetByName(string name)
         {
-            var themeReturn = (await _themeRepository.SelectAll()).FirstOrDefault(c => c.Name == name);
-            return themeReturn;
+            return (await _themeRepository.SelectAll()).FirstOrDefault(c => c.Name == name);
         }
     }
 }
