@@ -33,11 +33,10 @@ namespace Domain.DatabaseAiStartup
             var encryptedBytes = Crypto.Encrypt(configuration["AppSettings:adminPassword"]);
             var password = Convert.ToBase64String(encryptedBytes);
 
-            var theme = new Theme();
             var themes = await themeRepository.SelectAllForIdCompany(companyId);
             // Prefers the company's theme named "LIGHT" in any letter case and falls back to its
             // first theme; if the company has no themes, Theme ends up null.
-            theme = themes.Where(c => c.Name.ToUpper() == "LIGHT").FirstOrDefault();
+            var theme = themes.Where(c => c.Name.ToUpper() == "LIGHT").FirstOrDefault();
             if (theme == null)
                 theme = themes.FirstOrDefault();
 

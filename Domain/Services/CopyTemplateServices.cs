@@ -116,7 +116,7 @@ namespace Domain.Services
         /// </summary>
         private async Task<DataSource> GetDataSourceCompany(CopyTemplateDTO dtoToTransferData)
         {
-            var dataSourceCompany = new DataSource();
+            DataSource dataSourceCompany;
 
 
             //Se datasource foi informado

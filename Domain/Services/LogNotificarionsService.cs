@@ -125,7 +125,6 @@ namespace Domain.Services
                 }
                 Email.SendEmail(emailDto);
 
-                logNotification.Notifications = new();
                 logNotification.Notifications = notifications;
                 logNotification.TriggeringDatetime = DateTime.Now;
                 logNotification.Sucess = true;
@@ -156,7 +155,6 @@ namespace Domain.Services
             {
                 // The failure entry mirrors the success one, with the exception message as an
                 // error and Sucess false.
-                logNotification.Notifications = new();
                 logNotification.Notifications = notifications;
                 logNotification.TriggeringDatetime = DateTime.Now;
                 logNotification.Sucess = false;
