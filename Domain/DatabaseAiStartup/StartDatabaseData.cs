@@ -95,20 +95,20 @@ namespace Domain.DatabaseAiStartup
 
         public async Task<Domain.Classes.Company> CompanyStartData()
         {
-            var data = _companyRepository.SelectAll();
+            var companies = _companyRepository.SelectAll();
 
             // With one or more companies the first one returned is used, so theme, profile and
-            // user attach to data[0].
-            if (data?.Count() > 1)
+            // user attach to companies[0].
+            if (companies?.Count() > 1)
             {
-                Console.WriteLine("Company criada: " + data[0].Id);
-                return data[0];
+                Console.WriteLine("Company criada: " + companies[0].Id);
+                return companies[0];
             }
 
-            if (data?.Count() == 1)
+            if (companies?.Count() == 1)
             {
-                Console.WriteLine("Company criada: " + data[0].Id);
-                return data[0];
+                Console.WriteLine("Company criada: " + companies[0].Id);
+                return companies[0];
             }
             // The result is used without a null check, so Start reads company.Id and would throw
             // if Create returned null.
@@ -121,24 +121,24 @@ namespace Domain.DatabaseAiStartup
 
         public async Task MenuStartData()
         {
-            var data = _menuItemRepository.SelectAll();
-            if (data != null && data.Count() > 0) return;
+            var menuItems = _menuItemRepository.SelectAll();
+            if (menuItems != null && menuItems.Count() > 0) return;
             MenuItemStart menuStart = new MenuItemStart(_menuItemRepository);
             await menuStart.Create();
         }
 
         public async Task<Domain.Classes.Profile> ProfileStartData(int companyId)
         {
-            var data = await _profileRepository.SelectAll(companyId);
+            var profiles = await _profileRepository.SelectAll(companyId);
             // More than one profile for the company means the database was already started: the
             // first one is returned, and the user step then finds the company's users and adds none.
-            if (data != null && data.Count() > 1)
+            if (profiles != null && profiles.Count() > 1)
             {
-                return data.ToList()[0];
+                return profiles.ToList()[0];
             }
 
             // A single existing profile is reused, so its Id is the one the first user receives.
-            if (data != null && data.Count() == 1) return data.ToList()[0];
+            if (profiles != null && profiles.Count() == 1) return profiles.ToList()[0];
 
             ProfileStart profileStart = new ProfileStart(_profileRepository, _accessPermissionRepository);
             return await profileStart.Create(companyId);
@@ -148,8 +148,8 @@ namespace Domain.DatabaseAiStartup
         {
             // The theme check counts every theme, not only those of companyId, so any existing
             // theme skips creating one for this company.
-            var data = await _themeRepository.SelectAll();
-            if (data != null && data.Count() > 0) return;
+            var themes = await _themeRepository.SelectAll();
+            if (themes != null && themes.Count() > 0) return;
             ThemeStart themeStart = new ThemeStart(_themeRepository);
             await themeStart.Create(companyId);
         }
@@ -158,8 +158,8 @@ namespace Domain.DatabaseAiStartup
         {
             // Users are looked up by a company that holds only the Id; any user in that company
             // skips creating the first user.
-            var data = await _userRepository.SelectAll(new Domain.Classes.Company{Id = companyId});
-            if (data != null && data.Count() > 0) return;
+            var users = await _userRepository.SelectAll(new Domain.Classes.Company{Id = companyId});
+            if (users != null && users.Count() > 0) return;
             UserStart userStart = new UserStart(_userRepository, _themeRepository, _configuration);
             await userStart.Create(companyId, profileId);
         }
