@@ -1,7 +1,7 @@
 namespace Domain.Interfaces
 {
     /// <summary>
-    /// Sends a single e-mail synchronously and returns nothing.
+    /// Starts sending a single e-mail without waiting for it and returns nothing.
     /// </summary>
     public interface IEmailServices
     {
