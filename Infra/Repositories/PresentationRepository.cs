@@ -289,10 +289,10 @@ namespace Infra.Repositories
             strQuery.Append(" from \"Presentation\" p                                                      ");
             strQuery.Append(" Where \"Id\"=:id                                                             ");
             strQuery.Append(" And \"CompanyId\"=:companyId                                                 ");
-            using (OracleConnection oqr = new OracleConnection(connectionString))
+            using (OracleConnection connection = new OracleConnection(connectionString))
             {
-                oqr.Open();
-                var queryResult = oqr.Query<PresentationWithExternalDependencyDTO>(strQuery.ToString(), new
+                connection.Open();
+                var queryResult = connection.Query<PresentationWithExternalDependencyDTO>(strQuery.ToString(), new
                 {
                     companyId,
                     id
@@ -317,7 +317,7 @@ namespace Infra.Repositories
                 // Only dashboards and publish menus count as external dependencies; goals are not
                 // part of this flag.
                 queryResult.HasExternalDependency = queryResult.TotalDashboardPresentation > 0 || queryResult.TotalPublishMenu > 0 ? true : false;
-                oqr.Close();
+                connection.Close();
                 return queryResult;
             }
         }
@@ -370,10 +370,10 @@ namespace Infra.Repositories
                 strQuery.Append($" And \"Type\" in ({types}) ");
             }
 
-            using (OracleConnection oqr = new OracleConnection(connectionString))
+            using (OracleConnection connection = new OracleConnection(connectionString))
             {
-                oqr.Open();
-                var results = oqr.Query<PresentationWithExternalDependencyDTO>(strQuery.ToString(), new
+                connection.Open();
+                var results = connection.Query<PresentationWithExternalDependencyDTO>(strQuery.ToString(), new
                 {
                     companyId,
                     presentationName = filter.PresentationName
@@ -405,7 +405,7 @@ namespace Infra.Repositories
                     item.HasExternalDependency = item.TotalDashboardPresentation > 0 || item.TotalPublishMenu > 0 ? true : false;
                 }
 
-                oqr.Close();
+                connection.Close();
                 return results;
             }
         }

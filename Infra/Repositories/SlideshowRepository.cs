@@ -188,7 +188,7 @@ public class SlideshowRepository : ISlideshowRepository
     /// </summary>
     public IEnumerable<FilterAndDashboardDTO> SelectSlideshowFilters(int companyId, int slideshowId)
     {
-        var con = _context.Database.GetDbConnection().ConnectionString;
+        var connectionString = _context.Database.GetDbConnection().ConnectionString;
         var qsql = new StringBuilder();
 
         // Column aliases must equal FilterAndDashboardDTO property names for Dapper to map them.
@@ -208,7 +208,7 @@ public class SlideshowRepository : ISlideshowRepository
         qsql.Append(" Where d.\"CompanyId\"=:companyId                                             ");
         qsql.Append(" and   s.\"Id\"=:slideshowId                                                  ");
 
-        using (var connection = new OracleConnection(con))
+        using (var connection = new OracleConnection(connectionString))
         {
             connection.Open();
             // Dapper binds :companyId and :slideshowId from the anonymous object, so its property
