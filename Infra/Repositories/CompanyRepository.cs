@@ -89,8 +89,8 @@ public class CompanyRepository : ICompanyRepository
     /// </summary>
     public async Task<Company> Update(Company company)
     {
-        // A missing id leaves c null and the flag copies below throw.
-        var c = await SelectForId(company.Id);
+        // A missing id leaves storedCompany null and the flag copies below throw.
+        var storedCompany = await SelectForId(company.Id);
 
         //Caso a senha esteja vazia o sistema ira atualizar com a mesma senha
         if (string.IsNullOrEmpty(company.SmtpPassword))
@@ -98,8 +98,8 @@ public class CompanyRepository : ICompanyRepository
             company.SmtpPassword = SelectForIdWithSmtpPassword(company.Id).Result.SmtpPassword;
         }
 
-        company.IsAiSystemAdministrator = c.IsAiSystemAdministrator;
-        company.IsTemplateRepositoryCompany = c.IsTemplateRepositoryCompany;
+        company.IsAiSystemAdministrator = storedCompany.IsAiSystemAdministrator;
+        company.IsTemplateRepositoryCompany = storedCompany.IsTemplateRepositoryCompany;
 
         //Compatibilidade - pode acontecer do objeto AICompanyExtension ser nulo caso a empresa tenha sido criada antes do ultimo patch
         if (company.AICompanyExtension != null)
@@ -107,7 +107,7 @@ public class CompanyRepository : ICompanyRepository
             // Takes the stored extension's key so EF updates the existing row instead of one with
             // the incoming id; with none stored (no extension, or the unsaved default of key 0) the
             // incoming one is added as a new row.
-            company.AICompanyExtension.Id = c.AICompanyExtension?.Id ?? 0;
+            company.AICompanyExtension.Id = storedCompany.AICompanyExtension?.Id ?? 0;
             _context.Entry(company.AICompanyExtension).State = company.AICompanyExtension.Id == 0 ? EntityState.Added : EntityState.Modified;
         }
 
