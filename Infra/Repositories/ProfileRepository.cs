@@ -140,13 +140,13 @@ namespace Infra.Repositories
             {
                 if (access.MenuItem.URL != "companies")
                 {
-                    AccessPermission access2 = new AccessPermission();
-                    access2.MenuItem = new MenuItem();
+                    AccessPermission newAccess = new AccessPermission();
+                    newAccess.MenuItem = new MenuItem();
                     // This translates the name on the loaded menu item for display; Update attaches
                     // menu items unchanged, so the translated name is never saved.
                     access.MenuItem.Name = TranslateMessages.Translate(access.MenuItem.Name, idLanguage);
-                    access2.MenuItem = access.MenuItem;
-                    access2.PermissionRules = new List<PermissionRule>();
+                    newAccess.MenuItem = access.MenuItem;
+                    newAccess.PermissionRules = new List<PermissionRule>();
 
                     var createRule = access.PermissionRules.Where(c => c.Rule == "Create").FirstOrDefault();
                     var readRule = access.PermissionRules.Where(c => c.Rule == "Read").FirstOrDefault();
@@ -157,13 +157,13 @@ namespace Infra.Repositories
                     // Delete are added beside it and may be null if missing.
                     if (createRule != null)
                     {
-                        access2.PermissionRules.Add(createRule);
-                        access2.PermissionRules.Add(readRule);
-                        access2.PermissionRules.Add(updateRule);
-                        access2.PermissionRules.Add(deleteRule);
+                        newAccess.PermissionRules.Add(createRule);
+                        newAccess.PermissionRules.Add(readRule);
+                        newAccess.PermissionRules.Add(updateRule);
+                        newAccess.PermissionRules.Add(deleteRule);
 
-                        access2.Id = access.Id;
-                        newProfile.AccessPermissions.Add(access2);
+                        newAccess.Id = access.Id;
+                        newProfile.AccessPermissions.Add(newAccess);
                     }
 
                 }
@@ -255,13 +255,13 @@ namespace Infra.Repositories
             var allAccessPermissions = await accessPermissionRepository.SelectAllAccess();
             foreach (AccessPermission accessPermission in profile.AccessPermissions)
             {
-                foreach (AccessPermission menu in allAccessPermissions)
+                foreach (AccessPermission storedPermission in allAccessPermissions)
                 {
                     // Menu items are matched by name alone, so the profile's item is replaced with
                     // the stored one; when names repeat, the last match wins.
-                    if (accessPermission.MenuItem.Name.Equals(menu.MenuItem.Name))
+                    if (accessPermission.MenuItem.Name.Equals(storedPermission.MenuItem.Name))
                     {
-                        accessPermission.MenuItem = menu.MenuItem;
+                        accessPermission.MenuItem = storedPermission.MenuItem;
                     }
                 }
             }
