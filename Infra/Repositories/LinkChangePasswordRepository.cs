@@ -50,15 +50,15 @@ public class LinkChangePasswordRepository : ILinkChangePasswordRepository
     /// </summary>
     public async Task<LinkChangePassword> SelectForUserId(int idUser)
     {
-        var link = await _context.LinkChangePassword.AsNoTracking()
+        var links = await _context.LinkChangePassword.AsNoTracking()
             .Where(c => c.User.Id == idUser)
             .OrderByDescending(c => c.GenerationDate)
             .ToListAsync();
-        if (link.Count > 0)
+        if (links.Count > 0)
         {
-            link.FirstOrDefault().Acessed++;
-            await Update(link.FirstOrDefault());
-            return link.FirstOrDefault();
+            links.FirstOrDefault().Acessed++;
+            await Update(links.FirstOrDefault());
+            return links.FirstOrDefault();
         }
 
         return null;
