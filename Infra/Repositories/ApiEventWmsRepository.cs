@@ -17,13 +17,13 @@ namespace Infra.Repositories;
 public class ApiEventWmsRepository : IApiEventWmsRepository
 {
     protected IConfiguration _configuration;
-    private readonly ConnectionStringServices _connectionString;
+    private readonly ConnectionStringServices _connectionStringServices;
     protected INotifier _notifier;
-    public ApiEventWmsRepository(IConfiguration config, INotifier notifier, ConnectionStringServices connectionString)
+    public ApiEventWmsRepository(IConfiguration config, INotifier notifier, ConnectionStringServices connectionStringServices)
     {
         _configuration = config;
         _notifier = notifier;
-        _connectionString = connectionString;
+        _connectionStringServices = connectionStringServices;
     }
 
     /// <summary>
@@ -53,7 +53,7 @@ public class ApiEventWmsRepository : IApiEventWmsRepository
         // means off, and then the decrypted string is used as stored.
         if ((string.IsNullOrEmpty(onAiOnFenletoCloudFlag) ? "false" : _configuration["Configuration:AiOnFenletoCloud"]?.ToString()).ToUpper() == "TRUE")
         {
-            connectionString = _connectionString.GetConnectionString(connectionString, false);
+            connectionString = _connectionStringServices.GetConnectionString(connectionString, false);
         }
 
         // Checked after the cloud rewrite, so an empty result from either the company record or
@@ -174,7 +174,7 @@ public class ApiEventWmsRepository : IApiEventWmsRepository
 
         if ((string.IsNullOrEmpty(onAiOnFenletoCloudFlag) ? "false" : _configuration["Configuration:AiOnFenletoCloud"]?.ToString()).ToUpper() == "TRUE")
         {
-            connectionString = _connectionString.GetConnectionString(connectionString, false);
+            connectionString = _connectionStringServices.GetConnectionString(connectionString, false);
         }
 
         if (string.IsNullOrEmpty(connectionString))
