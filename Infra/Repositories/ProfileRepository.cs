@@ -33,8 +33,6 @@ namespace Infra.Repositories
                     .FirstOrDefault();
             }
 
-            List<MenuItem> MenuItems = new List<MenuItem>();
-
             // Setting the profile state to Added also marks its unattached references as Added, so
             // the loop below re-marks each permission and rule explicitly.
             _context.Entry(profile).State = Microsoft.EntityFrameworkCore.EntityState.Added;
@@ -75,13 +73,12 @@ namespace Infra.Repositories
         {
             // Loaded without tracking, so editing the returned profiles has no effect until they
             // are passed to Update.
-            var list = await _context.Profile
+            return await _context.Profile
                 .Include(c => c.Company)
                 .Include(c => c.AccessPermissions).ThenInclude(c => c.PermissionRules)
                 .Where(c => c.Company.Id == idCompany).AsNoTracking()
                 .Include(c => c.AccessPermissions)
                 .ToListAsync();
-            return list;
         }
 
         public IQueryable<Profile> SelectAllWithDependencies()

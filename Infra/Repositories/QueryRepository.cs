@@ -305,9 +305,7 @@ namespace Infra.Repositories
                .Include(c => c.Tags)
                .Include(c => c.Filters).ToListAsync();
 
-            var queriesWithDefaultValues = queries.Where(x => x.Filters.Count > 0 && x.Filters.Any(x => !string.IsNullOrEmpty(x.DefaultValue)));
-
-            return queriesWithDefaultValues;
+            return queries.Where(x => x.Filters.Count > 0 && x.Filters.Any(x => !string.IsNullOrEmpty(x.DefaultValue)));
         }
 
         public async Task<IEnumerable<Query>> SelectWithFilter(int companyId, QueryGridFilterDomainDTO filter)
@@ -390,7 +388,7 @@ namespace Infra.Repositories
         public async Task<IEnumerable<Query>> SelectQueryToUpdateProcessingCost()
         {
             DateTime dateLimitToCostExpire = DateTime.Now.AddDays(-30);
-            var queries = await _context.Query.AsNoTracking()
+            return await _context.Query.AsNoTracking()
                .Where(c => c.Company.Status == true && c.IsActive == true && c.DataSource.Provider.Id == 1
                && c.LastUpdateDate < dateLimitToCostExpire && c.CreationDate < dateLimitToCostExpire) // query should not to be executed in the last 30 days by the large amount of requests in processingCost
                .Include(c => c.Company)
@@ -399,8 +397,6 @@ namespace Infra.Repositories
                .Include(c => c.DataSource)
                .ThenInclude(c => c.Provider)
                .ToListAsync();
-
-            return queries;
         }
 
         public IEnumerable<Query> SelectActiveToCopy(int companyId) =>

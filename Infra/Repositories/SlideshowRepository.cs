@@ -176,9 +176,8 @@ public class SlideshowRepository : ISlideshowRepository
         {
             return null;
         }
-        var slideshow = _context.Slideshow.Where(c => c.Company.Id == companyId && c.TemplateId == templateId
+        return _context.Slideshow.Where(c => c.Company.Id == companyId && c.TemplateId == templateId
         ).AsNoTracking().FirstOrDefault();
-        return slideshow;
     }
 
     /// <summary>

@@ -75,7 +75,7 @@ namespace Infra.Repositories
 
         public async Task<User> SelectForUserName(string userName)
         {
-            var user = _context.User.AsNoTracking()
+            return _context.User.AsNoTracking()
                          .Where(c => c.UserName == userName || c.Email == userName)
                          .Include(c => c.Profile)
                          .ThenInclude(c => c.AccessPermissions)
@@ -89,8 +89,6 @@ namespace Infra.Repositories
                          .ThenInclude(c => c.Theme)
                          .Include(c => c.Company)
                          .FirstOrDefault();
-
-            return user;
         }
 
         public bool ValidUser(string username, string password)
