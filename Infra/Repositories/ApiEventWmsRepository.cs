@@ -47,11 +47,11 @@ public class ApiEventWmsRepository : IApiEventWmsRepository
 
         var connectionString = company.GetConnectionStringDecrypt();
 
-        var onAiOnFenletoCloudFlag = _configuration["Configuration:AiOnFenletoCloud"]?.ToString();
+        var onAiOnFenletoCloudFlag = _configuration["Configuration:AiOnFenletoCloud"];
 
         // The flag counts only when it is present and equals "true" in any case; missing or empty
         // means off, and then the decrypted string is used as stored.
-        if ((string.IsNullOrEmpty(onAiOnFenletoCloudFlag) ? "false" : _configuration["Configuration:AiOnFenletoCloud"]?.ToString()).ToUpper() == "TRUE")
+        if ((string.IsNullOrEmpty(onAiOnFenletoCloudFlag) ? "false" : _configuration["Configuration:AiOnFenletoCloud"]).ToUpper() == "TRUE")
         {
             connectionString = _connectionStringServices.GetConnectionString(connectionString, false);
         }
@@ -104,7 +104,7 @@ public class ApiEventWmsRepository : IApiEventWmsRepository
         sqlInsert.Append(" values (:ApiName,:ApiUrl,:CompanyId,:Token,:CreateUser,:CreateDate) ");
 
 
-        string? apiUrl = _configuration["ApiEvent:Url"]?.ToString();
+        string? apiUrl = _configuration["ApiEvent:Url"];
 
         if(string.IsNullOrEmpty(apiUrl))
         {
@@ -170,9 +170,9 @@ public class ApiEventWmsRepository : IApiEventWmsRepository
 
         var connectionString = company.GetConnectionStringDecrypt();
 
-        var onAiOnFenletoCloudFlag = _configuration["Configuration:AiOnFenletoCloud"]?.ToString();
+        var onAiOnFenletoCloudFlag = _configuration["Configuration:AiOnFenletoCloud"];
 
-        if ((string.IsNullOrEmpty(onAiOnFenletoCloudFlag) ? "false" : _configuration["Configuration:AiOnFenletoCloud"]?.ToString()).ToUpper() == "TRUE")
+        if ((string.IsNullOrEmpty(onAiOnFenletoCloudFlag) ? "false" : _configuration["Configuration:AiOnFenletoCloud"]).ToUpper() == "TRUE")
         {
             connectionString = _connectionStringServices.GetConnectionString(connectionString, false);
         }
