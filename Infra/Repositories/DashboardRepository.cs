@@ -171,7 +171,7 @@ namespace Infra.Repositories
                                     .ThenInclude(c => c.Profile)
                                 .Include(c => c.Presentations)
                                     .ThenInclude(c => c.Presentation)
-                            .ToList(); ;
+                            .ToList();
         }
         /// <summary>
         /// Returns null for a null or empty templateId without querying. Otherwise it returns the
