@@ -17,13 +17,13 @@ namespace Infra.Repositories;
 public class ApiEventWmsRepository : IApiEventWmsRepository
 {
     protected IConfiguration _configuration;
-    private readonly ConnectionStringServices _connectionString;
+    private readonly ConnectionStringServices _connectionStringServices;
     protected INotifier _notifier;
-    public ApiEventWmsRepository(IConfiguration config, INotifier notifier, ConnectionStringServices connectionString)
+    public ApiEventWmsRepository(IConfiguration config, INotifier notifier, ConnectionStringServices connectionStringServices)
     {
         _configuration = config;
         _notifier = notifier;
-        _connectionString = connectionString;
+        _connectionStringServices = connectionStringServices;
     }
 
     /// <summary>
@@ -47,13 +47,13 @@ public class ApiEventWmsRepository : IApiEventWmsRepository
 
         var connectionString = company.GetConnectionStringDecrypt();
 
-        var onAiOnFenletoCloudFlag = _configuration["Configuration:AiOnFenletoCloud"]?.ToString();
+        var onAiOnFenletoCloudFlag = _configuration["Configuration:AiOnFenletoCloud"];
 
         // The flag counts only when it is present and equals "true" in any case; missing or empty
         // means off, and then the decrypted string is used as stored.
-        if ((string.IsNullOrEmpty(onAiOnFenletoCloudFlag) ? "false" : _configuration["Configuration:AiOnFenletoCloud"]?.ToString()).ToUpper() == "TRUE")
+        if ((string.IsNullOrEmpty(onAiOnFenletoCloudFlag) ? "false" : _configuration["Configuration:AiOnFenletoCloud"]).ToUpper() == "TRUE")
         {
-            connectionString = _connectionString.GetConnectionString(connectionString, false);
+            connectionString = _connectionStringServices.GetConnectionString(connectionString, false);
         }
 
         // Checked after the cloud rewrite, so an empty result from either the company record or
@@ -104,7 +104,7 @@ public class ApiEventWmsRepository : IApiEventWmsRepository
         sqlInsert.Append(" values (:ApiName,:ApiUrl,:CompanyId,:Token,:CreateUser,:CreateDate) ");
 
 
-        string? apiUrl = _configuration["ApiEvent:Url"]?.ToString();
+        string? apiUrl = _configuration["ApiEvent:Url"];
 
         if(string.IsNullOrEmpty(apiUrl))
         {
@@ -170,11 +170,11 @@ public class ApiEventWmsRepository : IApiEventWmsRepository
 
         var connectionString = company.GetConnectionStringDecrypt();
 
-        var onAiOnFenletoCloudFlag = _configuration["Configuration:AiOnFenletoCloud"]?.ToString();
+        var onAiOnFenletoCloudFlag = _configuration["Configuration:AiOnFenletoCloud"];
 
-        if ((string.IsNullOrEmpty(onAiOnFenletoCloudFlag) ? "false" : _configuration["Configuration:AiOnFenletoCloud"]?.ToString()).ToUpper() == "TRUE")
+        if ((string.IsNullOrEmpty(onAiOnFenletoCloudFlag) ? "false" : _configuration["Configuration:AiOnFenletoCloud"]).ToUpper() == "TRUE")
         {
-            connectionString = _connectionString.GetConnectionString(connectionString, false);
+            connectionString = _connectionStringServices.GetConnectionString(connectionString, false);
         }
 
         if (string.IsNullOrEmpty(connectionString))
