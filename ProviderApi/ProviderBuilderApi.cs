@@ -24,14 +24,14 @@ namespace ProviderApi
             builderResult.QueryFields = new List<QueryFieldsDTO>();
             builderResult.Messages = new List<ProviderMessage>();
 
-            string sql = testQueryValue.ConnectionString + testQueryValue.Sql;
+            string url = testQueryValue.ConnectionString + testQueryValue.Sql;
             try
             {
 
                 var jsonSettings = new JsonSerializerSettings();
                 jsonSettings.ContractResolver = new Newtonsoft.Json.Serialization.CamelCasePropertyNamesContractResolver();
 
-                var result = ExternalApiCall.CallAndReturnData(sql, null, ds).Result;
+                var result = ExternalApiCall.CallAndReturnData(url, null, ds).Result;
                 builderResult.QueryResult = result;
                 var resultList = result.ToList();
 
@@ -495,7 +495,7 @@ namespace ProviderApi
         }
 
 
-        private void addParamsSqlQuery(List<FilterValueDTO> filterValue, SqlCommand adapter)
+        private void addParamsSqlQuery(List<FilterValueDTO> filterValue, SqlCommand command)
         {
             foreach (var filter in filterValue)
             {
@@ -506,39 +506,39 @@ namespace ProviderApi
                     {
                         case "string":
 
-                            adapter.Parameters.AddWithValue(
+                            command.Parameters.AddWithValue(
                                                            filter.Label.Replace("@", String.Empty),
                                                            (object)(string.IsNullOrEmpty(filter.Value) ? filter.DefaultValue : filter.Value));
 
                             break;
 
                         case "integer":
-                            adapter.Parameters.AddWithValue(
+                            command.Parameters.AddWithValue(
                                                             filter.Label.Replace("@", String.Empty),
                                                             (object)(string.IsNullOrEmpty(filter.Value) ? int.Parse(filter.DefaultValue) : int.Parse(filter.Value)));
                             break;
                         case "date":
-                            adapter.Parameters.AddWithValue(
+                            command.Parameters.AddWithValue(
                                                            filter.Label.Replace("@", String.Empty),
                                                            (object)(string.IsNullOrEmpty(filter.Value) ? DateTime.Parse(filter.DefaultValue).Date : DateTime.Parse(filter.Value).Date));
                             break;
                         case "datetime":
-                            adapter.Parameters.AddWithValue(
+                            command.Parameters.AddWithValue(
                                                            filter.Label.Replace("@", String.Empty),
                                                            (object)(string.IsNullOrEmpty(filter.Value) ? DateTime.Parse(filter.DefaultValue) : DateTime.Parse(filter.Value)));
                             break;
                         case "currentdatetime":
-                            adapter.Parameters.AddWithValue(filter.Label.Replace("@", String.Empty), DateTime.Now);
+                            command.Parameters.AddWithValue(filter.Label.Replace("@", String.Empty), DateTime.Now);
                             break;
 
                         case "decimal":
-                            adapter.Parameters.AddWithValue(
+                            command.Parameters.AddWithValue(
                                                            filter.Label.Replace("@", String.Empty),
                                                            (object)(string.IsNullOrEmpty(filter.Value) ? decimal.Parse(filter.DefaultValue) : decimal.Parse(filter.Value)));
                             break;
 
                         default:
-                            adapter.Parameters.AddWithValue(
+                            command.Parameters.AddWithValue(
                                                           filter.Label.Replace("@", String.Empty),
                                                           (object)(string.IsNullOrEmpty(filter.Value) ? filter.DefaultValue : filter.Value));
                             break;
@@ -623,11 +623,11 @@ namespace ProviderApi
                     cmd.Parameters.Clear();
                     cmd.CommandText = "SELECT *  FROM TABLE(DBMS_XPLAN.DISPLAY)";
 
-                    DataTable dt1 = new DataTable();
-                    SqlDataAdapter adapter1 = new SqlDataAdapter(cmd);
-                    adapter1.Fill(dt1);
-                    var indexSelectStatement = 0;
-                    foreach (DataRow row in dt1.Rows)
+                    DataTable dt = new DataTable();
+                    SqlDataAdapter adapter = new SqlDataAdapter(cmd);
+                    adapter.Fill(dt);
+                    var costColumnIndex = 0;
+                    foreach (DataRow row in dt.Rows)
                     {
                         Console.WriteLine(row[0]);
                         if (Convert.ToString(row[0]).Contains("Id"))
@@ -639,14 +639,14 @@ namespace ProviderApi
                                 {
                                     break;
                                 }
-                                indexSelectStatement++;
+                                costColumnIndex++;
                             }
                         }
                         if (Convert.ToString(row[0]).Contains("SELECT STATEMENT"))
                         {
                             try
                             {
-                                costOfQuery = ConvertExecPlanCostToInt(Convert.ToString(row[0]).Split('|')[indexSelectStatement].Split('(')[0].Trim());
+                                costOfQuery = ConvertExecPlanCostToInt(Convert.ToString(row[0]).Split('|')[costColumnIndex].Split('(')[0].Trim());
                             }
                             catch (Exception ex)
                             {
