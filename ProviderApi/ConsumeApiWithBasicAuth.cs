@@ -26,10 +26,10 @@ namespace ProviderApi
             var callApiResponse = new CallConsumeApiResponseDTO() { IsSuccess = false };
             try
             {
-                dynamic clientResponse = ConsumeApiWithBasicAuth.CallApiAndReturnResponse("GET", dataSource.ApiUsername, dataSource.ApiPassword, url, json, paramsGetList);
-                int statusCode = (int)(HttpStatusCode)clientResponse.StatusCode;
+                var clientResponse = ConsumeApiWithBasicAuth.CallApiAndReturnResponse("GET", dataSource.ApiUsername, dataSource.ApiPassword, url, json, paramsGetList);
+                int statusCode = (int)clientResponse.StatusCode;
 
-                if ((bool)clientResponse.IsSuccessful == false)
+                if (clientResponse.IsSuccessful == false)
                 {
                     // On failure the server body is preferred, e.g. "Not Found(no such id)"; with
                     // no body, RestSharp's transport error message is used instead.

@@ -28,8 +28,7 @@ namespace ProviderApi
             {
                 // Always sent as GET, so the json argument is never serialized here; the body
                 // branch in CallApiAndReturnResponse only runs for POST or PUT.
-                var response = CallApiAndReturnResponse("GET", jsonToken, url, paramsGetList, json) 
-                    as RestResponse;
+                var response = CallApiAndReturnResponse("GET", jsonToken, url, paramsGetList, json);
 
                 var statusCode = (int)response.StatusCode;
                 var messageHttp = response.StatusDescription;

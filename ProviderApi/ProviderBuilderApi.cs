@@ -508,24 +508,24 @@ namespace ProviderApi
 
                             command.Parameters.AddWithValue(
                                                            filter.Label.Replace("@", String.Empty),
-                                                           (object)(string.IsNullOrEmpty(filter.Value) ? filter.DefaultValue : filter.Value));
+                                                           string.IsNullOrEmpty(filter.Value) ? filter.DefaultValue : filter.Value);
 
                             break;
 
                         case "integer":
                             command.Parameters.AddWithValue(
                                                             filter.Label.Replace("@", String.Empty),
-                                                            (object)(string.IsNullOrEmpty(filter.Value) ? int.Parse(filter.DefaultValue) : int.Parse(filter.Value)));
+                                                            string.IsNullOrEmpty(filter.Value) ? int.Parse(filter.DefaultValue) : int.Parse(filter.Value));
                             break;
                         case "date":
                             command.Parameters.AddWithValue(
                                                            filter.Label.Replace("@", String.Empty),
-                                                           (object)(string.IsNullOrEmpty(filter.Value) ? DateTime.Parse(filter.DefaultValue).Date : DateTime.Parse(filter.Value).Date));
+                                                           string.IsNullOrEmpty(filter.Value) ? DateTime.Parse(filter.DefaultValue).Date : DateTime.Parse(filter.Value).Date);
                             break;
                         case "datetime":
                             command.Parameters.AddWithValue(
                                                            filter.Label.Replace("@", String.Empty),
-                                                           (object)(string.IsNullOrEmpty(filter.Value) ? DateTime.Parse(filter.DefaultValue) : DateTime.Parse(filter.Value)));
+                                                           string.IsNullOrEmpty(filter.Value) ? DateTime.Parse(filter.DefaultValue) : DateTime.Parse(filter.Value));
                             break;
                         case "currentdatetime":
                             command.Parameters.AddWithValue(filter.Label.Replace("@", String.Empty), DateTime.Now);
@@ -534,13 +534,13 @@ namespace ProviderApi
                         case "decimal":
                             command.Parameters.AddWithValue(
                                                            filter.Label.Replace("@", String.Empty),
-                                                           (object)(string.IsNullOrEmpty(filter.Value) ? decimal.Parse(filter.DefaultValue) : decimal.Parse(filter.Value)));
+                                                           string.IsNullOrEmpty(filter.Value) ? decimal.Parse(filter.DefaultValue) : decimal.Parse(filter.Value));
                             break;
 
                         default:
                             command.Parameters.AddWithValue(
                                                           filter.Label.Replace("@", String.Empty),
-                                                          (object)(string.IsNullOrEmpty(filter.Value) ? filter.DefaultValue : filter.Value));
+                                                          string.IsNullOrEmpty(filter.Value) ? filter.DefaultValue : filter.Value);
                             break;
 
                     }
