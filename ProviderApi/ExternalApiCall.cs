@@ -44,8 +44,7 @@ namespace ProviderApi
                     var convert = new ExpandoObjectConverter();
                     // A JSON array becomes a list of ExpandoObjects; a single object fails here
                     // and is retried below as a list of that one row.
-                    var responseData = JsonConvert.DeserializeObject<IEnumerable<ExpandoObject>>(result.ApiData, convert);
-                    return responseData;
+                    return JsonConvert.DeserializeObject<IEnumerable<ExpandoObject>>(result.ApiData, convert);
                 }
                 catch(Exception)
                 {

@@ -28,9 +28,6 @@ namespace ProviderApi
             try
             {
 
-                var jsonSettings = new JsonSerializerSettings();
-                jsonSettings.ContractResolver = new Newtonsoft.Json.Serialization.CamelCasePropertyNamesContractResolver();
-
                 var result = ExternalApiCall.CallAndReturnData(url, null, ds).Result;
                 builderResult.QueryResult = result;
                 var resultList = result.ToList();
