@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Newtonsoft.Json;
 using RestSharp;
 using System.Threading.Tasks;
+using System.Net;
 using System.Net.Http;
 using System.Text;
 using Domain.Classes;
@@ -52,7 +53,7 @@ namespace ProviderApi
             {
                 // Any exception while calling or reading the response is reported as 502 with the
                 // exception message.
-                callResult.StatusCode = 502;
+                callResult.StatusCode = (int)HttpStatusCode.BadGateway;
                 callResult.ReturnMessage = e.Message;
             }
 

@@ -5,6 +5,7 @@ using ProviderApi.DTO;
 using RestSharp;
 using System;
 using System.Collections.Generic;
+using System.Net;
 using System.Threading.Tasks;
 
 namespace ProviderApi
@@ -38,7 +39,7 @@ namespace ProviderApi
             {
                 // Exceptions are reported as 502 so callers see a gateway-style failure rather
                 // than a thrown error; ApiData stays null.
-                result.StatusCode = 502;
+                result.StatusCode = (int)HttpStatusCode.BadGateway;
                 result.ReturnMessage = exe.Message;
             }
 
