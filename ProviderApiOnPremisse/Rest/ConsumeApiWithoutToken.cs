@@ -2,6 +2,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
 using ProviderApiOnPremisse.Rest.DTO;
 using RestSharp;
+using System.Net;
 using System.Net.Security;
 using static Util.TranslateMessages;
 
@@ -38,7 +39,7 @@ namespace ProviderApiOnPremisse.Rest
             }
             catch (Exception e)
             {
-                result.StatusCode = 502;
+                result.StatusCode = (int)HttpStatusCode.BadGateway;
                 result.ReturnMessage = e.Message;
             }
 
