@@ -89,7 +89,7 @@ namespace ProviderApiOnPremisse.Rest
                     // "Value" string column.
                     if (responseInfo.ApiData.StartsWith('['))
                     {
-                        var lista = JsonConvert.DeserializeObject<List<MyObject>>(responseInfo.ApiData);
+                        var lista = JsonConvert.DeserializeObject<List<DataSetValueItem>>(responseInfo.ApiData);
 
                         dtObject.Columns.Add("Value", typeof(string));
 
@@ -245,12 +245,5 @@ namespace ProviderApiOnPremisse.Rest
             }
         }
         #endregion
-    }
-    /// <summary>
-    /// Element shape for the array form of the data-set reply; only "Value" is read.
-    /// </summary>
-    public class MyObject
-    {
-        public string Value { get; set; }
     }
 }
