@@ -53,12 +53,12 @@ namespace ProviderApiOnPremisse
             testQueryValue.Sql = testQueryValue.Sql.Replace("@", ":"); // a origem usa @, oracle usa :
 
 
-            var dynamicObject = new TestQueryAndProcessingCostViewModel(testQueryValue, dataSource, languageId);
+            var viewModel = new TestQueryAndProcessingCostViewModel(testQueryValue, dataSource, languageId);
             try
             {
                 // Blocks on the async call; on success the local result, with its initialised
                 // lists, is replaced by whatever the service returns.
-                builderResultDTO = ExternalApiOnPremisseCall.CallAndReturnDataTestQueryAndProcessingCost(url, dynamicObject).Result;
+                builderResultDTO = ExternalApiOnPremisseCall.CallAndReturnDataTestQueryAndProcessingCost(url, viewModel).Result;
             }
             catch (Exception e)
             {
@@ -152,8 +152,8 @@ namespace ProviderApiOnPremisse
 
             try
             {
-                var dynamicObject = new ExecuteQueryDataSetViewModel(connectionString, sql, filterValue, dataSource, languageId);
-                return ExternalApiOnPremisseCall.CallAndReturnDataExecuteQueryDataSet(url, dynamicObject).Result;
+                var viewModel = new ExecuteQueryDataSetViewModel(connectionString, sql, filterValue, dataSource, languageId);
+                return ExternalApiOnPremisseCall.CallAndReturnDataExecuteQueryDataSet(url, viewModel).Result;
             }
             catch (Exception e)
             {
@@ -179,8 +179,8 @@ namespace ProviderApiOnPremisse
 
             try
             {
-                var dynamicObject = new PreviewDataViewModel(connectionString, sql, filterValue, dataSource, languageId);
-                return ExternalApiOnPremisseCall.CallAndReturnPreviewData(url, dynamicObject).Result;
+                var viewModel = new PreviewDataViewModel(connectionString, sql, filterValue, dataSource, languageId);
+                return ExternalApiOnPremisseCall.CallAndReturnPreviewData(url, viewModel).Result;
             }
             catch (Exception e)
             {
@@ -227,8 +227,8 @@ namespace ProviderApiOnPremisse
 
             try
             {
-                var dynamicObject = new PresentationSimpleDataViewModel(connectionString, sql, GrouperField, ValueField, filterValue, dataSource, languageId);
-                return ExternalApiOnPremisseCall.CallAndReturnPresentationSimpleData(url, dynamicObject).Result;
+                var viewModel = new PresentationSimpleDataViewModel(connectionString, sql, GrouperField, ValueField, filterValue, dataSource, languageId);
+                return ExternalApiOnPremisseCall.CallAndReturnPresentationSimpleData(url, viewModel).Result;
             }
             catch (Exception e)
             {
@@ -274,8 +274,8 @@ namespace ProviderApiOnPremisse
 
             try
             {
-                var dynamicObject = new PresentationMultiDataViewModel(connectionString, sql, GrouperField, ValueField, filterValue, dataSource, languageId);
-                return ExternalApiOnPremisseCall.CallAndReturnPresentationMultiData(url, dynamicObject).Result;
+                var viewModel = new PresentationMultiDataViewModel(connectionString, sql, GrouperField, ValueField, filterValue, dataSource, languageId);
+                return ExternalApiOnPremisseCall.CallAndReturnPresentationMultiData(url, viewModel).Result;
             }
             catch (Exception e)
             {
@@ -298,8 +298,8 @@ namespace ProviderApiOnPremisse
             string url = dataSource.ApiUrlToken + "/calculate-processing-cost-query";
             try
             {
-                var dynamicObject = new CalculateProcessingCostQueryViewModel(value, languageId, dataSource);
-                return ExternalApiOnPremisseCall.CallAndReturnCalculateProcessingCostQuery(url, dynamicObject).Result;
+                var viewModel = new CalculateProcessingCostQueryViewModel(value, languageId, dataSource);
+                return ExternalApiOnPremisseCall.CallAndReturnCalculateProcessingCostQuery(url, viewModel).Result;
             }
             catch (Exception ex)
             {

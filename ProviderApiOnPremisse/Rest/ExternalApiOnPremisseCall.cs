@@ -22,7 +22,7 @@ namespace ProviderApiOnPremisse.Rest
         /// Service failures never throw here: they come back as one Error message in Messages, so
         /// callers must check Messages.
         /// </summary>
-        public static async Task<BuilderResultDTO> CallAndReturnDataTestQueryAndProcessingCost(string url, TestQueryAndProcessingCostViewModel databaseIntegrationViewModel)
+        public static async Task<BuilderResultDTO> CallAndReturnDataTestQueryAndProcessingCost(string url, TestQueryAndProcessingCostViewModel testQueryAndProcessingCostViewModel)
         {
             CallConsumeApiResponseDTO responseInfo = new();
 
@@ -33,7 +33,7 @@ namespace ProviderApiOnPremisse.Rest
             builderResultDTOResponse.Messages = new List<ProviderMessage>();
             builderResultDTOResponse.QueryFields = new List<QueryFieldsDTO>();
 
-            responseInfo = await ConsumeApiWithoutToken.CallConsumeApi(url, databaseIntegrationViewModel);
+            responseInfo = await ConsumeApiWithoutToken.CallConsumeApi(url, testQueryAndProcessingCostViewModel);
 
             if (responseInfo.IsSuccess)
             {
