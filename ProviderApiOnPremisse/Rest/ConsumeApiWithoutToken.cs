@@ -71,7 +71,7 @@ namespace ProviderApiOnPremisse.Rest
             string body = JsonConvert.SerializeObject(dynamicObject);
             if (method.ToUpper() == "POST" || method.ToUpper() == "PUT")
             {
-                var jsonConvertObject = JsonConvert.DeserializeObject<dynamic>(body.ToString(), settings);
+                var jsonConvertObject = JsonConvert.DeserializeObject<dynamic>(body, settings);
 
                 string input = JsonConvert.SerializeObject(jsonConvertObject, settings);
 
