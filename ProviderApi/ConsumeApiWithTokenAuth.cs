@@ -13,8 +13,8 @@ namespace ProviderApi
     public class ConsumeApiWithTokenAuth
     {
         /// <summary>
-        /// Always issues a GET and never passes the json argument on, so the POST/PUT body branch
-        /// below is not reached from here.
+        /// Always issues a GET; the json argument is passed on but only read for POST or PUT, so the
+        /// body branch below is not reached from here.
         /// </summary>
         public static async Task<CallConsumeApiResponseDTO> CallConsumeApi(DataSource dataSource, string url, List<ApiGetParam> paramsGetList, object json = null)
         {
