@@ -5,7 +5,6 @@ using RestSharp;
 using RestSharp.Authenticators;
 using System;
 using System.Collections.Generic;
-using Object = System.Object;
 using Newtonsoft.Json;
 using System.Net;
 using System.Threading.Tasks;
