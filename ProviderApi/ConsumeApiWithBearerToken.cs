@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Newtonsoft.Json;
 using RestSharp;
 using System.Threading.Tasks;
+using System.Net;
 using System.Net.Http;
 using System.Text;
 using Domain.Classes;
@@ -28,8 +29,7 @@ namespace ProviderApi
             {
                 // Always sent as GET, so the json argument is never serialized here; the body
                 // branch in CallApiAndReturnResponse only runs for POST or PUT.
-                var response = CallApiAndReturnResponse("GET", jsonToken, url, paramsGetList, json) 
-                    as RestResponse;
+                var response = CallApiAndReturnResponse("GET", jsonToken, url, paramsGetList, json);
 
                 var statusCode = (int)response.StatusCode;
                 var messageHttp = response.StatusDescription;
@@ -53,7 +53,7 @@ namespace ProviderApi
             {
                 // Any exception while calling or reading the response is reported as 502 with the
                 // exception message.
-                callResult.StatusCode = 502;
+                callResult.StatusCode = (int)HttpStatusCode.BadGateway;
                 callResult.ReturnMessage = e.Message;
             }
 

@@ -5,6 +5,7 @@ using ProviderApi.DTO;
 using RestSharp;
 using System;
 using System.Collections.Generic;
+using System.Net;
 using System.Threading.Tasks;
 
 namespace ProviderApi
@@ -12,8 +13,8 @@ namespace ProviderApi
     public class ConsumeApiWithTokenAuth
     {
         /// <summary>
-        /// Always issues a GET and never passes the json argument on, so the POST/PUT body branch
-        /// below is not reached from here.
+        /// Always issues a GET; the json argument is passed on but only read for POST or PUT, so the
+        /// body branch below is not reached from here.
         /// </summary>
         public static async Task<CallConsumeApiResponseDTO> CallConsumeApi(DataSource dataSource, string url, List<ApiGetParam> paramsGetList, object json = null)
         {
@@ -38,7 +39,7 @@ namespace ProviderApi
             {
                 // Exceptions are reported as 502 so callers see a gateway-style failure rather
                 // than a thrown error; ApiData stays null.
-                result.StatusCode = 502;
+                result.StatusCode = (int)HttpStatusCode.BadGateway;
                 result.ReturnMessage = exe.Message;
             }
 

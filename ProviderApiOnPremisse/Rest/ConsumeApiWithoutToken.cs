@@ -2,6 +2,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
 using ProviderApiOnPremisse.Rest.DTO;
 using RestSharp;
+using System.Net;
 using System.Net.Security;
 using static Util.TranslateMessages;
 
@@ -38,7 +39,7 @@ namespace ProviderApiOnPremisse.Rest
             }
             catch (Exception e)
             {
-                result.StatusCode = 502;
+                result.StatusCode = (int)HttpStatusCode.BadGateway;
                 result.ReturnMessage = e.Message;
             }
 
@@ -70,7 +71,7 @@ namespace ProviderApiOnPremisse.Rest
             string body = JsonConvert.SerializeObject(dynamicObject);
             if (method.ToUpper() == "POST" || method.ToUpper() == "PUT")
             {
-                var jsonConvertObject = JsonConvert.DeserializeObject<dynamic>(body.ToString(), settings);
+                var jsonConvertObject = JsonConvert.DeserializeObject<dynamic>(body, settings);
 
                 string input = JsonConvert.SerializeObject(jsonConvertObject, settings);
 

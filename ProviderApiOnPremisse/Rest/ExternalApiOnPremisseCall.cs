@@ -22,7 +22,7 @@ namespace ProviderApiOnPremisse.Rest
         /// Service failures never throw here: they come back as one Error message in Messages, so
         /// callers must check Messages.
         /// </summary>
-        public static async Task<BuilderResultDTO> CallAndReturnDataTestQueryAndProcessingCost(string url, TestQueryAndProcessingCostViewModel databaseIntegrationViewModel)
+        public static async Task<BuilderResultDTO> CallAndReturnDataTestQueryAndProcessingCost(string url, TestQueryAndProcessingCostViewModel testQueryAndProcessingCostViewModel)
         {
             CallConsumeApiResponseDTO responseInfo = new();
 
@@ -33,7 +33,7 @@ namespace ProviderApiOnPremisse.Rest
             builderResultDTOResponse.Messages = new List<ProviderMessage>();
             builderResultDTOResponse.QueryFields = new List<QueryFieldsDTO>();
 
-            responseInfo = await ConsumeApiWithoutToken.CallConsumeApi(url, databaseIntegrationViewModel);
+            responseInfo = await ConsumeApiWithoutToken.CallConsumeApi(url, testQueryAndProcessingCostViewModel);
 
             if (responseInfo.IsSuccess)
             {
@@ -89,7 +89,7 @@ namespace ProviderApiOnPremisse.Rest
                     // "Value" string column.
                     if (responseInfo.ApiData.StartsWith('['))
                     {
-                        var lista = JsonConvert.DeserializeObject<List<MyObject>>(responseInfo.ApiData);
+                        var lista = JsonConvert.DeserializeObject<List<DataSetValueItem>>(responseInfo.ApiData);
 
                         dtObject.Columns.Add("Value", typeof(string));
 
@@ -245,12 +245,5 @@ namespace ProviderApiOnPremisse.Rest
             }
         }
         #endregion
-    }
-    /// <summary>
-    /// Element shape for the array form of the data-set reply; only "Value" is read.
-    /// </summary>
-    public class MyObject
-    {
-        public string Value { get; set; }
     }
 }
