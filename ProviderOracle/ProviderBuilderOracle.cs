@@ -23,10 +23,10 @@ namespace ProviderOracle
         public BuilderResultDTO TestQueryAndProcessingCost(TestQueryAndProcessingCostDTO testQueryValue, int languageId, DataSource ds)
         {
 
-            BuilderResultDTO r = new BuilderResultDTO();
-            r.QueryFields = new List<QueryFieldsDTO>();
+            BuilderResultDTO result = new BuilderResultDTO();
+            result.QueryFields = new List<QueryFieldsDTO>();
 
-            r.Messages = new List<ProviderMessage>();
+            result.Messages = new List<ProviderMessage>();
 
             //Alterando tratamento de nulls para SELECT de Subselect
             foreach (FilterValueDTO filter in testQueryValue.FilterValue)
@@ -60,23 +60,23 @@ namespace ProviderOracle
                 CheckSqlAndConnectionString(testQueryValue.Sql, testQueryValue.ConnectionString, languageId);
             }
             catch (Exception ex) {
-                r.Messages.Add(new ProviderMessage(Domain.Enum.ProviderMessageType.Error, ex.Message));
-                return r;
+                result.Messages.Add(new ProviderMessage(Domain.Enum.ProviderMessageType.Error, ex.Message));
+                return result;
             }
 
-            if (r.Messages?.Count > 0) {
-                return r;
+            if (result.Messages?.Count > 0) {
+                return result;
             }
 
             //localiza o valor de custo de execução
             if (testQueryValue.QueryProcessingCostLimit > 0)
             {     
-                ProcessingCostOfQueryAndUpdateTestQueryAndProcessingCostDTO(testQueryValue,r, languageId, ds);   
+                ProcessingCostOfQueryAndUpdateTestQueryAndProcessingCostDTO(testQueryValue,result, languageId, ds);   
 
                 //Verificando problemas de custo computacional da Query 
-                if (r.IsProcessingCostLimitExceeded || r.Messages?.Count > 0)
+                if (result.IsProcessingCostLimitExceeded || result.Messages?.Count > 0)
                 {
-                    return r;
+                    return result;
                 }
             }
 
@@ -99,9 +99,9 @@ namespace ProviderOracle
                         foreach (System.ComponentModel.PropertyDescriptor prop in System.ComponentModel.TypeDescriptor.GetProperties(listResult[0]))
                         {
                             //monta lista com os campos encontrados na consulta. 
-                            if (r.QueryFields.Where(c => c.ColumnName == prop.DisplayName).FirstOrDefault() == null)
+                            if (result.QueryFields.Where(c => c.ColumnName == prop.DisplayName).FirstOrDefault() == null)
                             {
-                                r.QueryFields.Add(new QueryFieldsDTO()
+                                result.QueryFields.Add(new QueryFieldsDTO()
                                 {
                                     ColumnName = prop.DisplayName,
                                     DataType = prop.PropertyType.FullName.ToUpper().Replace("SYSTEM.", string.Empty)
@@ -115,26 +115,26 @@ namespace ProviderOracle
 
                         //Verifica se Valida se todas as colunas da consulta estão com os nomnes protegidos. Ex.(username,password, email)
                         if(!QueryCheck.IsColumnNameValid(listResult[0], out string message)){
-                            r.Messages.Add(new ProviderMessage(Domain.Enum.ProviderMessageType.Error, message));
-                            return r;
+                            result.Messages.Add(new ProviderMessage(Domain.Enum.ProviderMessageType.Error, message));
+                            return result;
                         }
                     }
 
                     conn.Close();    
 
                     //Prenchendo lista de retorno do método com o resultado da query de teste
-                    r.QueryResult = listResult;
+                    result.QueryResult = listResult;
 
-                    return r;
+                    return result;
                 }
             }
             catch (Exception ex)
             {
-                r.Messages.Add(new ProviderMessage(Domain.Enum.ProviderMessageType.Error, TranslateMessages.Translate("Erro ao executar o SQL enviado: ", languageId) + ex.Message));
+                result.Messages.Add(new ProviderMessage(Domain.Enum.ProviderMessageType.Error, TranslateMessages.Translate("Erro ao executar o SQL enviado: ", languageId) + ex.Message));
                 Console.WriteLine("ProviderBuilder: Erro ao executar SQL:  " + ex.Message);
             }
 
-            return r;
+            return result;
         }
 
         public BuilderCalculateResultDTO CalculateProcessingCostQuery(BuilderCalculateDTO builderCalculate, int languageId, DataSource dataSource = null)
