@@ -286,15 +286,15 @@ namespace ProviderOracle
                 {
                     conn.Open();
                     
-                    OracleCommand adapter = conn.CreateCommand();
-                    adapter.CommandText = sql;
-                    adapter.CommandType = CommandType.Text;
-                    adapter.BindByName = true;
+                    OracleCommand command = conn.CreateCommand();
+                    command.CommandText = sql;
+                    command.CommandType = CommandType.Text;
+                    command.BindByName = true;
 
                     DataTable dtTable = new DataTable();
-                    OracleDataAdapter da = new OracleDataAdapter(adapter);
+                    OracleDataAdapter da = new OracleDataAdapter(command);
                     //Montando parametros com informações do filtro, para usar como Paramaetro Dapper.
-                    addParamsOracleQuery(filterValue, adapter);
+                    addParamsOracleQuery(filterValue, command);
 
                     da.Fill(dtTable);
                     conn.Close();
@@ -606,7 +606,7 @@ namespace ProviderOracle
         }
         
         //Montando parametros com informações do filtro, para usar como o OracleParameterCollection
-        private void  addParamsOracleQuery (List<FilterValueDTO> filterValue, OracleCommand adapter)
+        private void  addParamsOracleQuery (List<FilterValueDTO> filterValue, OracleCommand command)
         {
 
             foreach (FilterValueDTO obj in filterValue)
@@ -616,31 +616,31 @@ namespace ProviderOracle
                     switch(obj.DataType.ToLower()) 
                     {                    
                         case "string":                                        
-                            adapter.Parameters.Add(obj.Label.Replace("@", string.Empty), string.IsNullOrEmpty(obj.Value) ? obj.DefaultValue : obj.Value);
+                            command.Parameters.Add(obj.Label.Replace("@", string.Empty), string.IsNullOrEmpty(obj.Value) ? obj.DefaultValue : obj.Value);
                             break;
 
                         case "integer":      
-                            adapter.Parameters.Add(obj.Label.Replace("@", string.Empty), string.IsNullOrEmpty(obj.Value) ? Int32.Parse(obj.DefaultValue) : Int32.Parse(obj.Value));
+                            command.Parameters.Add(obj.Label.Replace("@", string.Empty), string.IsNullOrEmpty(obj.Value) ? Int32.Parse(obj.DefaultValue) : Int32.Parse(obj.Value));
                             break;
 
                         case "date":
-                            adapter.Parameters.Add(obj.Label.Replace("@", string.Empty), string.IsNullOrEmpty(obj.Value) ? DateTime.Parse(obj.DefaultValue).Date : DateTime.Parse(obj.Value).Date);                        
+                            command.Parameters.Add(obj.Label.Replace("@", string.Empty), string.IsNullOrEmpty(obj.Value) ? DateTime.Parse(obj.DefaultValue).Date : DateTime.Parse(obj.Value).Date);                        
                             break;
                             
                         case "datetime":
-                            adapter.Parameters.Add(obj.Label.Replace("@", string.Empty), string.IsNullOrEmpty(obj.Value) ? DateTime.Parse(obj.DefaultValue) : DateTime.Parse(obj.Value));                        
+                            command.Parameters.Add(obj.Label.Replace("@", string.Empty), string.IsNullOrEmpty(obj.Value) ? DateTime.Parse(obj.DefaultValue) : DateTime.Parse(obj.Value));                        
                             break;
                             
                         case "currentdatetime":
-                            adapter.Parameters.Add(obj.Label.Replace("@", string.Empty), string.IsNullOrEmpty(obj.Value) ? DateTime.Now : DateTime.Parse(obj.Value));                           
+                            command.Parameters.Add(obj.Label.Replace("@", string.Empty), string.IsNullOrEmpty(obj.Value) ? DateTime.Now : DateTime.Parse(obj.Value));                           
                             break;
 
                         case "decimal":
-                            adapter.Parameters.Add(obj.Label.Replace("@", string.Empty), string.IsNullOrEmpty(obj.Value) ? decimal.Parse(obj.DefaultValue) : decimal.Parse(obj.Value));
+                            command.Parameters.Add(obj.Label.Replace("@", string.Empty), string.IsNullOrEmpty(obj.Value) ? decimal.Parse(obj.DefaultValue) : decimal.Parse(obj.Value));
                             break;
 
                         default:
-                            adapter.Parameters.Add(obj.Label.Replace("@", string.Empty), string.IsNullOrEmpty(obj.Value) ? obj.DefaultValue : obj.Value);
+                            command.Parameters.Add(obj.Label.Replace("@", string.Empty), string.IsNullOrEmpty(obj.Value) ? obj.DefaultValue : obj.Value);
                             break;
 
                     }
