@@ -513,7 +513,7 @@ namespace ProviderOracle
 
                     foreach (var serie in series)
                     {
-                        List<PresentationChartSingleDataDTO> queryResult1 = new List<PresentationChartSingleDataDTO>();
+                        List<PresentationChartSingleDataDTO> seriesPoints = new List<PresentationChartSingleDataDTO>();
                         
                         foreach (ProviderOracle.DTO.PresentationChartMultiQueryDTO pont in serie)
                         {
@@ -523,14 +523,14 @@ namespace ProviderOracle
                                 Value = pont.Value
                             };
 
-                            queryResult1.Add(singleData);
+                            seriesPoints.Add(singleData);
 
                         }
 
                         PresentationChartMultiDataDTO multiD = new PresentationChartMultiDataDTO()
                         {
                             Name = serie.Key,
-                            Series = queryResult1
+                            Series = seriesPoints
                         };
 
                         multiData.Add(multiD);
@@ -750,9 +750,9 @@ namespace ProviderOracle
                         Console.WriteLine(row[0]);
                         if (Convert.ToString (row[0]).Contains("Id"))
                         {
-                            string[] arrTest = Convert.ToString (row[0]).Split('|');
+                            string[] headerColumns = Convert.ToString (row[0]).Split('|');
 
-                            foreach (string item in arrTest) 
+                            foreach (string item in headerColumns) 
                             {
                                 if (item.Contains("Cost")) {
                                     break;
@@ -821,7 +821,7 @@ namespace ProviderOracle
 
             double percentageQCWP = value.QueryCostWarningPercentage / 100d;
             //85% de 10000000
-            double calculatedPercentage = value.QueryProcessingCostLimit * percentageQCWP;
+            double warningCostLimit = value.QueryProcessingCostLimit * percentageQCWP;
 
             //Últimos 2 dígitos significativos de 8.950.636 / 10.000.000 * 100
             builderResult.PercentageOfProcessingCostLimit = (int) (((double)builderResult.ProcessingCostQuery/value.QueryProcessingCostLimit) *100); // arrendodamento faz perder os valores depois da vírgula
@@ -837,7 +837,7 @@ namespace ProviderOracle
                 }
 
             }
-            else if (builderResult.ProcessingCostQuery > calculatedPercentage)    // verdadeiro se 8.950.636 > 8.500.000 
+            else if (builderResult.ProcessingCostQuery > warningCostLimit)    // verdadeiro se 8.950.636 > 8.500.000 
             {
                 builderResult.HasProcessingCostLimitWarning = true;
             }
