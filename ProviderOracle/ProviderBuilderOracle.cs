@@ -19,7 +19,7 @@ namespace ProviderOracle
         /// Método que executa Query para criar o Modelo da Query
         /// </summary>
         /// <param name="testQueryValue">Modelo da Query</param>
-        /// <returns>BuilderResultDTO</returns></returns>
+        /// <returns>BuilderResultDTO</returns>
         public BuilderResultDTO TestQueryAndProcessingCost(TestQueryAndProcessingCostDTO testQueryValue, int languageId, DataSource ds)
         {
 
@@ -662,7 +662,7 @@ namespace ProviderOracle
         /// Calculo do custo de processamento da query.
         /// </summary>
         /// <param name="builderCalculateDTO">Modelo da Query</param>
-        /// <returns>void</returns></returns>
+        /// <returns>void</returns>
         private void ProcessingCostOfQueryAndUpdateBuilderCalculate(BuilderCalculateDTO builderCalculateDTO, BuilderCalculateResultDTO builderResult, int languageId) 
         {            
             int totalCost = 0;
@@ -685,7 +685,7 @@ namespace ProviderOracle
         /// Calculo do custo de processamento da query.
         /// </summary>
         /// <param name="testQueryValue">Modelo da Query</param>
-        /// <returns>void</returns></returns>
+        /// <returns>void</returns>
         private void ProcessingCostOfQueryAndUpdateTestQueryAndProcessingCostDTO(TestQueryAndProcessingCostDTO value, BuilderResultDTO builderResult, int languageId, DataSource dataSource = null) 
         {            
             int totalCost = 0;
