@@ -63,13 +63,13 @@ namespace ProviderMySql
                     conn.Open();
                     var parameters = getParamsToDapperQuery(testQueryValue.FilterValue);
 
-                    var isValidQuery = conn.Query<dynamic>(testQueryValue.Sql, parameters).ToList<dynamic>();
+                    var rows = conn.Query<dynamic>(testQueryValue.Sql, parameters).ToList<dynamic>();
 
                     // Column names and types come from the first row only. An empty result yields
                     // no fields and skips the column-name check, but still returns the empty rows.
-                    if (isValidQuery.Count > 0)
+                    if (rows.Count > 0)
                     {
-                        foreach (var prop in TypeDescriptor.GetProperties(isValidQuery[0]))
+                        foreach (var prop in TypeDescriptor.GetProperties(rows[0]))
                         {
                             var p = (PropertyDescriptor)prop;
                             // A column name already listed is skipped, so each name appears once.
@@ -87,7 +87,7 @@ namespace ProviderMySql
                         string message = null;
                         // Stops the method if the first row's column names fail the check. In that
                         // case QueryResult stays unset.
-                        if (!QueryCheck.IsColumnNameValid(isValidQuery[0], out message))
+                        if (!QueryCheck.IsColumnNameValid(rows[0], out message))
                         {
                             result.Messages.Add(new ProviderMessage(ProviderMessageType.Error, message));
                             return result;
@@ -97,7 +97,7 @@ namespace ProviderMySql
 
 
                     conn.Close();
-                    result.QueryResult = isValidQuery;
+                    result.QueryResult = rows;
                     return result;
                 }
 
