@@ -408,20 +408,20 @@ namespace ProviderMySql
 
                         foreach (var data in item)
                         {
-                            PresentationChartSingleDataDTO MonthsData = new PresentationChartSingleDataDTO()
+                            PresentationChartSingleDataDTO pointData = new PresentationChartSingleDataDTO()
                             {
                                 Name = data.NameData,
                                 Value = data.Value
                             };
-                            ListPresentationChartSingleDataDTO.Add(MonthsData);
+                            ListPresentationChartSingleDataDTO.Add(pointData);
                         }
 
-                        PresentationChartMultiDataDTO PresentationChartSingleDataList = new PresentationChartMultiDataDTO()
+                        PresentationChartMultiDataDTO seriesData = new PresentationChartMultiDataDTO()
                         {
                             Name = item.Key,
                             Series = ListPresentationChartSingleDataDTO,
                         };
-                        returnData.Add(PresentationChartSingleDataList);
+                        returnData.Add(seriesData);
 
                     }
 
