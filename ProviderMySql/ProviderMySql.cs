@@ -507,7 +507,7 @@ namespace ProviderMySql
         /// Fills the command's parameters by the same rules as getParamsToDapperQuery. A duplicate
         /// label is not rejected here; it is added to the collection a second time.
         /// </summary>
-        private void addParamsSqlQuery(List<FilterValueDTO> filterValue, MySqlCommand adapter)
+        private void addParamsSqlQuery(List<FilterValueDTO> filterValue, MySqlCommand cmd)
         {
             foreach (FilterValueDTO item in filterValue)
             {
@@ -518,25 +518,25 @@ namespace ProviderMySql
                     {
 
                         case "string":
-                            adapter.Parameters.AddWithValue(item.Label.Replace("@", string.Empty), string.IsNullOrEmpty(item.Value) ? item.DefaultValue : item.Value);
+                            cmd.Parameters.AddWithValue(item.Label.Replace("@", string.Empty), string.IsNullOrEmpty(item.Value) ? item.DefaultValue : item.Value);
                             break;
                         case "integer":
-                            adapter.Parameters.AddWithValue(item.Label.Replace("@", string.Empty), string.IsNullOrEmpty(item.Value) ? int.Parse(item.DefaultValue) : int.Parse(item.Value));
+                            cmd.Parameters.AddWithValue(item.Label.Replace("@", string.Empty), string.IsNullOrEmpty(item.Value) ? int.Parse(item.DefaultValue) : int.Parse(item.Value));
                             break;
                         case "date":
-                            adapter.Parameters.AddWithValue(item.Label.Replace("@", string.Empty), string.IsNullOrEmpty(item.Value) ? DateTime.Parse(item.DefaultValue).Date : DateTime.Parse(item.Value).Date);
+                            cmd.Parameters.AddWithValue(item.Label.Replace("@", string.Empty), string.IsNullOrEmpty(item.Value) ? DateTime.Parse(item.DefaultValue).Date : DateTime.Parse(item.Value).Date);
                             break;
                         case "datetime":
-                            adapter.Parameters.AddWithValue(item.Label.Replace("@", string.Empty), string.IsNullOrEmpty(item.Value) ? DateTime.Parse(item.DefaultValue) : DateTime.Parse(item.Value));
+                            cmd.Parameters.AddWithValue(item.Label.Replace("@", string.Empty), string.IsNullOrEmpty(item.Value) ? DateTime.Parse(item.DefaultValue) : DateTime.Parse(item.Value));
                             break;
                         case "currentdatetime":
-                            adapter.Parameters.AddWithValue(item.Label.Replace("@", string.Empty), string.IsNullOrEmpty(item.Value) ? DateTime.Now : DateTime.Parse(item.Value));
+                            cmd.Parameters.AddWithValue(item.Label.Replace("@", string.Empty), string.IsNullOrEmpty(item.Value) ? DateTime.Now : DateTime.Parse(item.Value));
                             break;
                         case "decimal":
-                            adapter.Parameters.AddWithValue(item.Label.Replace("@", string.Empty), string.IsNullOrEmpty(item.Value) ? decimal.Parse(item.DefaultValue) : decimal.Parse(item.Value));
+                            cmd.Parameters.AddWithValue(item.Label.Replace("@", string.Empty), string.IsNullOrEmpty(item.Value) ? decimal.Parse(item.DefaultValue) : decimal.Parse(item.Value));
                             break;
                         default:
-                            adapter.Parameters.AddWithValue(item.Label.Replace("@", string.Empty), string.IsNullOrEmpty(item.Value) ? item.DefaultValue : item.Value);
+                            cmd.Parameters.AddWithValue(item.Label.Replace("@", string.Empty), string.IsNullOrEmpty(item.Value) ? item.DefaultValue : item.Value);
                             break;
                     }
                     Console.WriteLine("Add.Params: " + item.DataType + "|" + item.Label + "|" + item.DefaultValue + "|" + item.Value);
