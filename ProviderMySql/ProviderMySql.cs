@@ -696,8 +696,8 @@ namespace ProviderMySql
             // percentage of 80, the lower limit is 800. A cost of 850 then gives 85 percent, with
             // a warning but no exceed flag.
             double QueryCostWarningPercentage = value.QueryCostWarningPercentage / 100.0;
-            double lowerLimitProcessingCost = ((double)value.QueryProcessingCostLimit * QueryCostWarningPercentage);
-            builderResult.PercentageOfProcessingCostLimit = (int)(((double)builderResult.ProcessingCostQuery / (double)value.QueryProcessingCostLimit) * 100.0);
+            double lowerLimitProcessingCost = (value.QueryProcessingCostLimit * QueryCostWarningPercentage);
+            builderResult.PercentageOfProcessingCostLimit = (int)(((double)builderResult.ProcessingCostQuery / value.QueryProcessingCostLimit) * 100.0);
             // Exceeding the limit returns early, so IsProcessingCostLimitExceeded and
             // HasProcessingCostLimitWarning are never both set here.
             if (builderResult.ProcessingCostQuery > value.QueryProcessingCostLimit)
@@ -705,7 +705,7 @@ namespace ProviderMySql
                 builderResult.IsProcessingCostLimitExceeded = true;
                 return;
             }
-            if ((double)builderResult.ProcessingCostQuery > lowerLimitProcessingCost)
+            if (builderResult.ProcessingCostQuery > lowerLimitProcessingCost)
                 builderResult.HasProcessingCostLimitWarning = true;
         }
     }
