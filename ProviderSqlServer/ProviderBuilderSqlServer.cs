@@ -289,17 +289,17 @@ namespace ProviderSqlServer
 
                     scopoConn.Open();
 
-                    var adapter = scopoConn.CreateCommand();
-                    adapter.CommandText = sql;
-                    adapter.CommandType = CommandType.Text;
+                    var command = scopoConn.CreateCommand();
+                    command.CommandText = sql;
+                    command.CommandType = CommandType.Text;
 
                     System.Data.DataTable dt = new System.Data.DataTable();
-                    SqlDataAdapter sda = new SqlDataAdapter(adapter);
+                    SqlDataAdapter sda = new SqlDataAdapter(command);
 
                     // The adapter holds this same command, so parameters added after its creation
                     // are still sent by Fill. A null filterValue throws here and is returned as an
                     // error message.
-                    addParamsSqlQuery(filterValue, adapter);
+                    addParamsSqlQuery(filterValue, command);
 
                     // this will query your database and return the result to your datatable
                     sda.Fill(dt);
@@ -621,9 +621,9 @@ namespace ProviderSqlServer
         /// Retornar os parametros no formato do SqlCommand
         /// </summary>
         /// <param name="filterValue"></param>
-        /// <param name="adapter"></param>
+        /// <param name="command"></param>
         /// <exception cref="ArgumentException"></exception>
-        private void addParamsSqlQuery(List<FilterValueDTO> filterValue, SqlCommand adapter)
+        private void addParamsSqlQuery(List<FilterValueDTO> filterValue, SqlCommand command)
         {
             // This follows the same type rules and fallbacks as getParamsToDapperQuery but for a
             // SqlCommand. AddWithValue infers the SQL type from the CLR value produced here, so
@@ -635,25 +635,25 @@ namespace ProviderSqlServer
                     switch (pv.DataType.ToLower())
                     {
                         case "string":
-                            adapter.Parameters.AddWithValue(pv.Label.Replace("@", String.Empty), String.IsNullOrEmpty(pv.Value) ? pv.DefaultValue : pv.Value);
+                            command.Parameters.AddWithValue(pv.Label.Replace("@", String.Empty), String.IsNullOrEmpty(pv.Value) ? pv.DefaultValue : pv.Value);
                             break;
                         case "integer":
-                            adapter.Parameters.AddWithValue(pv.Label.Replace("@", String.Empty), String.IsNullOrEmpty(pv.Value) ? int.Parse(pv.DefaultValue) : int.Parse(pv.Value));
+                            command.Parameters.AddWithValue(pv.Label.Replace("@", String.Empty), String.IsNullOrEmpty(pv.Value) ? int.Parse(pv.DefaultValue) : int.Parse(pv.Value));
                             break;
                         case "date":
-                            adapter.Parameters.AddWithValue(pv.Label.Replace("@", String.Empty), String.IsNullOrEmpty(pv.Value) ? DateTime.Parse(pv.DefaultValue).Date : DateTime.Parse(pv.Value).Date);
+                            command.Parameters.AddWithValue(pv.Label.Replace("@", String.Empty), String.IsNullOrEmpty(pv.Value) ? DateTime.Parse(pv.DefaultValue).Date : DateTime.Parse(pv.Value).Date);
                             break;
                         case "datetime":
-                            adapter.Parameters.AddWithValue(pv.Label.Replace("@", String.Empty), String.IsNullOrEmpty(pv.Value) ? DateTime.Parse(pv.DefaultValue) : DateTime.Parse(pv.Value));
+                            command.Parameters.AddWithValue(pv.Label.Replace("@", String.Empty), String.IsNullOrEmpty(pv.Value) ? DateTime.Parse(pv.DefaultValue) : DateTime.Parse(pv.Value));
                             break;
                         case "currentdatetime":
-                            adapter.Parameters.AddWithValue(pv.Label.Replace("@", String.Empty), String.IsNullOrEmpty(pv.Value) ? DateTime.Now : DateTime.Parse(pv.Value));
+                            command.Parameters.AddWithValue(pv.Label.Replace("@", String.Empty), String.IsNullOrEmpty(pv.Value) ? DateTime.Now : DateTime.Parse(pv.Value));
                             break;
                         case "decimal":
-                            adapter.Parameters.AddWithValue(pv.Label.Replace("@", String.Empty), String.IsNullOrEmpty(pv.Value) ? decimal.Parse(pv.DefaultValue) : decimal.Parse(pv.Value));
+                            command.Parameters.AddWithValue(pv.Label.Replace("@", String.Empty), String.IsNullOrEmpty(pv.Value) ? decimal.Parse(pv.DefaultValue) : decimal.Parse(pv.Value));
                             break;
                         default:
-                            adapter.Parameters.AddWithValue(pv.Label.Replace("@", String.Empty), String.IsNullOrEmpty(pv.Value) ? pv.DefaultValue : pv.Value);
+                            command.Parameters.AddWithValue(pv.Label.Replace("@", String.Empty), String.IsNullOrEmpty(pv.Value) ? pv.DefaultValue : pv.Value);
                             break;
 
                     }
