@@ -80,11 +80,11 @@ namespace ProviderSqlServer
                                 Console.WriteLine(localProp.DisplayName + " | " + localProp.PropertyType.FullName);
                             }
                         }
-                        String listMessaege;
+                        String message;
                         //Verificar se a consulta possui defaults protegido no nome dos campos
-                        if (Util.QueryCheck.IsColumnNameValid(data[0], out listMessaege) == false)
+                        if (Util.QueryCheck.IsColumnNameValid(data[0], out message) == false)
                         {
-                            bRetono.Messages.Add(new ProviderMessage(ProviderMessageType.Error, listMessaege)); 
+                            bRetono.Messages.Add(new ProviderMessage(ProviderMessageType.Error, message)); 
                             return bRetono;
                         }
                     }
@@ -824,17 +824,17 @@ namespace ProviderSqlServer
 
             // A "K" suffix means thousands, so "12K" gives 12000 and "7" gives 7. Any other text
             // makes Convert.ToInt32 throw FormatException.
-            int band = 0;
+            int cost = 0;
             if (selectStatementText.Contains("K"))
             {
-                band = Convert.ToInt32(selectStatementText.Replace("K", string.Empty)) * 1000;
+                cost = Convert.ToInt32(selectStatementText.Replace("K", string.Empty)) * 1000;
             }
             else
             {
-                band = Convert.ToInt32(selectStatementText);
+                cost = Convert.ToInt32(selectStatementText);
             }
 
-            return band;
+            return cost;
         }
 
 
