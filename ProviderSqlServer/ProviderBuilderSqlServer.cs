@@ -852,7 +852,7 @@ namespace ProviderSqlServer
             double percentageWarning = (double)value.QueryCostWarningPercentage / 100;
             // This is the warning threshold in cost units. For example, a limit of 1000 with a
             // warning percentage of 80 gives 800.
-            double processingCostWarning = (double)value.QueryProcessingCostLimit * percentageWarning;
+            double processingCostWarning = value.QueryProcessingCostLimit * percentageWarning;
 
             //Calculando a porcentagem de custo da Query de acordo com o Limite
             builderResult.PercentageOfProcessingCostLimit = (int)(((double)builderResult.ProcessingCostQuery / value.QueryProcessingCostLimit) * 100);
