@@ -642,10 +642,10 @@ namespace ProviderMySql
 
                             try
                             {
-                                string[] getSelectText = Convert.ToString(row[0]).Split('|');
+                                string[] selectColumns = Convert.ToString(row[0]).Split('|');
                                 // Keeps the text before the first '(' in the cost cell. A cell
                                 // like " 35  (0)" yields "35".
-                                string selectStatementText = getSelectText[positionCost].Split('(')[0].Trim();
+                                string selectStatementText = selectColumns[positionCost].Split('(')[0].Trim();
                                 cost = ConvertExecPlanCostToInt(selectStatementText);
                             }
                             catch (Exception e)
