@@ -1,7 +1,7 @@
 namespace ProviderSqlServer.DTO
 {
     /// <summary>
-    /// One chart point: Name is the category, NameData the series, Value the plotted number.
+    /// One chart point: Name is the series, NameData the point's name, Value the plotted number.
     /// </summary>
     public class PresentationChartMultiQueryDTO
     {
