@@ -63,13 +63,13 @@ namespace ProviderMySql
                     conn.Open();
                     var parameters = getParamsToDapperQuery(testQueryValue.FilterValue);
 
-                    var isValidQuery = conn.Query<dynamic>(testQueryValue.Sql, parameters).ToList<dynamic>();
+                    var rows = conn.Query<dynamic>(testQueryValue.Sql, parameters).ToList<dynamic>();
 
                     // Column names and types come from the first row only. An empty result yields
                     // no fields and skips the column-name check, but still returns the empty rows.
-                    if (isValidQuery.Count > 0)
+                    if (rows.Count > 0)
                     {
-                        foreach (var prop in TypeDescriptor.GetProperties(isValidQuery[0]))
+                        foreach (var prop in TypeDescriptor.GetProperties(rows[0]))
                         {
                             var p = (PropertyDescriptor)prop;
                             // A column name already listed is skipped, so each name appears once.
@@ -87,7 +87,7 @@ namespace ProviderMySql
                         string message = null;
                         // Stops the method if the first row's column names fail the check. In that
                         // case QueryResult stays unset.
-                        if (!QueryCheck.IsColumnNameValid(isValidQuery[0], out message))
+                        if (!QueryCheck.IsColumnNameValid(rows[0], out message))
                         {
                             result.Messages.Add(new ProviderMessage(ProviderMessageType.Error, message));
                             return result;
@@ -97,7 +97,7 @@ namespace ProviderMySql
 
 
                     conn.Close();
-                    result.QueryResult = isValidQuery;
+                    result.QueryResult = rows;
                     return result;
                 }
 
@@ -408,20 +408,20 @@ namespace ProviderMySql
 
                         foreach (var data in item)
                         {
-                            PresentationChartSingleDataDTO MonthsData = new PresentationChartSingleDataDTO()
+                            PresentationChartSingleDataDTO pointData = new PresentationChartSingleDataDTO()
                             {
                                 Name = data.NameData,
                                 Value = data.Value
                             };
-                            ListPresentationChartSingleDataDTO.Add(MonthsData);
+                            ListPresentationChartSingleDataDTO.Add(pointData);
                         }
 
-                        PresentationChartMultiDataDTO PresentationChartSingleDataList = new PresentationChartMultiDataDTO()
+                        PresentationChartMultiDataDTO seriesData = new PresentationChartMultiDataDTO()
                         {
                             Name = item.Key,
                             Series = ListPresentationChartSingleDataDTO,
                         };
-                        returnData.Add(PresentationChartSingleDataList);
+                        returnData.Add(seriesData);
 
                     }
 
@@ -507,7 +507,7 @@ namespace ProviderMySql
         /// Fills the command's parameters by the same rules as getParamsToDapperQuery. A duplicate
         /// label is not rejected here; it is added to the collection a second time.
         /// </summary>
-        private void addParamsSqlQuery(List<FilterValueDTO> filterValue, MySqlCommand adapter)
+        private void addParamsSqlQuery(List<FilterValueDTO> filterValue, MySqlCommand cmd)
         {
             foreach (FilterValueDTO item in filterValue)
             {
@@ -518,25 +518,25 @@ namespace ProviderMySql
                     {
 
                         case "string":
-                            adapter.Parameters.AddWithValue(item.Label.Replace("@", string.Empty), string.IsNullOrEmpty(item.Value) ? item.DefaultValue : item.Value);
+                            cmd.Parameters.AddWithValue(item.Label.Replace("@", string.Empty), string.IsNullOrEmpty(item.Value) ? item.DefaultValue : item.Value);
                             break;
                         case "integer":
-                            adapter.Parameters.AddWithValue(item.Label.Replace("@", string.Empty), string.IsNullOrEmpty(item.Value) ? int.Parse(item.DefaultValue) : int.Parse(item.Value));
+                            cmd.Parameters.AddWithValue(item.Label.Replace("@", string.Empty), string.IsNullOrEmpty(item.Value) ? int.Parse(item.DefaultValue) : int.Parse(item.Value));
                             break;
                         case "date":
-                            adapter.Parameters.AddWithValue(item.Label.Replace("@", string.Empty), string.IsNullOrEmpty(item.Value) ? DateTime.Parse(item.DefaultValue).Date : DateTime.Parse(item.Value).Date);
+                            cmd.Parameters.AddWithValue(item.Label.Replace("@", string.Empty), string.IsNullOrEmpty(item.Value) ? DateTime.Parse(item.DefaultValue).Date : DateTime.Parse(item.Value).Date);
                             break;
                         case "datetime":
-                            adapter.Parameters.AddWithValue(item.Label.Replace("@", string.Empty), string.IsNullOrEmpty(item.Value) ? DateTime.Parse(item.DefaultValue) : DateTime.Parse(item.Value));
+                            cmd.Parameters.AddWithValue(item.Label.Replace("@", string.Empty), string.IsNullOrEmpty(item.Value) ? DateTime.Parse(item.DefaultValue) : DateTime.Parse(item.Value));
                             break;
                         case "currentdatetime":
-                            adapter.Parameters.AddWithValue(item.Label.Replace("@", string.Empty), string.IsNullOrEmpty(item.Value) ? DateTime.Now : DateTime.Parse(item.Value));
+                            cmd.Parameters.AddWithValue(item.Label.Replace("@", string.Empty), string.IsNullOrEmpty(item.Value) ? DateTime.Now : DateTime.Parse(item.Value));
                             break;
                         case "decimal":
-                            adapter.Parameters.AddWithValue(item.Label.Replace("@", string.Empty), string.IsNullOrEmpty(item.Value) ? decimal.Parse(item.DefaultValue) : decimal.Parse(item.Value));
+                            cmd.Parameters.AddWithValue(item.Label.Replace("@", string.Empty), string.IsNullOrEmpty(item.Value) ? decimal.Parse(item.DefaultValue) : decimal.Parse(item.Value));
                             break;
                         default:
-                            adapter.Parameters.AddWithValue(item.Label.Replace("@", string.Empty), string.IsNullOrEmpty(item.Value) ? item.DefaultValue : item.Value);
+                            cmd.Parameters.AddWithValue(item.Label.Replace("@", string.Empty), string.IsNullOrEmpty(item.Value) ? item.DefaultValue : item.Value);
                             break;
                     }
                     Console.WriteLine("Add.Params: " + item.DataType + "|" + item.Label + "|" + item.DefaultValue + "|" + item.Value);
@@ -642,10 +642,10 @@ namespace ProviderMySql
 
                             try
                             {
-                                string[] getSelectText = Convert.ToString(row[0]).Split('|');
+                                string[] selectColumns = Convert.ToString(row[0]).Split('|');
                                 // Keeps the text before the first '(' in the cost cell. A cell
                                 // like " 35  (0)" yields "35".
-                                string selectStatementText = getSelectText[positionCost].Split('(')[0].Trim();
+                                string selectStatementText = selectColumns[positionCost].Split('(')[0].Trim();
                                 cost = ConvertExecPlanCostToInt(selectStatementText);
                             }
                             catch (Exception e)
@@ -696,8 +696,8 @@ namespace ProviderMySql
             // percentage of 80, the lower limit is 800. A cost of 850 then gives 85 percent, with
             // a warning but no exceed flag.
             double QueryCostWarningPercentage = value.QueryCostWarningPercentage / 100.0;
-            double lowerLimitProcessingCost = ((double)value.QueryProcessingCostLimit * QueryCostWarningPercentage);
-            builderResult.PercentageOfProcessingCostLimit = (int)(((double)builderResult.ProcessingCostQuery / (double)value.QueryProcessingCostLimit) * 100.0);
+            double lowerLimitProcessingCost = (value.QueryProcessingCostLimit * QueryCostWarningPercentage);
+            builderResult.PercentageOfProcessingCostLimit = (int)(((double)builderResult.ProcessingCostQuery / value.QueryProcessingCostLimit) * 100.0);
             // Exceeding the limit returns early, so IsProcessingCostLimitExceeded and
             // HasProcessingCostLimitWarning are never both set here.
             if (builderResult.ProcessingCostQuery > value.QueryProcessingCostLimit)
@@ -705,7 +705,7 @@ namespace ProviderMySql
                 builderResult.IsProcessingCostLimitExceeded = true;
                 return;
             }
-            if ((double)builderResult.ProcessingCostQuery > lowerLimitProcessingCost)
+            if (builderResult.ProcessingCostQuery > lowerLimitProcessingCost)
                 builderResult.HasProcessingCostLimitWarning = true;
         }
     }

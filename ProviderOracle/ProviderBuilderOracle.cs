@@ -19,14 +19,14 @@ namespace ProviderOracle
         /// Método que executa Query para criar o Modelo da Query
         /// </summary>
         /// <param name="testQueryValue">Modelo da Query</param>
-        /// <returns>BuilderResultDTO</returns></returns>
+        /// <returns>BuilderResultDTO</returns>
         public BuilderResultDTO TestQueryAndProcessingCost(TestQueryAndProcessingCostDTO testQueryValue, int languageId, DataSource ds)
         {
 
-            BuilderResultDTO r = new BuilderResultDTO();
-            r.QueryFields = new List<QueryFieldsDTO>();
+            BuilderResultDTO result = new BuilderResultDTO();
+            result.QueryFields = new List<QueryFieldsDTO>();
 
-            r.Messages = new List<ProviderMessage>();
+            result.Messages = new List<ProviderMessage>();
 
             //Alterando tratamento de nulls para SELECT de Subselect
             foreach (FilterValueDTO filter in testQueryValue.FilterValue)
@@ -60,23 +60,23 @@ namespace ProviderOracle
                 CheckSqlAndConnectionString(testQueryValue.Sql, testQueryValue.ConnectionString, languageId);
             }
             catch (Exception ex) {
-                r.Messages.Add(new ProviderMessage(Domain.Enum.ProviderMessageType.Error, ex.Message));
-                return r;
+                result.Messages.Add(new ProviderMessage(Domain.Enum.ProviderMessageType.Error, ex.Message));
+                return result;
             }
 
-            if (r.Messages?.Count > 0) {
-                return r;
+            if (result.Messages?.Count > 0) {
+                return result;
             }
 
             //localiza o valor de custo de execução
             if (testQueryValue.QueryProcessingCostLimit > 0)
             {     
-                ProcessingCostOfQueryAndUpdateTestQueryAndProcessingCostDTO(testQueryValue,r, languageId, ds);   
+                ProcessingCostOfQueryAndUpdateTestQueryAndProcessingCostDTO(testQueryValue,result, languageId, ds);   
 
                 //Verificando problemas de custo computacional da Query 
-                if (r.IsProcessingCostLimitExceeded || r.Messages?.Count > 0)
+                if (result.IsProcessingCostLimitExceeded || result.Messages?.Count > 0)
                 {
-                    return r;
+                    return result;
                 }
             }
 
@@ -99,9 +99,9 @@ namespace ProviderOracle
                         foreach (System.ComponentModel.PropertyDescriptor prop in System.ComponentModel.TypeDescriptor.GetProperties(listResult[0]))
                         {
                             //monta lista com os campos encontrados na consulta. 
-                            if (r.QueryFields.Where(c => c.ColumnName == prop.DisplayName).FirstOrDefault() == null)
+                            if (result.QueryFields.Where(c => c.ColumnName == prop.DisplayName).FirstOrDefault() == null)
                             {
-                                r.QueryFields.Add(new QueryFieldsDTO()
+                                result.QueryFields.Add(new QueryFieldsDTO()
                                 {
                                     ColumnName = prop.DisplayName,
                                     DataType = prop.PropertyType.FullName.ToUpper().Replace("SYSTEM.", string.Empty)
@@ -115,26 +115,26 @@ namespace ProviderOracle
 
                         //Verifica se Valida se todas as colunas da consulta estão com os nomnes protegidos. Ex.(username,password, email)
                         if(!QueryCheck.IsColumnNameValid(listResult[0], out string message)){
-                            r.Messages.Add(new ProviderMessage(Domain.Enum.ProviderMessageType.Error, message));
-                            return r;
+                            result.Messages.Add(new ProviderMessage(Domain.Enum.ProviderMessageType.Error, message));
+                            return result;
                         }
                     }
 
                     conn.Close();    
 
                     //Prenchendo lista de retorno do método com o resultado da query de teste
-                    r.QueryResult = listResult;
+                    result.QueryResult = listResult;
 
-                    return r;
+                    return result;
                 }
             }
             catch (Exception ex)
             {
-                r.Messages.Add(new ProviderMessage(Domain.Enum.ProviderMessageType.Error, TranslateMessages.Translate("Erro ao executar o SQL enviado: ", languageId) + ex.Message));
+                result.Messages.Add(new ProviderMessage(Domain.Enum.ProviderMessageType.Error, TranslateMessages.Translate("Erro ao executar o SQL enviado: ", languageId) + ex.Message));
                 Console.WriteLine("ProviderBuilder: Erro ao executar SQL:  " + ex.Message);
             }
 
-            return r;
+            return result;
         }
 
         public BuilderCalculateResultDTO CalculateProcessingCostQuery(BuilderCalculateDTO builderCalculate, int languageId, DataSource dataSource = null)
@@ -286,15 +286,15 @@ namespace ProviderOracle
                 {
                     conn.Open();
                     
-                    OracleCommand adapter = conn.CreateCommand();
-                    adapter.CommandText = sql;
-                    adapter.CommandType = CommandType.Text;
-                    adapter.BindByName = true;
+                    OracleCommand command = conn.CreateCommand();
+                    command.CommandText = sql;
+                    command.CommandType = CommandType.Text;
+                    command.BindByName = true;
 
                     DataTable dtTable = new DataTable();
-                    OracleDataAdapter da = new OracleDataAdapter(adapter);
+                    OracleDataAdapter da = new OracleDataAdapter(command);
                     //Montando parametros com informações do filtro, para usar como Paramaetro Dapper.
-                    addParamsOracleQuery(filterValue, adapter);
+                    addParamsOracleQuery(filterValue, command);
 
                     da.Fill(dtTable);
                     conn.Close();
@@ -513,7 +513,7 @@ namespace ProviderOracle
 
                     foreach (var serie in series)
                     {
-                        List<PresentationChartSingleDataDTO> queryResult1 = new List<PresentationChartSingleDataDTO>();
+                        List<PresentationChartSingleDataDTO> seriesPoints = new List<PresentationChartSingleDataDTO>();
                         
                         foreach (ProviderOracle.DTO.PresentationChartMultiQueryDTO pont in serie)
                         {
@@ -523,14 +523,14 @@ namespace ProviderOracle
                                 Value = pont.Value
                             };
 
-                            queryResult1.Add(singleData);
+                            seriesPoints.Add(singleData);
 
                         }
 
                         PresentationChartMultiDataDTO multiD = new PresentationChartMultiDataDTO()
                         {
                             Name = serie.Key,
-                            Series = queryResult1
+                            Series = seriesPoints
                         };
 
                         multiData.Add(multiD);
@@ -606,7 +606,7 @@ namespace ProviderOracle
         }
         
         //Montando parametros com informações do filtro, para usar como o OracleParameterCollection
-        private void  addParamsOracleQuery (List<FilterValueDTO> filterValue, OracleCommand adapter)
+        private void  addParamsOracleQuery (List<FilterValueDTO> filterValue, OracleCommand command)
         {
 
             foreach (FilterValueDTO obj in filterValue)
@@ -616,31 +616,31 @@ namespace ProviderOracle
                     switch(obj.DataType.ToLower()) 
                     {                    
                         case "string":                                        
-                            adapter.Parameters.Add(obj.Label.Replace("@", string.Empty), string.IsNullOrEmpty(obj.Value) ? obj.DefaultValue : obj.Value);
+                            command.Parameters.Add(obj.Label.Replace("@", string.Empty), string.IsNullOrEmpty(obj.Value) ? obj.DefaultValue : obj.Value);
                             break;
 
                         case "integer":      
-                            adapter.Parameters.Add(obj.Label.Replace("@", string.Empty), string.IsNullOrEmpty(obj.Value) ? Int32.Parse(obj.DefaultValue) : Int32.Parse(obj.Value));
+                            command.Parameters.Add(obj.Label.Replace("@", string.Empty), string.IsNullOrEmpty(obj.Value) ? Int32.Parse(obj.DefaultValue) : Int32.Parse(obj.Value));
                             break;
 
                         case "date":
-                            adapter.Parameters.Add(obj.Label.Replace("@", string.Empty), string.IsNullOrEmpty(obj.Value) ? DateTime.Parse(obj.DefaultValue).Date : DateTime.Parse(obj.Value).Date);                        
+                            command.Parameters.Add(obj.Label.Replace("@", string.Empty), string.IsNullOrEmpty(obj.Value) ? DateTime.Parse(obj.DefaultValue).Date : DateTime.Parse(obj.Value).Date);                        
                             break;
                             
                         case "datetime":
-                            adapter.Parameters.Add(obj.Label.Replace("@", string.Empty), string.IsNullOrEmpty(obj.Value) ? DateTime.Parse(obj.DefaultValue) : DateTime.Parse(obj.Value));                        
+                            command.Parameters.Add(obj.Label.Replace("@", string.Empty), string.IsNullOrEmpty(obj.Value) ? DateTime.Parse(obj.DefaultValue) : DateTime.Parse(obj.Value));                        
                             break;
                             
                         case "currentdatetime":
-                            adapter.Parameters.Add(obj.Label.Replace("@", string.Empty), string.IsNullOrEmpty(obj.Value) ? DateTime.Now : DateTime.Parse(obj.Value));                           
+                            command.Parameters.Add(obj.Label.Replace("@", string.Empty), string.IsNullOrEmpty(obj.Value) ? DateTime.Now : DateTime.Parse(obj.Value));                           
                             break;
 
                         case "decimal":
-                            adapter.Parameters.Add(obj.Label.Replace("@", string.Empty), string.IsNullOrEmpty(obj.Value) ? decimal.Parse(obj.DefaultValue) : decimal.Parse(obj.Value));
+                            command.Parameters.Add(obj.Label.Replace("@", string.Empty), string.IsNullOrEmpty(obj.Value) ? decimal.Parse(obj.DefaultValue) : decimal.Parse(obj.Value));
                             break;
 
                         default:
-                            adapter.Parameters.Add(obj.Label.Replace("@", string.Empty), string.IsNullOrEmpty(obj.Value) ? obj.DefaultValue : obj.Value);
+                            command.Parameters.Add(obj.Label.Replace("@", string.Empty), string.IsNullOrEmpty(obj.Value) ? obj.DefaultValue : obj.Value);
                             break;
 
                     }
@@ -662,7 +662,7 @@ namespace ProviderOracle
         /// Calculo do custo de processamento da query.
         /// </summary>
         /// <param name="builderCalculateDTO">Modelo da Query</param>
-        /// <returns>void</returns></returns>
+        /// <returns>void</returns>
         private void ProcessingCostOfQueryAndUpdateBuilderCalculate(BuilderCalculateDTO builderCalculateDTO, BuilderCalculateResultDTO builderResult, int languageId) 
         {            
             int totalCost = 0;
@@ -685,7 +685,7 @@ namespace ProviderOracle
         /// Calculo do custo de processamento da query.
         /// </summary>
         /// <param name="testQueryValue">Modelo da Query</param>
-        /// <returns>void</returns></returns>
+        /// <returns>void</returns>
         private void ProcessingCostOfQueryAndUpdateTestQueryAndProcessingCostDTO(TestQueryAndProcessingCostDTO value, BuilderResultDTO builderResult, int languageId, DataSource dataSource = null) 
         {            
             int totalCost = 0;
@@ -750,9 +750,9 @@ namespace ProviderOracle
                         Console.WriteLine(row[0]);
                         if (Convert.ToString (row[0]).Contains("Id"))
                         {
-                            string[] arrTest = Convert.ToString (row[0]).Split('|');
+                            string[] headerColumns = Convert.ToString (row[0]).Split('|');
 
-                            foreach (string item in arrTest) 
+                            foreach (string item in headerColumns) 
                             {
                                 if (item.Contains("Cost")) {
                                     break;
@@ -821,7 +821,7 @@ namespace ProviderOracle
 
             double percentageQCWP = value.QueryCostWarningPercentage / 100d;
             //85% de 10000000
-            double calculatedPercentage = value.QueryProcessingCostLimit * percentageQCWP;
+            double warningCostLimit = value.QueryProcessingCostLimit * percentageQCWP;
 
             //Últimos 2 dígitos significativos de 8.950.636 / 10.000.000 * 100
             builderResult.PercentageOfProcessingCostLimit = (int) (((double)builderResult.ProcessingCostQuery/value.QueryProcessingCostLimit) *100); // arrendodamento faz perder os valores depois da vírgula
@@ -837,7 +837,7 @@ namespace ProviderOracle
                 }
 
             }
-            else if (builderResult.ProcessingCostQuery > calculatedPercentage)    // verdadeiro se 8.950.636 > 8.500.000 
+            else if (builderResult.ProcessingCostQuery > warningCostLimit)    // verdadeiro se 8.950.636 > 8.500.000 
             {
                 builderResult.HasProcessingCostLimitWarning = true;
             }
