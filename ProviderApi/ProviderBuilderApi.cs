@@ -689,7 +689,7 @@ namespace ProviderApi
 
             double percentageOfQueryProcessingCostLimit = value.QueryProcessingCostLimit * queryCostWarningPercentage;
 
-            builderResult.PercentageOfProcessingCostLimit = (int)(((double)builderResult.ProcessingCostQuery / (double)value.QueryProcessingCostLimit) * 100.00);
+            builderResult.PercentageOfProcessingCostLimit = (int)(((double)builderResult.ProcessingCostQuery / value.QueryProcessingCostLimit) * 100.00);
 
             if (builderResult.ProcessingCostQuery > value.QueryProcessingCostLimit)
             {
