@@ -25,7 +25,6 @@ namespace ProviderMySql
 
         /// <summary>
         /// Runs the query after validating it and returns its rows together with the name and type of each column.
-        /// With a cost limit set, it also gives the processing cost and the limit flags.
         /// </summary>
         public BuilderResultDTO TestQueryAndProcessingCost(TestQueryAndProcessingCostDTO testQueryValue, int languageId, DataSource dataSource)
         {
@@ -50,11 +49,6 @@ namespace ProviderMySql
 
             if(result.Messages?.Count > 0)
                 return result;
-
-            // With a cost limit set, the cost and its limit flags are computed first; a cost that
-            // cannot be computed is reported in Messages and the query still runs.
-            if (testQueryValue.QueryProcessingCostLimit > 0)
-                ProcessingCostOfQueryAndUpdateTestQueryAndProcessingCostDTO(testQueryValue, result, languageId);
 
             try
             {

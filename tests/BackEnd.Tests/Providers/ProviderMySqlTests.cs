@@ -57,6 +57,15 @@ namespace BackEnd.Tests.Providers
         }
 
         [Fact]
+        public void TestQuery_WithCostLimit_GivesRowsAndNoError()
+        {
+            var provider = ProviderFactoryTests.Services().GetRequiredService<IFactory>().GetProvider(2);
+            var test = provider.TestQueryAndProcessingCost(new TestQueryAndProcessingCostDTO { ConnectionString = ConnectionString, Sql = "select 1 as one", FilterValue = new List<FilterValueDTO>(), QueryProcessingCostLimit = 1000 }, 1, null);
+            Assert.DoesNotContain(test.Messages, m => m.Type == Domain.Enum.ProviderMessageType.Error);
+            Assert.Equal(1L, Convert.ToInt64(((IDictionary<string, object>)Assert.Single(test.QueryResult))["one"]));
+        }
+
+        [Fact]
         public void ExecuteQueryDataSet_TakesNoFilterList()
         {
             var provider = ProviderFactoryTests.Services().GetRequiredService<IFactory>().GetProvider(2);
